@@ -1,0 +1,6 @@
+namespace RalnoVia.MCEEmulation
+{
+    public delegate bool HideCustomViewPortHandler();
+
+
+}

@@ -1,0 +1,14 @@
+namespace RalnoVia.ViewScape.Util {
+	/// <summary>
+	/// Commands understood by the DirectX timer
+	/// </summary>
+	public enum DirectXTimer {
+		Reset,
+		Start,
+		Stop,
+		Advance,
+		GetAbsoluteTime,
+		GetApplicationTime,
+		GetElapsedTime
+	}
+}

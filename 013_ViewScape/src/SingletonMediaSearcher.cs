@@ -1,0 +1,7 @@
+namespace RalnoVia.ViewScape.Services
+{
+	public class SingletonMediaSearcher
+	{
+		public static readonly MediaSearcher Instance = new MediaSearcher();
+	}
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Drawing;
+using Microsoft.DirectX.Direct3D;
+
+using RalnoVia.Localization;
+using RalnoVia.ViewScape.Input;
+using RalnoVia.ViewScape.Services;
+
+namespace RalnoVia.ViewScape.Widgets
+{
+	public class TextImageListItem : TextListItem
+	{
+		public TextImageListItem() {
+			AddCommonElements();
+		}
+		
+		public TextImageListItem(String text)
+			: base(text)
+		{
+			AddCommonElements();
+		}
+
+		public TextImageListItem(String text, String image)
+			: base(text)
+		{
+			_iconWindow = new Window();
+			_iconWindow.Background = image;
+			this.Add(_iconWindow);
+			AddCommonElements();
+		}
+
+		public TextImageListItem(String text, String image, Object objValue)
+			: base(text, objValue)
+		{
+			_iconWindow = new Window();
+			_iconWindow.Background = image;
+			this.Add(_iconWindow);
+			AddCommonElements();
+		}
+		
+		public TextImageListItem(String text, String image, Object objValue, double imagePadding)
+			: base(text, objValue)
+		{
+			_iconWindow = new Window();
+			_iconWindow.Background = image;
+			this.Add(_iconWindow);
+			AddCommonElements();
+			_imagePadding = imagePadding;
+		}
+		
+		[DefaultSkinnable]
+		public Window IconWindow
+		{
+			get
+			{
+				return _iconWindow;
+			}
+		}
+		
+		public String Image
+		{
+			get
+			{
+				return _iconWindow.Background;
+			}
+			set
+			{
+				_iconWindow.Background = value;
+			}
+		}
+		
+		[DefaultSkinnable]
+		public double ImagePadding
+		{
+			get
+			{
+				return _imagePadding;
+			}
+			set
+			{
+				_imagePadding = value;
+			}
+		}
+		
+		private double _imagePadding = 0.1;
+		
+		private void AddCommonElements()
+		{
+			if(_iconWindow == null)
+			{
+				_iconWindow = new Window();
+				this.Add(_iconWindow);
+			}
+
+			if(typeof(TextImageListItem) == this.GetType())
+			{
+				this.ApplyDefaults();
+			}
+		}
+
+		private Window _iconWindow;
+		private Rectangle _iconBounds;
+
+	}
+}

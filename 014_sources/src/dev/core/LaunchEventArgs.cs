@@ -1,0 +1,26 @@
+using System;
+using RalnoVia.ViewScape.Util;
+
+namespace RalnoVia.BeyondMedia
+{
+	public class LaunchEventArgs : EventArgs
+	{
+		public LaunchEventArgs ()
+		{
+			_launcher = null;
+		}
+
+		public LaunchEventArgs (Launcher launcher)
+		{
+			_launcher = launcher;
+		}
+
+		public Launcher ProgramLauncher 
+		{
+			get { return _launcher; }
+			set { _launcher = value; }
+		}
+
+		private Launcher _launcher;
+	}
+}

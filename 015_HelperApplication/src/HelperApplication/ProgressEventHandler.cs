@@ -1,0 +1,4 @@
+namespace RalnoVia.BeyondMedia.HelperApp
+{
+	public delegate void ProgressEventHandler(object sender, ProgressEventArgs args);
+}
