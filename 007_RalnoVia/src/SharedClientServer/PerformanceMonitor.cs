@@ -9,11 +9,10 @@ namespace RalnoVia.Performance
 {
 	public class PerformanceMonitor : IDisposable
 	{
-		[DllImport("kernel32.dll")]
-		static extern bool QueryPerformanceFrequency(out long lpFrequency);
+		// Stopwatch reads the same counter as kernel32, and works where kernel32 is absent (Mono on Linux).
+		static bool QueryPerformanceFrequency(out long lpFrequency) { lpFrequency = Stopwatch.Frequency; return true; }
 
-		[DllImport("kernel32.dll")]
-		static extern bool QueryPerformanceCounter(out long lpPerformanceCount);
+		static bool QueryPerformanceCounter(out long lpPerformanceCount) { lpPerformanceCount = Stopwatch.GetTimestamp(); return true; }
 
 		static long Frequency = 0; 
 		static bool MeasurePerformance = false;

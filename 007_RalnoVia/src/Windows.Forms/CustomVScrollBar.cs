@@ -259,6 +259,13 @@ namespace RalnoVia.Windows.Forms {
 						(Maximum - Minimum) / ((m_nfsmbDown.Top - m_nfsmbUp.Bottom) - ScrollBarHeight);
 		}
 
+		void ScrollBar_MouseDown(object sender, MouseEventArgs e) {
+			m_bScrolling = true;
+			m_iScrollValue = Value;
+			m_pScrollStart = new Point(((Control)sender).Left + e.X, ((Control)sender).Top + e.Y);
+			PositionScrollBar();
+		}
+
 		void ScrollBar_MouseUp(object sender, MouseEventArgs e) {
 			m_bScrolling = false;
 			PositionScrollBar();

@@ -13,6 +13,39 @@ namespace RalnoVia.Util
 
         public const int MSGTYPE_UNKNOWN = 0;
         public const int MSGTYPE_COMMANDLINE = 1;
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct COPYDATASTRUCT
+        {
+            public IntPtr dwData;
+            public int cbData;
+            public IntPtr lpData;
+        }
+
+        [DllImport("user32.dll", EntryPoint = "SendMessageW")]
+        private static extern IntPtr SendCopyData(IntPtr hWnd, int msg, IntPtr wParam, ref COPYDATASTRUCT lParam);
+
+        /// <summary>
+        /// Sends text (a command line) to the window of a running instance as WM_COPYDATA with
+        /// dwData = MSGTYPE_COMMANDLINE, Unicode, null-terminated. Does nothing where user32 is absent.
+        /// </summary>
+        public static void ForwardMessage(IntPtr hwnd, string text)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return;
+            COPYDATASTRUCT cds = new COPYDATASTRUCT();
+            cds.dwData = (IntPtr)MSGTYPE_COMMANDLINE;
+            cds.cbData = (text.Length + 1) * 2;
+            cds.lpData = Marshal.StringToHGlobalUni(text);
+            try
+            {
+                SendCopyData(hwnd, COPYDATA_MSG, IntPtr.Zero, ref cds);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(cds.lpData);
+            }
+        }
     }
 
     public unsafe class FindProcessWindowsData

@@ -147,7 +147,7 @@ namespace RalnoVia.Menus
 
 			foreach ( MenuItem item in menu )
 			{
-				if ( item.Action == null || item.Action.State == MenuItemState.Enabled )
+				if ( item.Action == null || item.Action.State == RalnoVia.Action.ActionState.NotStarted )
 				{
 					if ( !item.Visible )
 						continue;

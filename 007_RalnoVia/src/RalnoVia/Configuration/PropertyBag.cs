@@ -116,7 +116,7 @@ namespace RalnoVia.Configuration
 
 				doc.AppendChild(rootNode);
 
-				Helpers.Xml.WaitForFileSave(doc, filename);
+				RalnoVia.Util.Helpers.Xml.WaitForFileSave(doc, filename);
 
 				return true;
 			}

@@ -1,0 +1,7 @@
+#!/usr/bin/env bash
+# Builds every project and runs all tests under Mono (inside Xvfb, for the tests that create forms).
+set -eo pipefail
+cd "$(dirname "$0")"
+dotnet build BeyondMedia.slnx -nologo -v q -clp:ErrorsOnly
+runner=$(find "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: //')xunit.runner.console/2.9.3" -path '*net48*' -name xunit.console.exe | head -1)
+xvfb-run -a mono "$runner" bin/tests/BeyondMedia.Tests.dll -noshadow "$@"
