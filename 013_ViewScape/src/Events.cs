@@ -10,7 +10,13 @@ namespace RalnoVia.ViewScape.Widgets {
 		MouseActive,
 		MouseInactive,
 		Back, 
-		HotbarClick
+		HotbarClick,
+		SetCursor,
+		Cancel,
+		Stop,
+		Exit,
+		SelectAction,
+		ExitFullScreen
 	};
 
 	/// <summary>

@@ -3,7 +3,6 @@ namespace RalnoVia.ViewScape.Widgets
 	using System;
 	using System.Drawing;
 	using System.Windows.Forms;
-	using RalnoVia.ViewScape.Colors;
 	using RalnoVia.ViewScape.Services;
 
 	/// <summary>

@@ -5,7 +5,6 @@ namespace RalnoVia.ViewScape.Widgets
 	using System.Collections;
 	using System.Runtime.InteropServices;
 	using System.Windows.Forms;
-	using RalnoVia.ViewScape.Animations;
 	using RalnoVia.ViewScape.Services;
 	using RalnoVia.ViewScape.Input;
 

@@ -262,6 +262,15 @@ namespace RalnoVia.ViewScape.Services
 
 		#region Initialize/InitializeDeviceObjects/Dispose Methods
 
+		protected BlockingTextureCache(string name)
+		{
+			_name = name;
+			_lruTextures = System.Collections.ArrayList.Synchronized(new System.Collections.ArrayList());
+			_textureCache = System.Collections.Hashtable.Synchronized(new System.Collections.Hashtable());
+			_maxCacheElements = 100;
+			_expireTimeSpan = TimeSpan.FromMinutes(5);
+		}
+
 		public void Initialize()
 		{
 			lock(this)

@@ -39,7 +39,7 @@ namespace RalnoVia.ViewScape.Widgets
 		
 		public void AddMenuItem( MenuListItem item )
 		{
-			if( item.CheckParameter != MenuCheck.None )
+			if( item.CheckParameter != CheckType.None )
 			{
 				if( !MenuChecks.PassesCheck( item.CheckParameter ) ) return;
 			}

@@ -4,15 +4,8 @@ using System.Collections;
 using System.Windows.Forms;
 using Microsoft.DirectX.Direct3D;
 
-using RalnoVia.ViewScape.Animation;
-using RalnoVia.ViewScape.Cache;
-using RalnoVia.ViewScape.Controls;
-using RalnoVia.ViewScape.DirectX;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
-using RalnoVia.ViewScape.Settings;
-using RalnoVia.ViewScape.Sound;
-using RalnoVia.ViewScape.Winforms;
 
 namespace RalnoVia.ViewScape.Widgets
 {

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Collections;
 using Microsoft.DirectX.Direct3D;
 
-using RalnoVia.ViewScape.Animation;
-using RalnoVia.ViewScape.Controls;
 using RalnoVia.ViewScape.Widgets;
 
 namespace RalnoVia.ViewScape.Widgets

@@ -4,10 +4,8 @@ using System.Globalization;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using RalnoVia.Serialization;
-using RalnoVia.Utility;
 using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Input;
-using RalnoVia.ViewScape.Properties;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;
 

@@ -6,7 +6,7 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Input;
-using RalnoVia.ViewScape.Properties;
+using RalnoVia.ViewScape.Services;
 
 
 namespace RalnoVia.ViewScape.Widgets

@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using RalnoVia.ViewScape;
-using RalnoVia.Utility;
-using RalnoVia.ViewScape.Properties;
 using RalnoVia.ViewScape.Services;
 using Microsoft.DirectX;
 using RalnoVia.ViewScape.Input;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using RalnoVia.ViewScape;
-using RalnoVia.ViewScape.Properties;
 using RalnoVia.ViewScape.Services;
 using Microsoft.DirectX;
 using RalnoVia.ViewScape.Input;

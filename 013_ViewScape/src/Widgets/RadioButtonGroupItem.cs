@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using RalnoVia.ViewScape;
-using RalnoVia.ViewScape.Properties;
 using RalnoVia.ViewScape.Services;
 
 

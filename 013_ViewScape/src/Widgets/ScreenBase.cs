@@ -4,9 +4,7 @@ using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using RalnoVia.Action;
 using RalnoVia.Commands;
-using RalnoVia.DllPlugins.Host;
 using RalnoVia.Serialization;
-using RalnoVia.Utility;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
 

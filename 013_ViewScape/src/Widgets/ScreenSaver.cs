@@ -5,7 +5,6 @@ using RalnoVia.ViewScape.Services;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using RalnoVia.Serialization;
-using RalnoVia.Utility;
 
 
 namespace RalnoVia.ViewScape.Widgets

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Microsoft.DirectX;
 using RalnoVia.ViewScape;
-using RalnoVia.ViewScape.Properties;
 
 
 namespace RalnoVia.ViewScape.Widgets

@@ -2,8 +2,6 @@ using System;
 using RalnoVia.Action;
 using RalnoVia.Commands;
 using RalnoVia.Serialization;
-using RalnoVia.Utility;
-using RalnoVia.ViewScape.Properties;
 
 
 namespace RalnoVia.ViewScape.Widgets

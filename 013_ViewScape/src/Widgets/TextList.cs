@@ -88,11 +88,11 @@ namespace RalnoVia.ViewScape.Widgets
 			if( sea.Type == ScrollEventType.LargeIncrement ||
 				sea.Type == ScrollEventType.SmallIncrement )
 			{
-				ChangeSelectedIndex( FindNextIndex( sea.NewValue ), useAnimation, false );
+				ChangeSelectedIndex( FindNextIndex( (int)sea.NewValue ), useAnimation, false );
 			}
 			else
 			{
-				ChangeSelectedIndex( FindPreviousIndex( sea.NewValue ), useAnimation, false );
+				ChangeSelectedIndex( FindPreviousIndex( (int)sea.NewValue ), useAnimation, false );
 			}
 		}
 		#endregion

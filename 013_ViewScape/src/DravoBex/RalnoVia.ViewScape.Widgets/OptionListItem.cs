@@ -265,7 +265,7 @@ namespace RalnoVia.ViewScape.Widgets
                         Selector.SetButtonMode();
                         AddSelectorItem(currentValue, currentValue);
                         break;
-                    case SettingType.Enum:
+                    case SettingType.Enumeration:
                         if (_setting.HasValues())
                             foreach (SettingValue e in _setting)
                                 AddSelectorItem(e.Label, e.Value.ToString());
@@ -295,7 +295,7 @@ namespace RalnoVia.ViewScape.Widgets
                     Selector.SelectedValue = s;
                     break;
 
-                case SettingType.Enum:
+                case SettingType.Enumeration:
                     Selector.SelectedValue = s;
                     break;
             }

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.IO;
 
 using RalnoVia.ViewScape.Services;
-using RalnoVia.ViewScape.Utils;
-using RalnoVia.ViewScape.Resources;
 
 namespace RalnoVia.ViewScape.Widgets
 {

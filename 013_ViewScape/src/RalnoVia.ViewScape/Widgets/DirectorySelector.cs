@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
-using RalnoVia.ViewScape.Ssml;
 
 namespace RalnoVia.ViewScape.Widgets
 {
@@ -243,7 +242,7 @@ namespace RalnoVia.ViewScape.Widgets
         {
             _directoryList.Clear();
 
-            if (_mode == DirectorySelectorMode.Edit)
+            if (_mode == DirectorySelectorMode.Select)
             {
                 if (_doneText != string.Empty)
                 {
@@ -284,7 +283,7 @@ namespace RalnoVia.ViewScape.Widgets
                 }
                 item.Ellipses = EllipsesFormat.Path;
                 item.DisplayArrow = false;
-                if (_mode == DirectorySelectorMode.Edit)
+                if (_mode == DirectorySelectorMode.Select)
                 {
                     item.CheckBox.Click += new System.EventHandler(ItemCheckBoxClicked);
                 }

@@ -5,13 +5,11 @@ using System.Drawing;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
-using RalnoVia.ViewScape.Core;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.Util;
 
 namespace RalnoVia.ViewScape.Widgets
 {
-    public delegate void BrowseEventHandler(object sender, BrowseEventArgs e);
 
     public class FileGrid : Grid, IBrowseView, IStringList
     {

@@ -5,7 +5,6 @@ using System.IO;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 
-using RalnoVia.ViewScape.Core;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.Util;
 

@@ -4,7 +4,6 @@ using System.Collections;
 
 namespace RalnoVia.ViewScape.Widgets
 {
-    public delegate void DirectoryChangedEventHandler(object sender, DirectoryChangedEventArgs e);
 
     public class ProgressEventArgs : EventArgs
     {

@@ -109,7 +109,7 @@ namespace RalnoVia.ViewScape.Widgets
 			// Load from XML and save the data.
 			_path = xel.GetAttribute(_PATH_ID);
 			_id   = xel.GetAttribute(_ID_ID);
-			string path = skinsDir + @"\" + Path;
+			string path = System.IO.Path.Combine(skinsDir, Path);
 			if(File.Exists(path) == false)
 			{
 				_exists = false;

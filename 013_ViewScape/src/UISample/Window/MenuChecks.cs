@@ -5,7 +5,6 @@ using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Widgets;
 
 using RalnoVia.Action;
-using RalnoVia.Xml;
 
 using Microsoft.DirectX;
 
@@ -22,9 +21,9 @@ namespace RalnoVia.ViewScape.Widgets
       {
         case CheckType.None:
           return true;
-        case CheckType.BeyondTV:
+        case CheckType.IsBTVInstalled:
           return BeyondTV.HasBeyondTV();
-        case CheckType.QuickDVD:
+        case CheckType.IsQuickDVDInstalled:
           return QuickDVD.HasQuickDVD();
         default:
           return false;

@@ -378,8 +378,8 @@ namespace RalnoVia.ViewScape.Widgets
 			this._toggleKeys.Add(WinFormsInput.Keys.Return);
 
 			// simplistic effects
-            this.DefaultFadeIn = this.DefaultFadeOutTicks;
-            this.DefaultFadeOut = this.DefaultFadeOutTicks;
+            this.DefaultFadeIn = AnimationWindow.DefaultFadeOutTicks;
+            this.DefaultFadeOut = AnimationWindow.DefaultFadeOutTicks;
 
 			// default attributes should only be applied to widgets which
 			// do not have sub widgets

@@ -8,8 +8,8 @@ namespace RalnoVia.ViewScape.Input
 	public sealed class InputHelpers
 	{
         // Virtual key code to (true) keycode
-        [DllImport("user32.dll")]
-        public static extern short GetKeyState(int nVirtKey);
+        // user32 through RalnoVia.Util.Helpers.Key, which answers where user32 is absent (Mono on Linux).
+        public static short GetKeyState(int nVirtKey) { return RalnoVia.Util.Helpers.Key.GetKeyState(nVirtKey); }
 
         #region Parsing
 

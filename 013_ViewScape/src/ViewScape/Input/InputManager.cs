@@ -49,11 +49,10 @@ namespace RalnoVia.ViewScape.Input
         Stack _contextStack;
 
         // Virtual key code to (true) keycode
-        [DllImport("user32.dll")]
-		public static extern short GetKeyState(int nVirtKey);
+        // user32 through RalnoVia.Util.Helpers.Key, which answers where user32 is absent (Mono on Linux).
+		public static short GetKeyState(int nVirtKey) { return RalnoVia.Util.Helpers.Key.GetKeyState(nVirtKey); }
 
-        [DllImport("user32.dll")]
-		public static extern ushort VkKeyScan(char ch);
+		public static ushort VkKeyScan(char ch) { return (ushort)RalnoVia.Util.Helpers.Key.VkKeyScan(ch); }
 
         #region IsKeyPressed
 
@@ -486,7 +485,7 @@ namespace RalnoVia.ViewScape.Input
 				{
 					try
 					{
-						string fileToDelete = Path.Combine(Firefly.FireflyProfilesDirectory, profile);
+						string fileToDelete = Path.Combine(RalnoVia.Apps.Firefly.FireflyProfilesDirectory, profile);
 						if (File.Exists(fileToDelete))
 						{
 							FileAndFolder.EnsureReadWrite(fileToDelete);
@@ -500,7 +499,7 @@ namespace RalnoVia.ViewScape.Input
 			}
 
 			string profileName = Path.GetFileName(pathToProfile);
-			string profilePath = Path.Combine(Firefly.FireflyProfilesDirectory, profileName);
+			string profilePath = Path.Combine(RalnoVia.Apps.Firefly.FireflyProfilesDirectory, profileName);
 			if (File.Exists(profilePath))
 			{
 				return;

@@ -356,6 +356,17 @@ namespace RalnoVia.ViewScape.Services
 		}
 
 
+		protected TextureCache(string name)
+		{
+			_name = name;
+			_precacheRequests = ArrayList.Synchronized(new ArrayList());
+			_lruTextures = ArrayList.Synchronized(new ArrayList());
+			_textureCache = Hashtable.Synchronized(new Hashtable());
+			_maxCacheElements = 100;
+			_expireTimeSpan = TimeSpan.FromMinutes(5);
+			_diskCacheSetting = "DiskCache";
+		}
+
 		public void Initialize()
 		{
 			_textureCacheThread = new Thread(new ThreadStart(TextureCacheThreadProc));

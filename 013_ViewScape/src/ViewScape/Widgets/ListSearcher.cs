@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Collections;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
-using RalnoVia.ViewScape.Serialization;
 using RalnoVia.Menus;
 using RalnoVia.ViewScape.Util;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Windows.Forms;
 using System.Collections;
-using RalnoVia.ViewScape.Serialization;
 using RalnoVia.Menus;
 using RalnoVia.ViewScape.Util;
 using RalnoVia.ViewScape.Input;
-using RalnoVia.ViewScape.Mesh;
 using RalnoVia.ViewScape.Services;
 using System.Drawing;
 using Microsoft.DirectX;

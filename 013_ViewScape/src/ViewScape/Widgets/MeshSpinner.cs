@@ -1,7 +1,6 @@
 using System;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
-using RalnoVia.ViewScape.Mesh;
 
 namespace RalnoVia.ViewScape.Widgets
 {

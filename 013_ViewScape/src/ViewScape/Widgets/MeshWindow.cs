@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
-using RalnoVia.ViewScape.Serialization;
-using RalnoVia.ViewScape.Mesh;
 using RalnoVia.ViewScape.Services;
 
 namespace RalnoVia.ViewScape.Widgets

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using RalnoVia.ViewScape.Serialization;
 using RalnoVia.ViewScape.Services;
 
 namespace RalnoVia.ViewScape.Widgets

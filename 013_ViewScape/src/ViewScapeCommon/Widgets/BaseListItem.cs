@@ -3,6 +3,7 @@ using System.Drawing;
 
 using RalnoVia.Action;
 using RalnoVia.Menus;
+using RalnoVia.ViewScape.Services;
 
 namespace RalnoVia.ViewScape.Widgets
 {

@@ -34,7 +34,7 @@ namespace RalnoVia.ViewScape.Services
 				width = System.Math.Min(width, (int)TextureCache.HighestPowerOfTwo(D3DDevice.PresentationParameters.BackBufferWidth*2));
 				height = System.Math.Min(height, (int)TextureCache.HighestPowerOfTwo(D3DDevice.PresentationParameters.BackBufferHeight*2));
 			}
-			else if (detailLevel == TextureDetailLevel.Lowest)
+			else if (detailLevel == TextureDetailLevel.Low)
 			{
 				width = System.Math.Min(width, (int)TextureCache.HighestPowerOfTwo(D3DDevice.PresentationParameters.BackBufferWidth));
 				height = System.Math.Min(height, (int)TextureCache.HighestPowerOfTwo(D3DDevice.PresentationParameters.BackBufferHeight));

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Microsoft.DirectX.Direct3D;
 
-using RalnoVia.Localization;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
 

@@ -3,8 +3,6 @@ using System.Collections;
 
 using Microsoft.DirectX.Direct3D;
 
-using RalnoVia.Graphics;
-using RalnoVia.Windowing;
 using RalnoVia.Commands;
 using RalnoVia.Serialization;
 using RalnoVia.ViewScape.Services;

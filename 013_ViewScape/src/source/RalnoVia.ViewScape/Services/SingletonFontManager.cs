@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Globalization;
 using System.Windows.Forms;
 using Microsoft.DirectX.Direct3D;
-using RalnoVia.ViewScape.Properties;
 using RalnoVia.ViewScape.Widgets;
 using Font = System.Drawing.Font;
 using Timer = System.Windows.Forms.Timer;

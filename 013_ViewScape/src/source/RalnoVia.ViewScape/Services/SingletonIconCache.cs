@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using Microsoft.DirectX.Direct3D;
-using RalnoVia.ViewScape.Properties;
 using RalnoVia.ViewScape.Widgets;
 using RalnoVia.Util.Helpers;
 
@@ -19,8 +18,8 @@ namespace RalnoVia.ViewScape.Services
 		private const string _EXECUTABLE_EXTENSION = ".exe";
 		private const string _LINK_EXTENSION       = ".lnk";
 
-		[DllImport("shlwapi.dll", CharSet=CharSet.Auto)]
-		private static extern bool PathIsRoot(string path);
+		// shlwapi's PathIsRoot, done with System.IO where shlwapi is absent (Mono on Linux).
+		private static bool PathIsRoot(string path) { return Path.GetPathRoot(path) == path; }
 
 		public SingletonIconCache() : base("Icon")
 		{
@@ -33,7 +32,7 @@ namespace RalnoVia.ViewScape.Services
 			try {
 				MemoryStream stream = new MemoryStream();
 				Bitmap bmp = FileAndFolder.GetIcon(filename);
-				size = SingletonIconCache.SmallestPowerOfTwo(Math.Max(bmp.Width, bmp.Height));
+				size = TextureCache.SmallestPowerOfTwo(Math.Max(bmp.Width, bmp.Height));
 				bmp.Save(stream, ImageFormat.Bmp);
 				stream.Position = 0;
 				tex.Tex = TextureLoader.FromStream(D3DDevice, stream, (int)stream.Length, size, size, 1, Usage.AutoGenerateMipMap, Format.A8R8G8B8, Pool.Managed, Filter.Linear, Filter.None, 0, ref info);

@@ -354,7 +354,7 @@ namespace RalnoVia.ViewScape.Services
 
 				// prefix the skins directory to the path
 				string path = _skinsDirectory;
-				path += @"\" + dispTex.Path;
+				path = System.IO.Path.Combine(path, dispTex.Path);
 				doneLoading = SingletonTextureCache.Instance.Get(path, out texture);
 			}
 
@@ -409,7 +409,7 @@ namespace RalnoVia.ViewScape.Services
 
 				// prefix the skins directory to the path
 				string path = _skinsDirectory;
-				path += @"\" + dispMesh.Path;
+				path = System.IO.Path.Combine(path, dispMesh.Path);
 				doneLoading = SingletonMeshCache.Instance.Get(path, out meshReturn);
 				if (meshReturn != null)
 				{

@@ -14,16 +14,11 @@ using MDDT = Microsoft.DirectX.Direct3D;
 
 using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Services;
-using RalnoVia.ViewScape.TileSheet;
-using RalnoVia.ViewScape.UI;
-using RalnoVia.ViewScape.UI.Widgets;
 
 using RalnoVia.ViewScape.Input;
 
 using RalnoVia.Commands;
 using RalnoVia.Configuration;
-using RalnoVia.Configuration.Persistence;
-using RalnoVia.Configuration.Infrastructure;
 
 using RalnoVia.Util;
 using RalnoVia.Util.Helpers;
@@ -34,7 +29,7 @@ using RalnoVia.Apps;
 
 namespace RalnoVia.ViewScape.Widgets
 {
-    public class FileBrowser : AnimationWindow, RalnoVia.ViewScape.UI.IStringList
+    public class FileBrowser : AnimationWindow, IStringList
     {
         private const string _WILDCARD_EXTENSION          = ".*";
         private const string _SHORTCUT_EXTENSION          = ".lnk";
@@ -1057,7 +1052,7 @@ namespace RalnoVia.ViewScape.Widgets
         {
             if (view == null)
             {
-                RalnoVia.ViewScape.Logging.WriteLog("FileBrowser: Unable to connect to a null viewer");
+                RalnoVia.Logging.WriteLog("FileBrowser: Unable to connect to a null viewer");
                 return false;
             }
 
@@ -1198,7 +1193,7 @@ namespace RalnoVia.ViewScape.Widgets
 
         #region IStringList implementation
 
-        string[] RalnoVia.ViewScape.UI.IStringList.Strings
+        string[] IStringList.Strings
         {
             get
             {
