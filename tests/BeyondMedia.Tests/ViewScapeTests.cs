@@ -157,3 +157,131 @@ namespace BeyondMedia.Tests
 		}
 	}
 }
+
+namespace BeyondMedia.Tests
+{
+	public class ViewScapeServicesTests
+	{
+		[Fact]
+		public void SoundEffectsAndVolumeFollowTheirRules()
+		{
+			using (TestFiles files = new TestFiles())
+			{
+				files.Write(DefaultSoundList.Move, "RIFF");
+				SoundCache sounds = SingletonSoundCache.Instance;
+				sounds.Initialize(files.Dir);
+				sounds.InitializeDeviceObjects(new Microsoft.DirectX.DirectSound.Device());
+
+				Assert.True(sounds.PlaySound(DefaultSoundList.Move));
+				Assert.False(sounds.PlaySound(DefaultSoundList.Jump));
+				sounds.MuteSoundEffects = true;
+				Assert.False(sounds.PlaySound(DefaultSoundList.Move));
+				sounds.MuteSoundEffects = false;
+
+				ArrayList heard = new ArrayList();
+				SoundCache.VolumeEventHandler onChange = delegate(object s, VolumeEventArgs e) { heard.Add(e.Volume); };
+				sounds.VolumeChanged += onChange;
+				sounds.Volume = 150;
+				sounds.Volume = 100;
+				sounds.Volume = -5;
+				sounds.VolumeChanged -= onChange;
+				Assert.Equal(new object[] { 100, 0 }, heard.ToArray());
+				sounds.DeleteDeviceObjects(this, EventArgs.Empty);
+			}
+		}
+
+		[Fact]
+		public void TextureCacheLoadsImagesReportsMissingOnesAndPrecachesBitmaps()
+		{
+			using (TestFiles files = new TestFiles())
+			using (Control control = new Control())
+			{
+				using (Bitmap image = new Bitmap(30, 10))
+					image.Save(Path.Combine(files.Dir, "logo.png"), ImageFormat.Png);
+				string config = files.Write("Skin.xml", "<Skin><ScreenPath Path=\".\"/><Image Id=\"logo\" Path=\"logo.png\"/><Image Id=\"gone\" Path=\"gone.png\"/></Skin>");
+				PresentParameters parameters = new PresentParameters();
+				parameters.BackBufferWidth = 64;
+				parameters.BackBufferHeight = 64;
+				Device device = new Device(0, DeviceType.Hardware, control, CreateFlags.SoftwareVertexProcessing, parameters);
+				SingletonTextureCache.Instance.Initialize();
+				SingletonTextureCache.Instance.InitializeDeviceObjects(device);
+				SkinLayer skin = new SkinLayer();
+				skin.Initialize(config, files.Dir);
+				SingletonTextureCache.Instance.Precache("drawn", new Bitmap(8, 4));
+				try
+				{
+					SSTexture logo, gone, drawn;
+					Assert.Equal(CacheStatus.NotFound, skin.Get("gone", files.Dir, out gone));
+					DateTime until = DateTime.Now.AddSeconds(10);
+					while (skin.Get("logo", files.Dir, out logo) != CacheStatus.Found && DateTime.Now < until)
+						System.Threading.Thread.Sleep(20);
+					Assert.Equal(30, logo.Width);
+					Assert.False(logo.NotFound);
+					while (!SingletonTextureCache.Instance.Get("drawn", out drawn) && DateTime.Now < until)
+						System.Threading.Thread.Sleep(20);
+					Assert.Equal(8, drawn.Width);
+				}
+				finally
+				{
+					SingletonTextureCache.Instance.DeleteDeviceObjects(this, EventArgs.Empty);
+				}
+			}
+		}
+	}
+
+	public class ViewScapeRulesTests
+	{
+		[Fact]
+		public void RelativeBoundsScaleFromThe640x480Base()
+		{
+			Window root = new Window();
+			root.Bounds = new Rectangle(0, 0, 1280, 960);
+			Window child = new Window();
+			child.X = 20;
+			child.Y = 400;
+			child.Width = 120;
+			child.Height = 40;
+			root.Add(child);
+			Assert.Equal(new Rectangle(40, 800, 240, 80), child.Bounds);
+			root.Bounds = new Rectangle(0, 0, 320, 240);
+			Assert.Equal(new Rectangle(10, 200, 60, 20), child.Bounds);
+		}
+
+		[Fact]
+		public void BindingsOfTheCurrentContextWinAndTheEmptyContextIsTheFallback()
+		{
+			using (TestFiles files = new TestFiles())
+			{
+				SingletonInputManager.Instance.Initialize(files.Write("InputBindings.xml", "<InputBindings>"
+					+ "<InputBindingContext Name=\"\"><KeyBinding Keys=\"Escape\" Command=\"Test.Fallback\"/><KeyBinding Keys=\"Return\" Command=\"Test.Fallback\"/></InputBindingContext>"
+					+ "<InputBindingContext Name=\"Music\"><KeyBinding Keys=\"Return\" Command=\"Test.Music\"/></InputBindingContext></InputBindings>"));
+				ArrayList fired = new ArrayList();
+				SingletonCommandManager.Instance.Register("Test.Fallback").Execute += delegate { fired.Add("fallback"); };
+				SingletonCommandManager.Instance.Register("Test.Music").Execute += delegate { fired.Add("music"); };
+
+				SingletonInputManager.Instance.CurrentContext = "Music";
+				Assert.True(SingletonInputManager.Instance.TranslateKeyDown(new KeyEventArgs(Keys.Return)));
+				Assert.True(SingletonInputManager.Instance.TranslateKeyDown(new KeyEventArgs(Keys.Escape)));
+				Assert.False(SingletonInputManager.Instance.TranslateKeyDown(new KeyEventArgs(Keys.F5)));
+				SingletonInputManager.Instance.CurrentContext = "";
+				Assert.True(SingletonInputManager.Instance.TranslateKeyDown(new KeyEventArgs(Keys.Return)));
+				Assert.Equal(new object[] { "music", "fallback", "fallback" }, fired.ToArray());
+			}
+		}
+
+		[Fact]
+		public void AScreenWhoseSkinFileIsMissingFailsToLoadAndSaysSo()
+		{
+			using (TestFiles files = new TestFiles())
+			{
+				RalnoVia.Logging.Initialize(files.Dir, "TestLog", "Tests", "1.0", "1", "TestLogMutex");
+				TestScreen screen = new TestScreen();
+				screen.BaseUri = files.Dir;
+				screen.SkinFilePath = "Missing.xaml";
+				Assert.ThrowsAny<IOException>(() => screen.Load());
+				Assert.False(screen.IsLoaded);
+				Assert.Contains("TestScreen.InitializeSkin failed", File.ReadAllText(Path.Combine(files.Dir, "TestLog.log")));
+			}
+		}
+	}
+}
