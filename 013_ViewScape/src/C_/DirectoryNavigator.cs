@@ -33,11 +33,11 @@ namespace RalnoVia.ViewScape.Widgets
 		private const int DRIVE_CDROM = 5;
 		private const int DRIVE_RAMDISK = 6;
 
-		[DllImport("shell32.dll", CharSet=CharSet.Auto)]
-		private static extern bool PathIsSlow( string pszFile, int attributes );
+		// shell32's PathIsSlow and kernel32's GetDriveType, answered by DriveInfo (whose DriveType values are
+		// the DRIVE_* numbers above), which also works where those DLLs are absent (Mono on Linux).
+		private static bool PathIsSlow( string pszFile, int attributes ) { return GetDriveType( Path.GetPathRoot( pszFile ) ) == DRIVE_REMOTE; }
 
-		[DllImport("kernel32.dll", CharSet=CharSet.Auto)]
-		private static extern int GetDriveType( string lpRootPathName );
+		private static int GetDriveType( string lpRootPathName ) { try { return (int) new DriveInfo( lpRootPathName ).DriveType; } catch ( Exception ) { return 0; } }
 		#endregion
 
 		#region Public members

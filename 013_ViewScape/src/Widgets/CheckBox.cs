@@ -205,7 +205,7 @@ namespace RalnoVia.ViewScape.Widgets
 			
 			public override void OnKeyUp(object sender, KeyEventArgs e)
 			{
-				base.OnKeyDown (sender, e);
+				base.OnKeyUp (sender, e);
 				if( e.Handled ) return;
 				
 				if( GlobalKeys.Toggle.Contains(e.KeyData) && _down) 

@@ -170,7 +170,7 @@ namespace RalnoVia.ViewScape.Widgets
 		public override void FrameMove(DateTime currentTime)
 		{
 			base.FrameMove (currentTime);
-			double percentage = (double)(_current - _min) / (double)(_max - _min);
+			double percentage = _max == _min ? 0 : (double)(_current - _min) / (double)(_max - _min);
 			if(percentage < 0)  percentage = 0;
 			if(percentage > 1)  percentage = 1;
 

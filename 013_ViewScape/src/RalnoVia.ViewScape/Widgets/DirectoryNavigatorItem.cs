@@ -21,24 +21,15 @@ namespace RalnoVia.ViewScape.Widgets
             {
                 return false;
             }
-            WIN32_FIND_DATA findData;
-            IntPtr hFind = FindFirstFile(System.IO.Path.Combine(di.FullName, "*"), out findData); 
-            if (hFind == INVALID_HANDLE_VALUE)
+            // kernel32's FindFirstFile loop, done with System.IO where kernel32 is absent (Mono on Linux).
+            try
             {
-                return false;
-            }
-            do
-            {
-                string fn = findData.cFileName;
-                if (fn != "." && fn != ".." &&
-                    (findData.dwFileAttributes & FILE_ATTRIBUTE_DIRECTORY) != 0)
-                {
-                    FindClose(hFind);
+                foreach (DirectoryInfo child in di.EnumerateDirectories())
                     return true;
-                }
             }
-            while (FindNextFile(hFind, out findData));
-            FindClose(hFind);
+            catch (Exception)
+            {
+            }
             return false;
         }
 

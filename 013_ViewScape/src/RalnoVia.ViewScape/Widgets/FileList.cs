@@ -32,8 +32,6 @@ namespace RalnoVia.ViewScape.Widgets
             FileListItem curItem = this.SelectedItem as FileListItem;
             if (curItem == null) return;
 
-            SingletonSoundCache.Instance.PlaySound(DefaultSoundList.Select);
-
             if (curItem.FileItem.IsFile)
                 this.RaiseFileExecutedEvent(curItem.FileItem);
             else

@@ -8,7 +8,7 @@ namespace RalnoVia.ViewScape.Widgets
 	/// <summary>
 	/// Summary description for ScrollBar.
 	/// </summary>
-	public class ScrollBar : Window
+	public partial class ScrollBar : Window
 	{
 		protected Button _incButton;
 		protected Button _decButton;

@@ -149,27 +149,7 @@ namespace RalnoVia.ViewScape.Widgets
 				item.Focus();
 		}
 
-		public event ItemActivatedEventHandler ItemActivated;
 		public event ValueChangedEventHandler ValueChanged;
-
-		protected override void RaiseItemActivatedEvent( int index )
-		{
-			if( ItemActivated != null )
-			{
-				ItemActivatedArgs itemArgs = new ItemActivatedArgs( index );
-				ItemActivated( this, itemArgs );
-			}
-
-			if( index >= 0 && index < Items.Count )
-			{
-				BaseListItem selectedItem = Items[index] as BaseListItem;
-				if( selectedItem != null )
-				{
-					if( selectedItem.ActivateAction != null )
-						selectedItem.ActivateAction.Execute();
-				}
-			}
-		}
 
 		protected override void RaiseSelectedIndexChangedEvent()
 		{

@@ -223,7 +223,7 @@ namespace RalnoVia.ViewScape.Widgets
 		{
 			get
 			{
-				return _items.Count / _horizontalItems + 1;
+				return (_items.Count + _horizontalItems - 1) / _horizontalItems;
 			}
 		}
 
@@ -1050,8 +1050,6 @@ namespace RalnoVia.ViewScape.Widgets
 		/// </summary>
 		protected virtual void RaiseSelectedEvent()
 		{
-			SingletonSoundCache.Instance.PlaySound(DefaultSoundList.Move);
-
 			if (Selected == null) 
 				return;
 

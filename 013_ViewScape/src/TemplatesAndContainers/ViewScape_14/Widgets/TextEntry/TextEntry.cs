@@ -11,7 +11,7 @@ using RalnoVia.ViewScape.Services;
 
 namespace RalnoVia.ViewScape.Widgets
 {
-	public class TextEntry : AnimationWindow, IUriContext
+	public partial class TextEntry : AnimationWindow, IUriContext
 	{
 		readonly TimeSpan _CURSOR_BLINK_INTERVAL;
 		const  char _CURSOR                        = '_';

@@ -1187,7 +1187,7 @@ namespace RalnoVia.ViewScape.Widgets
                 return;
             }
 
-            this.DirectoryNavigated(this, new BrowseEventArgs(new FileItem(_directory)));
+            this.DirectoryNavigated(this, new BrowseEventArgs(_directory == null ? new MyComputerFileItem() : new FileItem(_directory)));
         }
         #endregion // Event code
 
