@@ -66,6 +66,7 @@ namespace BeyondMedia.Tests
 		{
 			SingletonTextureCache.Instance.Initialize();
 			SingletonTextureCache.Instance.InitializeDeviceObjects(D3Device);
+			SingletonFontManager.Instance.InitializeDeviceObjects(D3Device);
 			SingletonSkinLayer.Instance.Initialize(Path.Combine(_skinsDir, "Plain.xml"), _skinsDir);
 			MainFrame = new SkinFrame(this, Path.Combine(Path.Combine(_skinsDir, SingletonSkinLayer.Instance.ScreenPath), "MainFrame.xml"));
 			MainFrame.InitializeDeviceObjects(D3Device);
@@ -73,12 +74,14 @@ namespace BeyondMedia.Tests
 
 		protected override void RestoreDeviceObjects(object sender, EventArgs e)
 		{
+			SingletonFontManager.Instance.RestoreDeviceObjects(sender, e);
 			MainFrame.Bounds = new Rectangle(0, 0, D3Device.PresentationParameters.BackBufferWidth, D3Device.PresentationParameters.BackBufferHeight);
 		}
 
 		protected override void DeleteDeviceObjects(object sender, EventArgs e)
 		{
 			SingletonTextureCache.Instance.DeleteDeviceObjects(sender, e);
+			SingletonFontManager.Instance.DeleteDeviceObjects(sender, e);
 		}
 
 		public void Raise(Control target, string method, EventArgs args)
@@ -108,7 +111,7 @@ namespace BeyondMedia.Tests
 				Directory.CreateDirectory(Path.Combine(files.Dir, "Plain"));
 				files.Write("Plain/MainFrame.xml", "<?Mapping XmlNamespace=\"test\" ClrNamespace=\"BeyondMedia.Tests\" Assembly=\"BeyondMedia.Tests\"?>"
 					+ "<Window xmlns:t=\"test\"><t:TestScreen ID=\"Main\" X=\"0\" Y=\"0\" Width=\"640\" Height=\"480\" SkinFilePath=\"Main.xaml\"/></Window>");
-				files.Write("Plain/Main.xaml", "<Window><Button ID=\"Play\" X=\"20\" Y=\"400\" Width=\"120\" Height=\"40\" Image=\"b.png\"/></Window>");
+				files.Write("Plain/Main.xaml", "<Window><TextWindow X=\"20\" Y=\"20\" Width=\"300\" Height=\"40\" Text=\"Hello\" FontSize=\"24\" Color=\"White\"/><Button ID=\"Play\" X=\"20\" Y=\"400\" Width=\"120\" Height=\"40\" Image=\"b.png\"/></Window>");
 				WritePng(Path.Combine(files.Dir, "Plain/b.png"), 60, 20, Color.Red);
 				string bindings = files.Write("InputBindings.xml", "<InputBindings><InputBindingContext Name=\"\">"
 					+ "<KeyBinding Keys=\"Escape\" Command=\"Navigation.Back\"/></InputBindingContext></InputBindings>");

@@ -88,7 +88,11 @@ namespace RalnoVia.ViewScape.Widgets
 				texture = CreateTexture(text, color, flags, used.Size);
 				_textures[key] = texture;
 			}
+			// The target is in screen coordinates: draw without the transform a texture draw left on the sprite.
+			Matrix transform = sprite.Transform;
+			sprite.Transform = Matrix.Identity;
 			sprite.Draw(texture, new Rectangle(0, 0, used.Width, used.Height), new Vector3(0, 0, 0), new Vector3(used.X, used.Y, 0), Color.White);
+			sprite.Transform = transform;
 			return used;
 		}
 
