@@ -73,7 +73,7 @@ namespace RalnoVia.ViewScape.Widgets
 			}
 		}
 
-		/// <summary>Draws the text into the target with the sprite; returns the rectangle used.</summary>
+		/// <summary>Draws the text into the target with the sprite; returns the rectangle used, as tall as the whole text (like D3DX DrawText's height) where the drawing is clipped.</summary>
 		public Rectangle DrawText(Rectangle target, Color color, TextFormatFlags flags, Sprite sprite, string text)
 		{
 			Rectangle used = MeasureText(target, flags, text);
@@ -89,7 +89,7 @@ namespace RalnoVia.ViewScape.Widgets
 				_textures[key] = texture;
 			}
 			sprite.Draw(texture, new Rectangle(0, 0, used.Width, used.Height), new Vector3(0, 0, 0), new Vector3(used.X, used.Y, 0), Color.White);
-			return used;
+			return new Rectangle(used.Location, new Size(used.Width, MeasureText(new Rectangle(0, 0, target.Width, int.MaxValue / 2), flags, text).Height));
 		}
 
 		private Texture CreateTexture(string text, Color color, TextFormatFlags flags, Size size)

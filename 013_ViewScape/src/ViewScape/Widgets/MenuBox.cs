@@ -278,7 +278,7 @@ namespace RalnoVia.ViewScape.Widgets
 					);
 				_message.Bounds = messageBounds;
 
-				int listTop = (int)( _topPad * height + messageBounds.Bottom );
+				int listTop = messageBounds.Bottom;
 				Rectangle listBounds = new Rectangle(
 					(int)( _leftPad * width ),
 					listTop,
