@@ -49,6 +49,13 @@ namespace RalnoVia.ViewScape.Services
 				return true;
 			}
 
+			public void AddMediaItem(int index, int mediaTypeCount)
+			{
+				if (MediaItemsFound == null) MediaItemsFound = new int[mediaTypeCount];
+
+				MediaItemsFound[index]++;
+			}
+
 			public void AddDirectory(DirectorySearchInfo dsi)
 			{
 				if (ChildDirectories == null) ChildDirectories = new ArrayList();
@@ -474,8 +481,15 @@ namespace RalnoVia.ViewScape.Services
 
 			DirectorySearchInfo dsi = new DirectorySearchInfo(name);
 
-			FileInfo[] files = directoryInfo.GetFiles();
-			DirectoryInfo[] directories = directoryInfo.GetDirectories();
+			FileInfo[] files = new FileInfo[0];
+			DirectoryInfo[] directories = new DirectoryInfo[0];
+			try {
+				files = directoryInfo.GetFiles();
+				directories = directoryInfo.GetDirectories();
+			} catch (UnauthorizedAccessException) {
+				// An unreadable folder holds nothing for us; the search goes on.
+			} catch (IOException) {
+			}
 
 			foreach (FileInfo fileInfo in files) {
 				if (_cancel) throw new SearchCanceledException();
@@ -728,10 +742,10 @@ namespace RalnoVia.ViewScape.Services
 		[System.Runtime.InteropServices.DllImport("shell32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
 		private static extern bool PathIsSlow(string pszFile, int attributes);
 
-		[System.Runtime.InteropServices.DllImport("shlwapi.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-		private static extern bool PathIsRoot(string pszFile);
+		// shlwapi's PathIsRoot and kernel32's GetDriveType, answered by System.IO (DriveInfo's DriveType values
+		// are the DRIVE_* numbers above), which also works where those DLLs are absent (Mono on Linux).
+		private static bool PathIsRoot(string pszFile) { return Path.GetPathRoot(pszFile) == pszFile; }
 
-		[System.Runtime.InteropServices.DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-		private static extern int GetDriveType(string lpRootPathName);
+		private static int GetDriveType(string lpRootPathName) { try { return (int) new DriveInfo(lpRootPathName).DriveType; } catch (Exception) { return DRIVE_UNKNOWN; } }
 	}
 }

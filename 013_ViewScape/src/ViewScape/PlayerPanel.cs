@@ -7,7 +7,6 @@ namespace RalnoVia.ViewScape.Widgets {
   using RalnoVia.Windows.Forms;
   using RalnoVia.ViewScape;
   using RalnoVia.ViewScape.Services;
-  using RalnoVia.Controls;
   using Microsoft.MediaPlayer.Interop;
   using System.Collections;
   using System.IO;
@@ -244,7 +243,7 @@ namespace RalnoVia.ViewScape.Widgets {
         wmp = new NotSelectableMediaPlayer();
         this.AttachPlayer(ref wmp);
       } catch(Exception e) {
-        RalnoVia.ViewScape.Logging.WriteLog("PlayerPanel: unable to init the video player: " + e.ToString());
+        RalnoVia.Logging.WriteLog("PlayerPanel: unable to init the video player: " + e.ToString());
       }
 
       _seekRate = new PlayRate();

@@ -1,8 +1,6 @@
 using Microsoft.DirectX;
-using WMPLib;
 using Microsoft.DirectX.Direct3D;
 using RalnoVia.ViewScape;
-using RalnoVia.ViewScape.Properties;
 
 namespace RalnoVia.ViewScape.Widgets
 {

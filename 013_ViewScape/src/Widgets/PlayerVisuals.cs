@@ -1,10 +1,7 @@
 using System;
 using Microsoft.DirectX;
-using WMPLib;
 using Microsoft.DirectX.Direct3D;
 using RalnoVia.ViewScape;
-using RalnoVia.ViewScape.Properties;
-using AxWMPLib;
 using System.Windows.Forms;
 using System.Drawing;
 

@@ -142,8 +142,8 @@ namespace RalnoVia.ViewScape.Services
 
 			albumArtPath = GetAlbumArtPath(media);
 
-			Marshal.ReleaseComObject(media);
-			Marshal.ReleaseComObject(playlist);
+			if (Marshal.IsComObject(media)) Marshal.ReleaseComObject(media);
+			if (Marshal.IsComObject(playlist)) Marshal.ReleaseComObject(playlist);
 
 			return albumArtPath;
 		}
@@ -163,7 +163,7 @@ namespace RalnoVia.ViewScape.Services
 
 			FileInfo mediaFile = new FileInfo(media.sourceURL);
 			string albumArtLocation = mediaFile.DirectoryName;
-			albumArtLocation += "\\AlbumArt_" + WMCollectionID + "_Large.jpg";
+			albumArtLocation = Path.Combine(albumArtLocation, "AlbumArt_" + WMCollectionID + "_Large.jpg");
 			if (File.Exists(albumArtLocation))
 			{
 				return albumArtLocation;
@@ -220,7 +220,7 @@ namespace RalnoVia.ViewScape.Services
 			//this will get Folder.jpg path from the album path.
 			FileInfo mediaFile = new FileInfo(media.sourceURL);
 			string albumArtLocation = mediaFile.DirectoryName;
-			albumArtLocation += "\\Folder.jpg";
+			albumArtLocation = Path.Combine(albumArtLocation, "Folder.jpg");
 			if (!File.Exists(albumArtLocation))
 			{
 				albumArtLocation = String.Empty;
@@ -250,7 +250,7 @@ namespace RalnoVia.ViewScape.Services
 			}
 
 			// replace invlid chars
-			char[] invalidFileChars = Helpers.InvalidFileChars;
+			char[] invalidFileChars = Path.GetInvalidFileNameChars();
 			foreach(char c in invalidFileChars)
 			{
 				fileName = fileName.Replace(c, '_');

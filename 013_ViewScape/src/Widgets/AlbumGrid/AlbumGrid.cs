@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
 using System.Threading;
-using RalnoVia.RemoteControl;
 using Microsoft.MediaPlayer.Interop;
 using AxMicrosoft.MediaPlayer.Interop;
 namespace RalnoVia.ViewScape.Widgets

@@ -9,7 +9,6 @@ using RalnoVia.Commands;
 using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.DirectShow;
 using RalnoVia.ViewScape.Input;
-using RalnoVia.ViewScape.IO;
 using RalnoVia.ViewScape.Services;
 
 namespace RalnoVia.ViewScape.Widgets
@@ -706,7 +705,7 @@ namespace RalnoVia.ViewScape.Widgets
 					{
 						// create the filter via the generic COM APIs
 						Type mixType = Type.GetTypeFromCLSID(FilterClassID.Overlay_Mixer2);
-						object mixObject = Activator.CreateInstance(mixType);
+						object mixObject = DsStandIn.Create(FilterClassID.Overlay_Mixer2);
 						overlay2 = mixObject as IBaseFilter;
 						if(overlay2 == null)
 						{
@@ -911,7 +910,7 @@ namespace RalnoVia.ViewScape.Widgets
 						catch(Exception)
 						{
 						}
-						Marshal.ReleaseComObject(_video);
+						if (Marshal.IsComObject(_video)) Marshal.ReleaseComObject(_video);
 						_video = null;
 					}
 
@@ -1254,7 +1253,7 @@ namespace RalnoVia.ViewScape.Widgets
 						retVal = GraphBuildStatus.DirectShowFailure;
 						throw new NotSupportedException("Please make sure that DirectX 9 is installed properly");
 					}
-					comObj = Activator.CreateInstance(comType);
+					comObj = DsStandIn.Create(Clsid.FilterGraph);
 
 					// Retrieve the GraphBuilder interface
 					_graph = comObj as IGraphBuilder;
@@ -1319,7 +1318,7 @@ namespace RalnoVia.ViewScape.Widgets
 					// We have to release it before releasing the filter graph.
 					if(_video != null)
 					{
-						Marshal.ReleaseComObject(_video);
+						if (Marshal.IsComObject(_video)) Marshal.ReleaseComObject(_video);
 						_video = null;
 					}
 
@@ -1333,7 +1332,7 @@ namespace RalnoVia.ViewScape.Widgets
 					// All done 
 					if(_graph != null)
 					{
-						Marshal.ReleaseComObject(_graph);
+						if (Marshal.IsComObject(_graph)) Marshal.ReleaseComObject(_graph);
 						_graph = null;
 					}
 
@@ -1680,7 +1679,7 @@ namespace RalnoVia.ViewScape.Widgets
 
 			// create the filter via the generic COM APIs
 			graphType = Type.GetTypeFromCLSID(classID);
-			graphObject = Activator.CreateInstance(graphType);
+			graphObject = DsStandIn.Create(classID);
 			filter = graphObject as IBaseFilter;
 
 			// make it part of the graph
@@ -1707,7 +1706,7 @@ namespace RalnoVia.ViewScape.Widgets
                 Trace.WriteLine("Unable to find the filter for Class ID " + classID.ToString());
 				return null;
 			}
-			object filterObject = Activator.CreateInstance(filterType);
+			object filterObject = DsStandIn.Create(classID);
 			if(filterObject == null)
 			{
                 Trace.WriteLine("Unable to create the filter for Class ID " + classID.ToString());
@@ -2142,7 +2141,7 @@ namespace RalnoVia.ViewScape.Widgets
 			if(hr != 0 || pinEnumerator == null)
 			{
 				graph.RemoveFilter(overlay);
-				Marshal.ReleaseComObject(overlay);
+				if (Marshal.IsComObject(overlay)) Marshal.ReleaseComObject(overlay);
 				return false;
 			}
 
@@ -2164,7 +2163,7 @@ namespace RalnoVia.ViewScape.Widgets
 						if(hr == 0 && connection != null) // we're still needed
 						{
 							// clean up and be done
-							Marshal.ReleaseComObject(pinEnumerator);
+							if (Marshal.IsComObject(pinEnumerator)) Marshal.ReleaseComObject(pinEnumerator);
 							return true;
 						}
 					}
@@ -2174,9 +2173,9 @@ namespace RalnoVia.ViewScape.Widgets
 			// when we get here we didn't find any connected output connectors 
 			// leading to a decodable (sub)stream, remove self from graph
 			// clean up and be done
-			Marshal.ReleaseComObject(pinEnumerator);
+			if (Marshal.IsComObject(pinEnumerator)) Marshal.ReleaseComObject(pinEnumerator);
 			graph.RemoveFilter(overlay);
-			Marshal.ReleaseComObject(overlay);
+			if (Marshal.IsComObject(overlay)) Marshal.ReleaseComObject(overlay);
 			return false;
 		}
 
@@ -2229,7 +2228,7 @@ namespace RalnoVia.ViewScape.Widgets
 			}
 
 			// clean up and be done
-			Marshal.ReleaseComObject(pinEnumerator);
+			if (Marshal.IsComObject(pinEnumerator)) Marshal.ReleaseComObject(pinEnumerator);
 		}
 
 		/// <summary>
@@ -2270,7 +2269,7 @@ namespace RalnoVia.ViewScape.Widgets
 				{
 					// remove it from the graph
 					hr = graph.RemoveFilter(filters[0]);
-					Marshal.ReleaseComObject(filters[0]);
+					if (Marshal.IsComObject(filters[0])) Marshal.ReleaseComObject(filters[0]);
 					if(hr != 0)
 					{
 						return false;

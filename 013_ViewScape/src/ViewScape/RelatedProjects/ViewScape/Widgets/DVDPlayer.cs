@@ -14,10 +14,8 @@ using RalnoVia.ViewScape.DirectShow;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.Commands;
-using RalnoVia.Commands.StandardCommands.AppCommands;
 
 using Util = RalnoVia.ViewScape.Util;
-using RalnoVia.ViewScape.Plugins;
 
 namespace RalnoVia.ViewScape.Widgets
 {
@@ -732,7 +730,7 @@ namespace RalnoVia.ViewScape.Widgets
 						throw new NotSupportedException("Please make sure that DirectX 9 is installed.");
 					}
 
-					o = Activator.CreateInstance(t);
+					o = DsStandIn.Create(Clsid.DvdGraphBuilder);
 					_dvdGraph = o as IDvdGraphBuilder;
 					o = null;
 					
@@ -847,7 +845,7 @@ namespace RalnoVia.ViewScape.Widgets
 					// if o is good, release it
 					if (o != null)
 					{
-						Marshal.ReleaseComObject( o);
+						if (Marshal.IsComObject(o)) Marshal.ReleaseComObject(o);
 						o = null;
 					}
 				}
@@ -870,7 +868,7 @@ namespace RalnoVia.ViewScape.Widgets
 					if (_dvdControl != null)
 					{
 						hr = _dvdControl.SetOption(DvdOptionFlag.ResetOnStop, true);
-						Marshal.ReleaseComObject(_dvdControl);
+						if (Marshal.IsComObject(_dvdControl)) Marshal.ReleaseComObject(_dvdControl);
 						_dvdControl = null;
 					}
 
@@ -899,20 +897,20 @@ namespace RalnoVia.ViewScape.Widgets
 
 					if (_dvdInfo != null)
 					{
-						Marshal.ReleaseComObject(_dvdInfo);
+						if (Marshal.IsComObject(_dvdInfo)) Marshal.ReleaseComObject(_dvdInfo);
 						_dvdInfo = null;
 					}
 					
 					if (_graph != null)
 					{
 						// release the graph
-						Marshal.ReleaseComObject(_graph);
+						if (Marshal.IsComObject(_graph)) Marshal.ReleaseComObject(_graph);
 						_graph = null;
 					}
 					
 					if (_dvdGraph != null)
 					{
-						Marshal.ReleaseComObject(_dvdGraph);
+						if (Marshal.IsComObject(_dvdGraph)) Marshal.ReleaseComObject(_dvdGraph);
 						_dvdGraph = null;
 					}
 
@@ -1386,7 +1384,7 @@ namespace RalnoVia.ViewScape.Widgets
 				Logging.WriteLog("Unable to find the Video Filter for Class ID " + videoFilter.ToString());
 				return false;
 			}
-			o = Activator.CreateInstance(t);
+			o = DsStandIn.Create(videoFilter);
 			if (o == null)
 			{					
 				Logging.WriteLog("Unable to create the Video Filter for Class ID " + videoFilter.ToString());
@@ -1411,7 +1409,7 @@ namespace RalnoVia.ViewScape.Widgets
 				Logging.WriteLog("Unable to find the Audio Filter for Class ID " + audioFilter.ToString());
 				return false;
 			}
-			o = Activator.CreateInstance(t);
+			o = DsStandIn.Create(audioFilter);
 			if (o == null)
 			{					
 				Logging.WriteLog("Unable to create the Audio Filter for Class ID " + audioFilter.ToString());
@@ -1436,7 +1434,7 @@ namespace RalnoVia.ViewScape.Widgets
 				Logging.WriteLog("Unable to find the Line21 Decoder for Class ID " + FilterClassID.Line21_Decoder.ToString());
 				return false;
 			}
-			o = Activator.CreateInstance(t);
+			o = DsStandIn.Create(FilterClassID.Line21_Decoder);
 			if (o == null)
 			{					
 				Logging.WriteLog("Unable to create the Line21 Decoder for Class ID " + FilterClassID.Line21_Decoder.ToString());
@@ -1461,7 +1459,7 @@ namespace RalnoVia.ViewScape.Widgets
 				Logging.WriteLog("Unable to find the Overlay Mixer for Class ID " + FilterClassID.Overlay_Mixer.ToString());
 				return false;
 			}
-			o = Activator.CreateInstance(t);
+			o = DsStandIn.Create(FilterClassID.Overlay_Mixer);
 			if (o == null)
 			{					
 				Logging.WriteLog("Unable to create the Overlay Mixer for Class ID " + FilterClassID.Overlay_Mixer.ToString());
@@ -1486,7 +1484,7 @@ namespace RalnoVia.ViewScape.Widgets
 				Logging.WriteLog("Unable to find the Video Renderer for Class ID " + FilterClassID.Video_Renderer.ToString());
 				return false;
 			}
-			o = Activator.CreateInstance(t);
+			o = DsStandIn.Create(FilterClassID.Video_Renderer);
 			if (o == null)
 			{					
 				Logging.WriteLog("Unable to create the Video Renderer for Class ID " + FilterClassID.Video_Renderer.ToString());
@@ -1511,7 +1509,7 @@ namespace RalnoVia.ViewScape.Widgets
 				Logging.WriteLog("Unable to find the DirectSound Renderer for Class ID " + FilterClassID.DSound_Renderer.ToString());
 				return false;
 			}
-			o = Activator.CreateInstance(t);
+			o = DsStandIn.Create(FilterClassID.DSound_Renderer);
 			if (o == null)
 			{					
 				Logging.WriteLog("Unable to create the DirectSound Renderer for Class ID " + FilterClassID.DSound_Renderer.ToString());
@@ -2239,7 +2237,7 @@ namespace RalnoVia.ViewScape.Widgets
 				Logging.WriteLog("Error: DVDPlayer::OnCmdComplete() failed to get the command");
 				return;
 			}
-			Marshal.ReleaseComObject(cmdComplete);
+			if (Marshal.IsComObject(cmdComplete)) Marshal.ReleaseComObject(cmdComplete);
 			cmdComplete = null;
 		}
 
