@@ -76,6 +76,7 @@ namespace BeyondMedia.Tests
 					{
 						if (pages.Count > 0)
 						{
+							timer.Stop();
 							selected = ((BaseListItem)list.Items[4]).Bounds;
 							form.RenderArea.DrawToBitmap(shot, new Rectangle(0, 0, 640, 480));
 							WizardFrame.FinishCommand.Fire();
