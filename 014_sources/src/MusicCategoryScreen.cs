@@ -655,7 +655,7 @@ namespace RalnoVia.BeyondMedia
 			if ( index < 0 || index >= _categoryMenu.Items.Count ) return null;
 
 			//get the name of the currently selected item
-			string itemName = _categoryMenu.Items[index].Text;
+			string itemName = ((TextListItem)_categoryMenu.Items[index]).Text;
 			if ( itemName == _UNKNOWN_ID ) itemName = "";
 
 			IWMPPlaylist newPlaylist;

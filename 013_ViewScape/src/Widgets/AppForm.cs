@@ -585,6 +585,14 @@ namespace RalnoVia.ViewScape.Widgets
 		}
 	}
 
+	/// <summary>What the program says about itself.</summary>
+	public sealed class About
+	{
+		private About() {}
+
+		public static string CopyrightInfo = string.Empty;
+	}
+
 	/// <summary>The window shown while a ViewScape program loads: loading image, title, status and progress bar.</summary>
 	public class SplashScreen : Form
 	{

@@ -312,7 +312,7 @@ namespace RalnoVia.BeyondMedia
 				return;
 			}
 
-			VideoActiveMode mode = VideoActiveMode.ScreenSaver;
+			VideoActiveMode mode = VideoActiveMode.VideoAndSlideShow;
 			
 			//if overriding as interuptable, re-activate
 			//wasn't over-riden or over-riderelse
@@ -323,7 +323,7 @@ namespace RalnoVia.BeyondMedia
 			}
 			
 			//try to bump PM
-			if(mode == VideoActiveMode.ScreenSaver)
+			if(mode == VideoActiveMode.VideoAndSlideShow)
 			{
 				RaiseVideoActiveEvent();
 			}

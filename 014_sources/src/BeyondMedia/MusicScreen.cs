@@ -4,7 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 using RalnoVia.Configuration;
 using RalnoVia.ViewScape.Services;
-using RalnoVia.ViewScape.Data;
 using RalnoVia.ViewScape.Widgets;
 using RalnoVia.ViewScape.Input;
 using Microsoft.Win32;

@@ -9,4 +9,13 @@ namespace RalnoVia.BeyondMedia
         public string RemoveDirectoryText;
         public string NoDirectoriesWarningText;
     }
+
+    /// <summary>What an item of the directories screen does (attached SelectDirectoriesScreen.Action).</summary>
+    public enum SelectDirectoriesAction
+    {
+        None,
+        View,
+        Add,
+        Remove
+    }
 }

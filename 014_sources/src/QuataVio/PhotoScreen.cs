@@ -6,7 +6,6 @@ using RalnoVia.Apps;
 
 using RalnoVia.Commands;
 using RalnoVia.Configuration;
-using RalnoVia.Skin;
 using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;

@@ -5,7 +5,6 @@ using RalnoVia.ViewScape.Widgets;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.Menus;
 using RalnoVia.Serialization;
-using RalnoVia.Utility;
 using RalnoVia.Registration;
 using RalnoVia.Util.Helpers;
 

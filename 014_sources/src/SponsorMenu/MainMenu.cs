@@ -9,10 +9,7 @@ using RalnoVia.Action;
 using RalnoVia.Apps;
 using RalnoVia.Menus;
 using RalnoVia.Serialization;
-using RalnoVia.Utility;
 using RalnoVia.Util.Helpers;
-using RalnoVia.ViewScape.Config;
-using RalnoVia.ViewScape.Config.Types;
 
 namespace RalnoVia.BeyondMedia
 {

@@ -6,7 +6,6 @@ using RalnoVia.Menus;
 using RalnoVia.Commands;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;
-using RalnoVia.ViewScape.Config;
 using RalnoVia.ViewScape.Input;
 
 namespace RalnoVia.BeyondMedia

@@ -8,10 +8,7 @@ using RalnoVia.ViewScape.Widgets;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Input;
 
-using RalnoVia.MCEExtender;
-using RalnoVia.MCEExtender.Controls;
 using RalnoVia.Menus;
-using RalnoVia.Utility;
 using RalnoVia.Action;
 using RalnoVia.Commands;
 using RalnoVia.Registration;
@@ -111,7 +108,7 @@ namespace RalnoVia.BeyondMedia
 
       switch (status)
       {
-        case VideoPlayer.GraphBuildStatus.Success:
+        case VideoPlayer.GraphBuildStatus.OK:
           break;
 
         // indicates some issue with the file or the swith to success decoder filters

@@ -6,27 +6,15 @@ using SysDiag = System.Diagnostics;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using RalnoVia.Performance;
-using RalnoVia.Logs;
 using RalnoVia.Serialization;
 using RalnoVia.Commands;
 using RalnoVia.Menus;
-using RalnoVia.Methods;
 using RalnoVia.Configuration;
-using RalnoVia.Input;
 using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Util;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;
-using RalnoVia.Playlists;
-using RalnoVia.Record;
-using RalnoVia.Source;
-using RalnoVia.WindowsMedia;
-using RalnoVia.WindowsMedia.Playlists;
-using RalnoVia.WindowsMedia.Source;
-using RalnoVia.HardwareControl;
-using RalnoVia.Media;
-using RalnoVia.ExceptionHandling;
 using RalnoVia.Registration;
 using RalnoVia.Apps;
 using RalnoVia.ViewScape.Services;
@@ -66,7 +54,7 @@ namespace RalnoVia.BeyondMedia
 				StandardCommands.Application.ShowScreenSaver.Execute += new CommandExecuteHandler(OnShowScreenSaver);
 				StandardCommands.Application.HideScreenSaver.Execute += new CommandExecuteHandler(OnHideScreenSaver);
 
-				ShowDefaultScreen(ScreenDefaultType.Home);
+				ShowDefaultScreen(ScreenDefaultType.MainMenu);
 				TryToShowUpdateScreen(false);
 				TryToForceKeyEntry();
 				PaintChildrenOverOverlay = true;
@@ -936,7 +924,7 @@ namespace RalnoVia.BeyondMedia
 			if (evt.Handled)
 				return;	// the screen running on top will handle the action
 
-			if (ShowDefaultScreen(ScreenDefaultType.Home))
+			if (ShowDefaultScreen(ScreenDefaultType.MainMenu))
 			{
 				SingletonSoundCache.Instance.PlaySound(DefaultSoundList.Cancel);
 				return;
@@ -1018,20 +1006,20 @@ namespace RalnoVia.BeyondMedia
 		private bool NavigateBack()
 		{
 			if (_screenNav.Count == 0)
-				return ShowDefaultScreen(ScreenDefaultType.Home, 2500000, 5000000);
+				return ShowDefaultScreen(ScreenDefaultType.MainMenu, 2500000, 5000000);
 
 			string s = _screenNav.Pop() as string;
 			if (s == null)
 			{
 				_screenNav.Clear();
-				return ShowDefaultScreen(ScreenDefaultType.Home, 2500000, 5000000);
+				return ShowDefaultScreen(ScreenDefaultType.MainMenu, 2500000, 5000000);
 			}
 
 			SetNavigationDirection(s, false);
 			if (!DisplayScreen(s, null, 2500000, 5000000))
 			{
 				_screenNav.Clear();
-				return ShowDefaultScreen(ScreenDefaultType.Home, 2500000, 5000000);
+				return ShowDefaultScreen(ScreenDefaultType.MainMenu, 2500000, 5000000);
 			}
 			
 			_currentScreenID = s;
@@ -1238,13 +1226,13 @@ namespace RalnoVia.BeyondMedia
 
 			// Ping the video player
 			string pmmode;
-			VideoActiveMode opmmode = VideoActiveMode.StandbyMode;
+			VideoActiveMode opmmode = VideoActiveMode.VideoAndSlideShow;
 			if (SingletonConfig.Instance.GetPropertyAsString("SystemPMOverride", out pmmode))
 			{
 				opmmode = (VideoActiveMode)Enum.Parse(typeof(VideoActiveMode), pmmode, true);
 			}
 
-			if (opmmode == VideoActiveMode.VideoActive)
+			if (opmmode == VideoActiveMode.Always)
 				RaiseVideoActiveEvent();
 
 			base.FrameMove(currentTime);
@@ -1332,7 +1320,7 @@ namespace RalnoVia.BeyondMedia
 			// Videos
 			if (_jumpToVideoKeys.Contains(e.KeyData))
 			{
-				if (ShowDefaultScreen(ScreenDefaultType.Videos,
+				if (ShowDefaultScreen(ScreenDefaultType.VideoBrowser,
 										2500000, 5000000))
 					SingletonSoundCache.Instance.PlaySound(DefaultSoundList.Select);
 				else
@@ -1362,7 +1350,7 @@ namespace RalnoVia.BeyondMedia
 			// Play DVD
 			if (_jumpToPlayDVDKeys.Contains(e.KeyData))
 			{
-				if (ShowDefaultScreen(ScreenDefaultType.PlayDVD,
+				if (ShowDefaultScreen(ScreenDefaultType.DVD,
 										2500000, 5000000))
 					SingletonSoundCache.Instance.PlaySound(DefaultSoundList.Select);
 				else
@@ -1415,7 +1403,7 @@ namespace RalnoVia.BeyondMedia
 
 		public override void OnMediaInserted()
 		{
-			string name = _screenDefaults[ScreenDefaultType.PlayDVD] as string;
+			string name = _screenDefaults[ScreenDefaultType.DVD] as string;
 			if (name == null)
 				return;
 
@@ -1441,7 +1429,7 @@ namespace RalnoVia.BeyondMedia
 
 		public override void OnMediaRemoved()
 		{
-			string name = _screenDefaults[ScreenDefaultType.PlayDVD] as string;
+			string name = _screenDefaults[ScreenDefaultType.DVD] as string;
 			if (name == null)
 				return;
 

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Windows.Forms;
 
 using RalnoVia.Commands;
-using RalnoVia.Logging;
 using RalnoVia.Configuration;
 using RalnoVia.ViewScape.Input;
-using RalnoVia.ViewScape.Plugin;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;
 
@@ -123,7 +121,7 @@ namespace RalnoVia.BeyondMedia
 		private void SettingsMenu_SelectedIndexChanged(object sender, EventArgs args)
 		{
 			TextListItem item = _settingsMenu.SelectedItem;
-			string value = item.Value;
+			object value = item.Value;
 			
 			_menuImageAnimator.Reset(DateTime.Now);
 			if (item.MenuItem != null)
@@ -223,7 +221,7 @@ namespace RalnoVia.BeyondMedia
 			
 			switch (msg.Message)
 			{
-				case SSMsg.SSMSG_VK_MEDIA_STOP:
+				case SSMsg.Stop:
 					if (Visible == false)
 						return;
 					
@@ -236,7 +234,7 @@ namespace RalnoVia.BeyondMedia
 					
 					break;
 					
-				case SSMsg.SSMSG_EXIT_FULLSCREEN:
+				case SSMsg.ExitFullScreen:
 					if (Visible == false)
 						return;
 					

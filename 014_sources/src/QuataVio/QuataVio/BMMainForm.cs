@@ -14,14 +14,12 @@ using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX.DirectSound;
 using RalnoVia.Serialization;
 using RalnoVia.Configuration;
-using RalnoVia.OEM.WindowsMedia.MediaPlayer;
 using RalnoVia.BeyondMedia.net.ralnovia.bm;
 using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Util;
 using RalnoVia.ViewScape.Widgets;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
-using RalnoVia.ViewScape.Processing;
 using RalnoVia.Action;
 using RalnoVia.Commands;
 using cStd = RalnoVia.Commands.StandardCommands;
@@ -713,14 +711,14 @@ namespace RalnoVia.BeyondMedia
 					}
 					
 					if(args.ToLower()	==	"top")
-						mainFrame.ShowDefaultScreen(ScreenDefaultType.TopLevel);
+						mainFrame.ShowDefaultScreen(ScreenDefaultType.MainMenu);
 
 					if(args.ToLower()	==	"music")
-						mainFrame.ShowDefaultScreen(ScreenDefaultType.Audio);
+						mainFrame.ShowDefaultScreen(ScreenDefaultType.Music);
 					else if(args.ToLower()	==	"photos")
-						mainFrame.ShowDefaultScreen(ScreenDefaultType.Picture);
+						mainFrame.ShowDefaultScreen(ScreenDefaultType.Photos);
 					else if(args.ToLower()	==	"video")
-						mainFrame.ShowDefaultScreen(ScreenDefaultType.Video);
+						mainFrame.ShowDefaultScreen(ScreenDefaultType.VideoBrowser);
 					else if(args.ToLower()	==	"dvd")
 						mainFrame.ShowDefaultScreen(ScreenDefaultType.DVD);
 				}
@@ -733,7 +731,7 @@ namespace RalnoVia.BeyondMedia
 				{
 					BMMainFrame mainFrame	=	this.MainFrame as BMMainFrame;
 					if(mainFrame != null)
-						mainFrame.ShowDefaultScreen(ScreenDefaultType.NowPlaying);
+						mainFrame.ShowDefaultScreen(ScreenDefaultType.VideoPlayer);
 					cStd.Player.PlayVideo.Fire(new CommandExecuteArgs(args));
 				}
 			}
@@ -744,7 +742,7 @@ namespace RalnoVia.BeyondMedia
 				{
 					BMMainFrame mainFrame	=	this.MainFrame as BMMainFrame;
 					if(mainFrame != null)					
-						mainFrame.ShowDefaultScreen(ScreenDefaultType.Audio);
+						mainFrame.ShowDefaultScreen(ScreenDefaultType.Music);
 					cStd.Player.PlayAudio.Fire(new CommandExecuteArgs(args));
 				}
 			}
@@ -778,7 +776,7 @@ namespace RalnoVia.BeyondMedia
 				{
 					BMMainFrame mainFrame	=	this.MainFrame as BMMainFrame;
 					if(mainFrame != null)					
-						mainFrame.ShowDefaultScreen(ScreenDefaultType.TopLevel);
+						mainFrame.ShowDefaultScreen(ScreenDefaultType.MainMenu);
 				}
 				// we need to switch to register mode so let the input manager know that
 				SingletonFeatureManager.Instance.UpdateModeState();

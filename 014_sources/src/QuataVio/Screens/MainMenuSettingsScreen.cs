@@ -188,7 +188,7 @@ namespace RalnoVia.BeyondMedia
 				OptionListItem item;
 				foreach (Menus.MenuItem menuItem in menu.Items)
 				{
-					if (menuItem.Action == null || menuItem.Action.State == ActionState.Idle)
+					if (menuItem.Action == null || menuItem.Action.State == ActionState.NotStarted)
 					{
 						if (menuItem.IsSeparator || menuItem.Id == string.Empty)
 							continue;

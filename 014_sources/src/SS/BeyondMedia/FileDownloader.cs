@@ -5,8 +5,6 @@ using System.Net;
 using System.Threading;
 using System.Xml;
 
-using RalnoVia.Core;
-using RalnoVia.Core.BeyondTV;
 using RalnoVia.Registration;
 
 namespace RalnoVia.BeyondMedia

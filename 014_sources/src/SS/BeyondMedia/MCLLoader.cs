@@ -6,14 +6,12 @@ using System.Xml;
 
 using RalnoVia.Action;
 using RalnoVia.Apps;
-using RalnoVia.Core.BeyondTV;
 using RalnoVia.Menus;
 using RalnoVia.OEM;
 using RalnoVia.Registration;
 using RalnoVia.Util.Helpers;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;
-using RalnoVia.WindowsControls;
 
 
 namespace RalnoVia.BeyondMedia

@@ -1,6 +1,5 @@
 using RalnoVia.Action;
 using RalnoVia.Configuration;
-using RalnoVia.Core;
 using RalnoVia.Menus;
 using RalnoVia.Serialization;
 using RalnoVia.ViewScape.Widgets;

@@ -3,6 +3,8 @@ using RalnoVia.ViewScape.Util;
 
 namespace RalnoVia.BeyondMedia
 {
+	public delegate void LaunchEventHandler(object sender, LaunchEventArgs args);
+
 	public class LaunchEventArgs : EventArgs
 	{
 		public LaunchEventArgs ()

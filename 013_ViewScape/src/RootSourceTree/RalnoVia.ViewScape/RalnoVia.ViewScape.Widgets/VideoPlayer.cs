@@ -64,7 +64,7 @@ namespace RalnoVia.ViewScape.Widgets
 		private const int    _END_DIALOG_TIMEOUT_MS     = 15000;
 
 		// enum for various classes that may be returned by OpenFile
-		public enum GraphBuildStatus {OK,FilterCreationFailure,FilterUseFailure,InvalidFilter,InvalidMedia,DirectShowFailure,AlreadyOpen,TurnOffMpeg2AR,UnknownFailure};
+		public enum GraphBuildStatus {OK,FilterCreationFailure,FilterUseFailure,InvalidFilter,InvalidMedia,DirectShowFailure,AlreadyOpen,TurnOffMpeg2AR,UnknownFailure,WmpAssert};
 
 		// the aspect ratio modes the player supports
 		public enum AspectRatio {Auto,Stretch,FourByThree,SixteenByNine,Letterboxed};

@@ -10,6 +10,13 @@ namespace RalnoVia.BeyondMedia
 {
 	public sealed class hWindow
 	{
+		/// <summary>The window messages Beyond Media handles itself.</summary>
+		public enum WindowMessage
+		{
+			WM_CLOSE = 0x0010,
+			WM_COPYDATA = 0x004A
+		}
+
 		[DllImport("user32.dll", ExactSpelling=true)]
 		public static extern bool ShowWindow (IntPtr hWnd, int iCmdShow);
         [DllImport("user32.dll")]

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 
 using RalnoVia.Action;
-using RalnoVia.Gestures;
-using RalnoVia.Diagnostics;
 using RalnoVia.Configuration;
 using RalnoVia.Performance;
 using RalnoVia.Registration;
@@ -14,7 +12,6 @@ using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;
-using RalnoVia.ViewScape.Extensibility.ScreenFactories;
 
 namespace RalnoVia.BeyondMedia
 {
@@ -174,7 +171,7 @@ namespace RalnoVia.BeyondMedia
     {
       base.OnSSMsg( msg );
 
-      if ( msg.Message != SSMsg.SSMsg_VK_BACK )
+      if ( msg.Message != SSMsg.Back )
         return;
 
       if ( this.GoBack() )
@@ -276,7 +273,7 @@ namespace RalnoVia.BeyondMedia
           }
 
           HideMainMenu();
-          ShowDirectorySelector( DirectorySelectorMode.Remove );
+          ShowDirectorySelector( DirectorySelectorMode.Select );
           break;
 
         default:

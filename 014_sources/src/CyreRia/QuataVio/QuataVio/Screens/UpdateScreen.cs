@@ -10,11 +10,8 @@ using RalnoVia.Util.Helpers;
 using RalnoVia.Commands;
 using RalnoVia.Registration;
 using RalnoVia.ViewScape.Widgets;
-using RalnoVia.ViewScape.Graphics;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
-using RalnoVia.ViewScape.Widgets.Graphing;
-using RalnoVia.WaveGraph;
 using RalnoVia.Apps;
 
 namespace RalnoVia.BeyondMedia

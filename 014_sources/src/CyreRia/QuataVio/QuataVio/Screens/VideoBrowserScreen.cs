@@ -8,7 +8,6 @@ using RalnoVia.BeyondMedia;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Widgets;
 using RalnoVia.ViewScape.Services;
-using RalnoVia.ViewScape.Widgets.Graphing;
 
 namespace RalnoVia.BeyondMedia
 {

@@ -7,13 +7,10 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Dbg = System.Diagnostics;
 
-using WMPLib;
 
 using RalnoVia.Commands;
 using RalnoVia.Util.Helpers;
-using RalnoVia.Util.WindowsMessages;
 using RalnoVia.ViewScape.Input;
-using RalnoVia.ViewScape.Graphics;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;
 
