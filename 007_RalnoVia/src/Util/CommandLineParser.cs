@@ -45,7 +45,10 @@ namespace RalnoVia.Util
 
             string[] args = Environment.GetCommandLineArgs();
 
-            return GetCommandLinePairsHelper(args);
+            // args[0] is the program itself; on Mono it is an absolute path, which starts like a switch
+            string[] switches = new string[Math.Max(args.Length - 1, 0)];
+            Array.Copy(args, 1, switches, 0, switches.Length);
+            return GetCommandLinePairsHelper(switches);
         }
         
         public static Hashtable GetCommandLinePairs(string commandLine) {

@@ -10,6 +10,17 @@ namespace RalnoVia.ViewScape.Widgets
 	public class Volume : AnimationWindow
 	{
 		private Window _volumeKnob = null;
+
+		public Volume()
+		{
+			_volumeKnob = new Window();
+			Add(_volumeKnob);
+			_volumeChangedHandler = new SoundCache.VolumeEventHandler(OnVolumeChanged);
+			SingletonSoundCache.Instance.VolumeChanged += _volumeChangedHandler;
+			if (GetType() == typeof(Volume))
+				ApplyDefaults();
+		}
+
 		[DefaultSkinnable]
 		public Window VolumeKnob
 		{

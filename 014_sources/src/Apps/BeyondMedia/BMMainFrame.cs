@@ -774,9 +774,8 @@ namespace RalnoVia.BeyondMedia
 				Parser.LoadFile( Path.Combine(Apps.BeyondMedia.AppDataDirectory, "Options.xml"), _optionsMenu);
 
 				// File path
-				string file = Apps.BeyondMedia.SkinsDirectory + @"\";
-				file += SingletonSkinLayer.Instance.ScreenPath;
-				file += @"\MainFrame.xml";
+				string file = Path.Combine(Apps.BeyondMedia.SkinsDirectory, SingletonSkinLayer.Instance.ScreenPath);
+				file = Path.Combine(file, "MainFrame.xml");
 				Parser.LoadFile(file, this);
 
 				foreach (Keys k in _confirmationCancelKeys)

@@ -150,7 +150,7 @@ namespace RalnoVia.BeyondMedia
 							string	skin;
 							SingletonConfig.Instance.GetPropertyAsString("SkinFile", out skin);
 							path = BeyondMedia.SkinsDirectory;
-							path += "\\" + skin;
+							path = Path.Combine(path, skin);
 						}
 						using(PerformanceMonitor performance1 = new PerformanceMonitor("Initializing skin layer"))
 						{
@@ -1286,7 +1286,7 @@ namespace RalnoVia.BeyondMedia
 				}
 
 				tmpFile	= BeyondMedia.AppDataDirectory;
-				tmpFile += @"\InputBindings.xml";
+				tmpFile = Path.Combine(tmpFile, "InputBindings.xml");
 
 				using (PerformanceMonitor p = new PerformanceMonitor("Initializing input manager"))
 				{

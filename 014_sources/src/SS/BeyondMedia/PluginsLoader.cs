@@ -279,7 +279,7 @@ namespace RalnoVia.BeyondMedia
 			if (results.Errors.Count > 0)
 			{
 				// log
-				System.IO.StreamWriter writer = new StreamWriter(plugin.BaseUri + "\\compiler_errors.txt", true);
+				System.IO.StreamWriter writer = new StreamWriter(Path.Combine(plugin.BaseUri, "compiler_errors.txt"), true);
 				writer.WriteLine(string.Format("Compilation of Beyond Media plugin \"{0}\" at {1}", plugin.OutputFilename, DateTime.Now.ToString()));
 				foreach (CompilerError error in results.Errors)
 				{

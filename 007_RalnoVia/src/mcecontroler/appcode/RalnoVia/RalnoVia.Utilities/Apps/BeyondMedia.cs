@@ -1,7 +1,8 @@
 // BeyondMedia.cs: RalnoVia.Apps.BeyondMedia, where Beyond Media's files are and its fixed names.
 // Program data (skins, sounds, plug-ins, setup pages, default pitch pages) lives in the install directory,
-// the directory of the running program; per-user data (settings, menus, logs, shortcuts, downloaded pitch
-// pages) in <ApplicationData>/RalnoVia Media/Beyond Media. Directories are created on first access.
+// the directory of the running program; the data an installer would put in the application-data folder
+// (settings, menus, logs, shortcuts, pitch pages) ships with the program in its AppData folder.
+// Directories are created on first access.
 using System;
 using System.Drawing;
 using System.IO;
@@ -51,7 +52,7 @@ namespace RalnoVia.Apps {
 		}
 
 		public static string AppDataDirectory {
-			get { return Dir(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "RalnoVia Media", "Beyond Media")); }
+			get { return Dir(Path.Combine(InstallDirectory, "AppData")); }
 		}
 		public static string LogDirectory {
 			get { return Dir(Path.Combine(AppDataDirectory, "Logs")); }
