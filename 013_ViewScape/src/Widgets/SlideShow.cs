@@ -39,7 +39,7 @@ namespace RalnoVia.ViewScape.Widgets
 
 		private ArrayList _photos							= null;
 
-		private int _timeout							= 0;
+		private int _timeout							= _DEFAULT_TIMEOUT;
 
 		private DateTime _lastAction						= DateTime.MinValue;
 
@@ -61,20 +61,20 @@ namespace RalnoVia.ViewScape.Widgets
 		private bool _useDefaultZoom						= false;
 		private bool _alignToTopLeft						= false;
 
-		private ArrayList _prevPhotoKeys					= null;
-		private ArrayList _nextPhotoKeys					= null;
-		private ArrayList _togglePauseKeys				= null;
+		private ArrayList _prevPhotoKeys					= new ArrayList( GlobalKeys.Left );
+		private ArrayList _nextPhotoKeys					= new ArrayList( GlobalKeys.Right );
+		private ArrayList _togglePauseKeys				= new ArrayList( GlobalKeys.Toggle );
 
-		private ArrayList _rotateLeftKeys					= null;
-		private ArrayList _rotateRightKeys				= null;
+		private ArrayList _rotateLeftKeys					= new ArrayList();
+		private ArrayList _rotateRightKeys				= new ArrayList();
 
-		private ArrayList _zoomInKeys						= null;
-		private ArrayList _zoomOutKeys					= null;
+		private ArrayList _zoomInKeys						= new ArrayList();
+		private ArrayList _zoomOutKeys					= new ArrayList();
 
-		private ArrayList _panUpKeys						= null;
-		private ArrayList _panDownKeys						= null;
-		private ArrayList _panLeftKeys					= null;
-		private ArrayList _panRightKeys					= null;
+		private ArrayList _panUpKeys						= new ArrayList( GlobalKeys.Up );
+		private ArrayList _panDownKeys						= new ArrayList( GlobalKeys.Down );
+		private ArrayList _panLeftKeys					= new ArrayList();
+		private ArrayList _panRightKeys					= new ArrayList();
 
 		// Properties
 

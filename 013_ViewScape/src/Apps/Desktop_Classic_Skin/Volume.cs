@@ -10,6 +10,13 @@ namespace RalnoVia.ViewScape.Widgets
 	public class Volume : AnimationWindow
 	{
 		private Window _volumeKnob = null;
+
+		public Volume()
+		{
+			_volumeKnob = new Window();
+			Add(_volumeKnob);
+		}
+
 		[DefaultSkinnable]
 		public Window VolumeKnob
 		{
