@@ -148,9 +148,9 @@ namespace RalnoVia.ViewScape.Widgets {
         try {
           // this will throw exception if st == null
           track = Int32.Parse(st, NumberFormatInfo.InvariantInfo);
-          if(track >= 0 && track < tc) {
-            // check if this track matches metadata
-            IWMPMedia m = playlist.get_Item(track);
+          if(track >= 1 && track <= tc) {
+            // check if this track matches metadata (the track number is 1 based, the index 0 based)
+            IWMPMedia m = playlist.get_Item(track-1);
             if(m.get_isIdentical(media)) return track;
           }
         } catch {
