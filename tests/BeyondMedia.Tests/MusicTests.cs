@@ -23,7 +23,8 @@ namespace BeyondMedia.Tests
 			string[] types = { ".mp3", "audio", ".avi", "video", ".jpg", "image" };
 			for (int i = 0; i < types.Length; i += 2)
 				using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(types[i]))
-					if (key == null) { Registry.ClassesRoot.CreateSubKey(types[i]).SetValue("PerceivedType", types[i + 1]); _made.Add(types[i]); }
+					if (key == null)
+						using (RegistryKey made = Registry.ClassesRoot.CreateSubKey(types[i])) { made.SetValue("PerceivedType", types[i + 1]); _made.Add(types[i]); }
 		}
 		public void Dispose() { foreach (string ext in _made) Registry.ClassesRoot.DeleteSubKeyTree(ext); }
 	}
