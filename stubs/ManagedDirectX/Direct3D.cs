@@ -172,6 +172,8 @@ namespace Microsoft.DirectX.Direct3D
 				Rectangle part = Rectangle.Intersect(src, new Rectangle(Point.Empty, bitmap.Size));
 				if (part.Width <= 0 || part.Height <= 0)
 					return;
+				if (!m.IsInvertible)
+					return;		// scaled to nothing: nothing to paint
 				Rectangle dest = new Rectangle(part.X - src.X, part.Y - src.Y, part.Width, part.Height);
 				m.Translate(position.X - center.X, position.Y - center.Y);
 				// libgdiplus applies ImageAttributes to the whole source bitmap: tint a copy of the part only.

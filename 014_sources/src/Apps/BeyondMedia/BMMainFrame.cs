@@ -63,6 +63,23 @@ namespace RalnoVia.BeyondMedia
 
 		#endregion
 
+		/// <summary>A frame that is disposed (the form closes, or a new device makes a new frame) stops handling the commands.</summary>
+		protected override void DisposeCore()
+		{
+			StandardCommands.Application.ToggleOptionsCommand.Execute -= new CommandExecuteHandler(ToggleOptionsCommand_Execute);
+			StandardCommands.Application.ShowOptionGroupCommand.Execute -= new CommandExecuteHandler(ShowOptionGroupCommand_Execute);
+			StandardCommands.Application.HideOptionGroupCommand.Execute -= new CommandExecuteHandler(HideOptionGroupCommand_Execute);
+			StandardCommands.Application.FindOptionCommand.Execute -= new CommandExecuteHandler(FindOptionCommand_Execute);
+			StandardCommands.Application.ShowScreen.Execute -= new CommandExecuteHandler(OnChangeScreen);
+			StandardCommands.Application.ShowDefaultScreen.Execute -= new CommandExecuteHandler(OnShowDefaultScreen);
+			BackCommand.Execute -= new CommandExecuteHandler(BackCommand_Execute);
+			HomeCommand.Execute -= new CommandExecuteHandler(HomeCommand_Execute);
+			SingletonHotbar.Instance.Click -= new HotbarClickHandler(OnHotbarClicked);
+			StandardCommands.Application.ShowScreenSaver.Execute -= new CommandExecuteHandler(OnShowScreenSaver);
+			StandardCommands.Application.HideScreenSaver.Execute -= new CommandExecuteHandler(OnHideScreenSaver);
+			base.DisposeCore();
+		}
+
 		#region Public Properties
 		public MiniMusicHud MusicHud { get { return SingletonMiniMusicHud.Instance; } }
 		public MediaSearcher MediaSearcher { get { return SingletonMediaSearcher.Instance; } }		

@@ -1,0 +1,155 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using RalnoVia.BeyondMedia;
+using RalnoVia.ViewScape.Widgets;
+using Xunit;
+
+namespace BeyondMedia.Tests
+{
+	/// <summary>Beyond Media started in this process the way its Main does, with the data shipped beside it.</summary>
+	public class BeyondMediaTests
+	{
+		delegate void Step(BMMainForm form, BMMainFrame frame);
+
+		static object Call(Type type, string method)
+		{
+			return type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		}
+
+		static object Field(object target, string name)
+		{
+			return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+		}
+
+		static void Key(Form form, Keys key)
+		{
+			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(key) });
+		}
+
+		static string Selected(BaseList list)
+		{
+			return ((IMenuItemInfo)list.Items[list.SelectedIndex]).DisplayText;
+		}
+
+		/// <summary>Runs the program's form; each step runs 0.8 s after the previous one, the frame moving and drawing in between.</summary>
+		static void RunBeyondMedia(params Step[] steps)
+		{
+			Call(typeof(BMMainForm), "InitializeGUIObjects");
+			try
+			{
+				using (BMMainForm form = new BMMainForm())
+				{
+					Assert.True(form.CreateGraphicsEnvironment());
+					Queue pending = new Queue(steps);
+					Exception failure = null;
+					Timer timer = new Timer();
+					timer.Interval = 800;
+					timer.Tick += delegate
+					{
+						try
+						{
+							if (pending.Count > 0)
+								((Step)pending.Dequeue())(form, (BMMainFrame)form.MainFrame);
+							else
+								form.Dispose();				// steps done and still open: end the loop
+						}
+						catch (Exception e)
+						{
+							failure = e;
+							form.Dispose();
+						}
+						if (form.IsDisposed || failure != null)
+							timer.Stop();
+					};
+					timer.Start();
+					form.Run();
+					timer.Stop();
+					timer.Dispose();
+					if (failure != null)
+						throw new Exception("A step failed", failure);
+				}
+			}
+			finally
+			{
+				Call(typeof(BMMainForm), "FinalizeGUIObjects");
+			}
+		}
+
+		[Fact]
+		public void TheLicenceGateRefusesKeysAndNotNowExits()
+		{
+			bool closed = false;
+			UpdateScreen gate = null;
+			RunBeyondMedia(
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					Assert.Equal("UpdateScreen", Field(frame, "_currentScreenID"));
+					gate = (UpdateScreen)Field(frame, "_currentScreen");
+					gate.OptionList.SelectedIndex = 3;		// Enter my product key
+					Key(form, Keys.Return);
+					Assert.True(gate.ProductKeyEntry.Visible);
+					gate.ProductKeyEntry.Text = "ABCDE-FGHIJ";
+					Key(form, Keys.Return);					// the entry's Done key
+				},
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					Assert.False(gate.ProductKeyEntry.Visible);
+					Assert.Equal("UpdateScreen", Field(frame, "_currentScreenID"));
+					form.Closed += delegate { closed = true; };
+					gate.OptionList.SelectedIndex = 4;		// Not now
+					Key(form, Keys.Return);
+				});
+			Assert.True(closed, "Not now closes Beyond Media");
+		}
+
+		[Fact]
+		public void BehindTheGateTheMainMenuNavigatesGoesBackAndExits()
+		{
+			CenteredMenu menu = null;
+			bool closed = false;
+			RunBeyondMedia(
+				delegate(BMMainForm form, BMMainFrame frame) { Assert.True(frame.ShowDefaultScreen(ScreenDefaultType.MainMenu)); },
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					menu = ((MainMenuScreen)Field(frame, "_currentScreen")).MainMenu;
+					Assert.Equal(10, menu.Items.Count);
+					Assert.Equal("Music", Selected(menu));
+					for (int i = 0; i < 6; i++)
+						Key(form, Keys.Down);
+					Assert.Equal("Running programs", Selected(menu));
+					Key(form, Keys.Return);
+				},
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					Assert.Equal("RunningApplications", Field(frame, "_currentScreenID"));
+					Key(form, Keys.Escape);					// Navigation.Back
+				},
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					Assert.Equal("MainMenu", Field(frame, "_currentScreenID"));
+					for (int i = 0; i < 3; i++)
+						Key(form, Keys.Down);
+					Assert.Equal("Exit", Selected(menu));
+					Key(form, Keys.Return);					// asks first: ConfirmOnExit
+				},
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					Assert.True(frame.ExitConfirmation.Visible);
+					Key(form, Keys.Up);						// from No
+					Key(form, Keys.Up);
+					Key(form, Keys.Return);					// Yes
+				},
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					Assert.Equal("ShutDownUpdateScreen", Field(frame, "_currentScreenID"));		// the licence pitch, then out
+					form.Closed += delegate { closed = true; };
+					((UpdateScreen)Field(frame, "_currentScreen")).OptionList.SelectedIndex = 4;	// Not now
+					Key(form, Keys.Return);
+				});
+			Assert.True(closed, "Yes closes Beyond Media after its pitch");
+		}
+	}
+}
