@@ -151,5 +151,36 @@ namespace BeyondMedia.Tests
 				});
 			Assert.True(closed, "Yes closes Beyond Media after its pitch");
 		}
+
+		[Fact]
+		public void CommandLineSwitchesAreHandledAndANewerBuildIsOffered()
+		{
+			string versions = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VersionInfo.xml");
+			string shipped = File.ReadAllText(versions);
+			File.WriteAllText(versions, shipped.Replace("1.0.0.100", "1.0.0.101"));
+			int reloads = 0;
+			RalnoVia.Menus.SingletonMenuManager.Instance.AddReloadHandler("MainMenu", delegate { reloads++; });
+			try
+			{
+				RunBeyondMedia(
+					delegate(BMMainForm form, BMMainFrame frame)
+					{
+						Assert.True(((MenuBox)Field(frame, "_updateBox")).Visible, "There is a new version...");
+						form.GetType().GetMethod("HandleCommandLineArgs", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(string) }, null)
+							.Invoke(form, new object[] { "-mode fs -startscreen music -reloadmenu MainMenu -registerkey ABCDE-FGHIJ" });
+					},
+					delegate(BMMainForm form, BMMainFrame frame)
+					{
+						Assert.False(form.Windowed);
+						Assert.Equal("Music", Field(frame, "_currentScreenID"));	// the refused key did not go home
+						Assert.Equal(1, reloads);
+						Assert.Equal(RalnoVia.Registration.RegistrationStatus.NotRegistered, SingletonFeatureManager.Instance.Status);
+					});
+			}
+			finally
+			{
+				File.WriteAllText(versions, shipped);
+			}
+		}
 	}
 }
