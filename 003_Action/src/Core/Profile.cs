@@ -11,7 +11,6 @@ namespace RalnoVia.Firefly.Core
 	using RalnoVia.Apps;
 	using RalnoVia.Util;
 	using RalnoVia.Util.Helpers;
-   using RalnoVia.Util.Diagnostics;
 
 	using Win32 = RalnoVia.Util.Helpers.Win32;
 
@@ -954,6 +953,7 @@ namespace RalnoVia.Firefly.Core
 				{
 					Profile p = new Profile( );
 					p.SetXmlElement( xeProfile );
+					Add( p, p.Name );
 				}
 				catch( Exception e )
 				{

@@ -69,17 +69,25 @@ namespace RalnoVia.Util.Helpers {
 		#endregion
 
 		#region Windows
+		// The top-level forms of this program with a window
+		private static ArrayList OpenForms() {
+			ArrayList forms = new ArrayList();
+			try {
+				foreach (Form f in Application.OpenForms)
+					if (f.TopLevel && f.IsHandleCreated)
+						forms.Add(f);
+			} catch (InvalidOperationException) {
+				// the list changed while we copied it; take what we have
+			}
+			return forms;
+		}
+
 		public static bool EnumWindows(EnumWindowsCB cb, IntPtr lParam) {
 			if (Native)
 				return N.EnumWindows(cb, lParam);
 			ArrayList handles = new ArrayList();
-			try {
-				foreach (Form f in Application.OpenForms)
-					if (f.TopLevel && f.IsHandleCreated)
-						handles.Add(f.Handle);
-			} catch (InvalidOperationException) {
-				// the list changed while we copied it; enumerate what we have
-			}
+			foreach (Form f in OpenForms())
+				handles.Add(f.Handle);
 			foreach (IntPtr h in handles)
 				if (!cb(h, lParam))
 					return false;
@@ -97,6 +105,10 @@ namespace RalnoVia.Util.Helpers {
 			if (Native)
 				return N.GetForegroundWindow();
 			Form f = Form.ActiveForm;
+			if (f == null)		// no window manager tells which is active: the form of this program holding the focus
+				foreach (Form open in OpenForms())
+					if (open.ContainsFocus)
+						f = open;
 			return (f != null && f.IsHandleCreated) ? f.Handle : IntPtr.Zero;
 		}
 

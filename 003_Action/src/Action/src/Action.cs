@@ -21,12 +21,12 @@ namespace RalnoVia.Firefly.Core
 			// Determine if we are in the correct state to fire off
 			switch (m_fbActivationState) {
 				case FireflyButtonActivation.Down : return fbsIn == FireflyButtonState.Down;
-				case FireflyButtonActivation.Up : return fbsIn == FireflyButtonState.Up;
+				case FireflyButtonActivation.Up : return fbsIn == FireflyButtonState.ButtonUp;
 				case FireflyButtonActivation.RepeatRegion : return fbsIn == FireflyButtonState.Repeat;
 				case FireflyButtonActivation.DownOnce : return fbsIn == FireflyButtonState.Down || fbsIn == FireflyButtonState.Repeat;
-				case FireflyButtonActivation.UpOnce : return fbsIn == FireflyButtonState.Down || fbsIn == FireflyButtonState.Up;
-				case FireflyButtonActivation.Any : return fbsIn == FireflyButtonState.Down || fbsIn == FireflyButtonState.Up || fbsIn == FireflyButtonState.Repeat;
-				case FireflyButtonActivation.DownRepeat : return fbsIn == FireflyButtonState.Repeat || fbsIn == FireflyButtonState.Up;
+				case FireflyButtonActivation.UpOnce : return fbsIn == FireflyButtonState.Down || fbsIn == FireflyButtonState.ButtonUp;
+				case FireflyButtonActivation.Any : return fbsIn == FireflyButtonState.Down || fbsIn == FireflyButtonState.ButtonUp || fbsIn == FireflyButtonState.Repeat;
+				case FireflyButtonActivation.DownRepeat : return fbsIn == FireflyButtonState.Repeat || fbsIn == FireflyButtonState.ButtonUp;
 				default: return false;
 			}
 		}

@@ -211,9 +211,9 @@ namespace RalnoVia.Firefly.Core
 
 		private static INPUT GetInput(int iFlags) {
 			INPUT iTemp = new INPUT();
-			iTemp.type = INPUTType.Keyboard;
+			iTemp.type = INPUTType.INPUT_KEYBOARD;
 			iTemp.ki.wVk = 0;
-			iTemp.ki.dwFlags = iFlags;
+			iTemp.ki.dwFlags = (uint)iFlags;
 			iTemp.ki.wScan = 0;
 			iTemp.ki.time = 0;
 			iTemp.ki.dwExtraInfo = Key.GetMessageExtraInfo();

@@ -62,7 +62,7 @@ namespace RalnoVia.Firefly.Core
 				}
 
 				return true;
-			} else if (m_mat > MouseActionType.ClickLeft)  { // One of the click actions
+			} else if (m_mat >= MouseActionType.ClickLeft)  { // One of the click actions
 
 				// We are only interested in down events
 				if (fbsIn == FireflyButtonState.Down) {

@@ -498,7 +498,7 @@ namespace RalnoVia.Firefly.Core
 		public void FakeButtonPress(FireflyButton fbIn)
 		{
 			OnFireflyButton( fbIn, FireflyButtonState.Down );
-			OnFireflyButton( fbIn, FireflyButtonState.Up );
+			OnFireflyButton( fbIn, FireflyButtonState.ButtonUp );
 		}
 
 		public delegate void ShowDefaultUIHandler(bool bShow);

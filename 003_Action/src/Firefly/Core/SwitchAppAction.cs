@@ -338,8 +338,8 @@ namespace RalnoVia.Firefly.Core
 
 		private String m_sProgram = "";
 		private String m_sArgs = "";
-		private SW m_sw = SW.Restore;
-		private SW m_swIfAlreadyShowing = SW.Restore;
+		private SW m_sw = SW.RESTORE;
+		private SW m_swIfAlreadyShowing = SW.RESTORE;
 		private WM m_wmIfAlreadyShowing = WM.CLOSE;
 		private bool m_bUseSW = true;
 		private int m_iWindowOrderOffset = 0;

@@ -754,6 +754,7 @@ namespace RalnoVia.Firefly.Settings
 				LoadDataHelper(xdFireflyDocument.SelectSingleNode("Settings//Skin"),m_alSkins,ref iTemp, "Blue.xml");
 				this.CurrentSkin					= iTemp;
 
+				iTemp								= 0;
 				LoadDataHelper(xdFireflyDocument.SelectSingleNode("Settings//Sound"),m_alSounds,ref iTemp, "Beyond Media.xml");
 				this.CurrentSound					= iTemp;			
 		
@@ -788,34 +789,43 @@ namespace RalnoVia.Firefly.Settings
 					}
 				}
 
-				bool bTemp					= false;
+				bool bTemp					= IsBeta;
 				LoadBool(xdFireflyDocument, "Beta", "Check", ref bTemp);
                 IsBeta						= bTemp;
 
+  				bTemp						= StartupShow;
   				LoadBool(xdFireflyDocument, "Startup", "Show", ref bTemp);
 				StartupShow					= bTemp;
 
+				bTemp						= ShowBrowseFiles;
 				LoadBool(xdFireflyDocument, "BrowseFiles", "Show", ref bTemp);
 				ShowBrowseFiles				= bTemp;
 
+				bTemp						= ShowPrograms;
 				LoadBool(xdFireflyDocument, "RunningApplications", "Show", ref bTemp);
 				ShowPrograms				= bTemp;
 
+				bTemp						= ShowStartMenu;
 				LoadBool(xdFireflyDocument, "StartMenu", "Show", ref bTemp);
 				ShowStartMenu				= bTemp;
 
+				bTemp						= ShowSpotlight;
 				LoadBool(xdFireflyDocument, "RalnoViaSpotlight", "Show", ref bTemp);
 				ShowSpotlight				= bTemp;
 					
+				bTemp						= ShowExit;
 				LoadBool(xdFireflyDocument, "Exit", "Show", ref bTemp);
 				ShowExit					= bTemp;
 
+				bTemp						= DisplayOSD;
 				LoadBool(xdFireflyDocument, "OSD", "Display", ref bTemp);
 				DisplayOSD					= bTemp;
 
+				bTemp						= SetupCompleted;
 				LoadBool(xdFireflyDocument, "Setup", "Completed", ref bTemp);
 				SetupCompleted				= bTemp;
 				
+				bTemp						= RunTutorial;
 				LoadBool(xdFireflyDocument, "RunTutorial", "Run", ref bTemp);
 				RunTutorial					= bTemp;
 			} // end lock

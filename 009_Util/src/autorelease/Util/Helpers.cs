@@ -32,7 +32,7 @@ namespace RalnoVia.Firefly.Util
 				{
 					if(sShortcutsDir == null)
 					{
-						sShortcutsDir = RalnoVia.Apps.Firefly.FireflyDocumentsDirectory + @"Programs\";
+						sShortcutsDir = Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Programs");
 						Directory.CreateDirectory(sShortcutsDir);
 					}
 					return sShortcutsDir;
@@ -46,7 +46,7 @@ namespace RalnoVia.Firefly.Util
 				{
 					if(sSkinsDir == null)
 					{
-						sSkinsDir = RalnoVia.Apps.Firefly.FireflyDocumentsDirectory + @"\Skins\";
+						sSkinsDir = Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Skins");
 						Directory.CreateDirectory(sSkinsDir);
 					}
 					return sSkinsDir;
@@ -60,7 +60,7 @@ namespace RalnoVia.Firefly.Util
 				{
 					if(sSoundsDir == null)
 					{
-						sSoundsDir = RalnoVia.Apps.Firefly.FireflyDocumentsDirectory + @"\Sounds\";
+						sSoundsDir = Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Sounds");
 						Directory.CreateDirectory(sSoundsDir);
 					}
 					return sSoundsDir;
@@ -74,7 +74,7 @@ namespace RalnoVia.Firefly.Util
 				{
 					if(sPluginsDir == null)
 					{
-						sPluginsDir = RalnoVia.Apps.Firefly.FireflyDocumentsDirectory + @"Plugins\";	
+						sPluginsDir = Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Plugins");	
 						Directory.CreateDirectory(sPluginsDir);
 					}
 					return sPluginsDir;
@@ -88,7 +88,7 @@ namespace RalnoVia.Firefly.Util
 				{
 					if(sLogDir == null)
 					{
-						sLogDir = RalnoVia.Apps.Firefly.FireflyDocumentsDirectory + @"Log\";
+						sLogDir = Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Log");
 						Directory.CreateDirectory(sLogDir);
 					}
 					return sLogDir;

@@ -21,7 +21,7 @@ namespace RalnoVia.Firefly.Core
         public PostMessageAction()
         {
             m_alChildIdentifiers	= new ArrayList();
-            m_fbActivationState		= FireflyButtonActivation.Press;
+            m_fbActivationState		= FireflyButtonActivation.Down;
         }
 
         public PostMessageAction(WM wmIn, IntPtr wparam, IntPtr lparam) : this()

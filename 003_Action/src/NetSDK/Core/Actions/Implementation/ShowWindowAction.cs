@@ -59,7 +59,7 @@ namespace RalnoVia.Firefly.Core
 
 		public ShowWindowAction()
 		{
-			m_fbActivationState = FireflyButtonActivation.Press;
+			m_fbActivationState = FireflyButtonActivation.Down;
 		}
 
         public override bool Execute(IntPtr ipIn, FireflyButton fbIn, FireflyButtonState fbsIn)

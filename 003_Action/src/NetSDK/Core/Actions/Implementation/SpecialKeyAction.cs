@@ -27,7 +27,7 @@ namespace RalnoVia.Firefly.Core
 			if (CheckState(fbsIn))
 			{
 				INPUT[] inputs		= new INPUT[1];
-				inputs[0].type		= INPUTType.KEYBOARD;
+				inputs[0].type		= INPUTType.INPUT_KEYBOARD;
 				inputs[0].ki.wVk    = m_bCode;
 				inputs[0].ki.wScan  = (short) Key.MapVirtualKey( m_bCode, 0);
 				inputs[0].ki.time	= 0;

@@ -1,5 +1,5 @@
 // Shared.cs: RalnoVia.Apps.Shared, names and services shared by Beyond Media, Firefly and the setup:
-// Firefly profile file names, Media Center link (.mcl) files, file type associations (HKCR).
+// Firefly profile file names, Media Center link (.mcl) files and their folder, file type associations (HKCR).
 using System;
 using System.Collections;
 using System.IO;
@@ -13,6 +13,15 @@ namespace RalnoVia.Apps {
 		public const string _mouseProfile = "Mouse";
 
 		private const string _MCL_FOLDER = "Media Center Programs";
+
+		/// <summary>The user's Media Center Programs folder (its .mcl files are Firefly programs), created on first access</summary>
+		public static string MCLDirectory {
+			get {
+				string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), _MCL_FOLDER);
+				Directory.CreateDirectory(dir);
+				return dir;
+			}
+		}
 
 		/// <summary>FileInfo of every .mcl file in the user's and all users' Media Center Programs folders</summary>
 		public static ArrayList GetMCLFiles() {
