@@ -4,4 +4,6 @@ set -eo pipefail
 cd "$(dirname "$0")"
 dotnet build BeyondMedia.slnx -nologo -v q -clp:ErrorsOnly
 runner=$(find "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: //')xunit.runner.console/2.9.3" -path '*net48*' -name xunit.console.exe | head -1)
-xvfb-run -a mono "$runner" bin/tests/BeyondMedia.Tests.dll -noshadow "$@"
+home=$(mktemp -d)		# HOME of the tests: the Firefly tests write the per-user Firefly folder there
+trap 'rm -rf "$home"' EXIT
+HOME="$home" xvfb-run -a mono "$runner" bin/tests/BeyondMedia.Tests.dll -noshadow "$@"
