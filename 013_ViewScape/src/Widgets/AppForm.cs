@@ -562,6 +562,11 @@ namespace RalnoVia.ViewScape.Widgets
 		{
 			if (disposing)
 			{
+				if (_device != null)			// Run never ended: release the devices here
+				{
+					_device.Dispose();
+					_device = null;
+				}
 				AddControlCommand.Execute -= new CommandExecuteHandler(AddControl_Execute);
 				RemoveControlCommand.Execute -= new CommandExecuteHandler(RemoveControl_Execute);
 				_splash.Dispose();
