@@ -254,9 +254,9 @@ namespace RalnoVia.Plugins.Weather
 			_weatherLogo.FocusImage = string.Empty;
 			_weatherLogo.Click += new EventHandler(_weatherHeader_Click);
 			
-			_weatherLogo.Image = _updater.HomeDirectory + @"\Images\logos\TWClogo_64px.png";
-			_weatherLogo.FocusImage = _updater.HomeDirectory + @"\Images\logos\TWClogo_64px.png";
-			_weatherLogo.SelectImage = _updater.HomeDirectory + @"\Images\logos\TWClogo_64px.png";
+			_weatherLogo.Image = Path.Combine(_updater.HomeDirectory, "Images", "logos", "TWClogo_64px.png");
+			_weatherLogo.FocusImage = Path.Combine(_updater.HomeDirectory, "Images", "logos", "TWClogo_64px.png");
+			_weatherLogo.SelectImage = Path.Combine(_updater.HomeDirectory, "Images", "logos", "TWClogo_64px.png");
 
 			this.Add(_weatherLogo);
 			
@@ -354,7 +354,7 @@ namespace RalnoVia.Plugins.Weather
 			string speed = "mph";
 			string pressure = "inches";
 			
-			((Config)SingletonConfig.Instance).GetPropertyAsBool(WeatherUpdater.Properties.Metric.ToString(), out bool metric);
+			((Config)SingletonConfig.Instance).GetPropertyAsBool(WeatherUpdater.Properties.WeatherMetricUnits.ToString(), out bool metric);
 			
 			if (metric)
 			{
@@ -371,7 +371,7 @@ namespace RalnoVia.Plugins.Weather
 				DateTime lastUpdate = DateTime.MinValue;
 				foreach (WeatherUpdater.UpdateType ut in Enum.GetValues(typeof(WeatherUpdater.UpdateType)))
 				{
-					((Config)SingletonConfig.Instance).GetPropertyAsDateTime(ut.ToString() + WeatherUpdater.Properties.LastModified.ToString(), out DateTime time);
+					((Config)SingletonConfig.Instance).GetPropertyAsDateTime(ut.ToString() + WeatherUpdater.Properties.WeatherLastUpdated.ToString(), out DateTime time);
 					if(time > lastUpdate)
 						lastUpdate = time;
 				}
@@ -399,7 +399,7 @@ namespace RalnoVia.Plugins.Weather
 			}
 
 			#region update links
-			((Config)SingletonConfig.Instance).GetPropertyAsDateTime(WeatherUpdater.UpdateType.Links.ToString() + WeatherUpdater.Properties.LastModified.ToString(), out DateTime linkPotentialLastModified);
+			((Config)SingletonConfig.Instance).GetPropertyAsDateTime(WeatherUpdater.UpdateType.lnks.ToString() + WeatherUpdater.Properties.WeatherLastUpdated.ToString(), out DateTime linkPotentialLastModified);
 			if(linkPotentialLastModified > _lastUpdateLinks)
 			{
 				foreach(Window win in _buttonToLink.Keys)
@@ -411,7 +411,7 @@ namespace RalnoVia.Plugins.Weather
 				string rawXML = string.Empty;
 				lock(_updater.Weather)
 				{
-					rawXML = _updater.Weather.RawFeed[(int)WeatherUpdater.UpdateType.Links];
+					rawXML = _updater.Weather.RawFeed[(int)WeatherUpdater.UpdateType.lnks];
 				}
 			
 				try
@@ -511,12 +511,12 @@ namespace RalnoVia.Plugins.Weather
 				if(_updater.Weather.IconIndex != int.MaxValue
 					&& _updater.Weather.IconIndex != int.MinValue)
 				{
-					_currentPicture.Background = _updater.HomeDirectory + @"\Images\128x128\" 
-						+ _updater.Weather.IconIndex + ".png";
+					_currentPicture.Background = Path.Combine(_updater.HomeDirectory, "Images", "128x128", 
+						_updater.Weather.IconIndex + ".png");
 				}
 				else
 				{
-					_currentPicture.Background = _updater.HomeDirectory + @"\Images\128x128\na.png";
+					_currentPicture.Background = Path.Combine(_updater.HomeDirectory, "Images", "128x128", "na.png");
 				}
 
 				for(int i=0; i < _days; ++i)
@@ -542,13 +542,13 @@ namespace RalnoVia.Plugins.Weather
 					if(forecast.DayPart.IconIndex != int.MaxValue
 						&& forecast.DayPart.IconIndex != int.MinValue)
 					{
-						_dayPicture[i].Background = _updater.HomeDirectory 
-							+ @"\Images\128x128\"
-							+ forecast.DayPart.IconIndex + ".png";
+						_dayPicture[i].Background = Path.Combine(_updater.HomeDirectory, 
+							"Images", "128x128",
+							forecast.DayPart.IconIndex + ".png");
 					}
 					else
 					{
-						_dayPicture[i].Background = _updater.HomeDirectory + @"\Images\128x128\na.png";
+						_dayPicture[i].Background = Path.Combine(_updater.HomeDirectory, "Images", "128x128", "na.png");
 					}
 				}
 				#endregion
@@ -594,7 +594,7 @@ namespace RalnoVia.Plugins.Weather
 		private void _weatherHeader_Click(object sender, EventArgs e)
 		{
 			string partnerId = null;
-			((Config)SingletonConfig.Instance).GetPropertyAsString(WeatherUpdater.Properties.PartnerId.ToString(), out partnerId);
+			((Config)SingletonConfig.Instance).GetPropertyAsString(WeatherUpdater.Properties.WeatherID.ToString(), out partnerId);
 
 			Process.Start("http://www.weather.com/?prod=xoap&par=" + partnerId, string.Empty);
 		}
@@ -602,7 +602,7 @@ namespace RalnoVia.Plugins.Weather
 		private void text_Click(object sender, EventArgs e)
 		{
 			string partnerId = null;
-			((Config)SingletonConfig.Instance).GetPropertyAsString(WeatherUpdater.Properties.PartnerId.ToString(), out partnerId);
+			((Config)SingletonConfig.Instance).GetPropertyAsString(WeatherUpdater.Properties.WeatherID.ToString(), out partnerId);
 			
 			string link = (string)_buttonToLink[sender];
 			if(link == null

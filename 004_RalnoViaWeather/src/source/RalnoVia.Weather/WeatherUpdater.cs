@@ -257,7 +257,9 @@ namespace RalnoVia.Weather
 			System.Net.HttpWebRequest http = null;
 			System.Net.WebResponse responsePage = null;
 			XmlDocument locXml = new XmlDocument();
-			string url = "http://xoap.weather.com/search/search?where="+search;
+			string baseUrl;
+			((Config)SingletonConfig.Instance).GetPropertyAsString("WeatherServiceURL",out baseUrl);
+			string url = baseUrl+"/search/search?where="+search;
 			try
 			{
 				http = (HttpWebRequest)WebRequest.Create(url);
@@ -277,6 +279,7 @@ namespace RalnoVia.Weather
 			catch (Exception we)
 			{
 				AppException.PrintException(we);
+				return locs;
 			}
 
 			foreach (XmlElement element in locXml.DocumentElement.SelectNodes("loc"))
@@ -389,6 +392,7 @@ namespace RalnoVia.Weather
 
 			Load();
 			_weatherThread = new Thread(new ThreadStart(WeatherThreadProc));
+			_weatherThread.IsBackground = true;
 			_weatherThread.Start();
 		}
 
@@ -422,7 +426,7 @@ namespace RalnoVia.Weather
 					bool[] toUpdate = new bool[System.Enum.GetValues(typeof(UpdateType)).Length];
 					toUpdate[(int)type] = true;
 
-					readerCached = File.OpenText(_homeDirectory+"\\cachedWeather "+type.ToString()+".xml");
+					readerCached = File.OpenText(Path.Combine(_homeDirectory,"cachedWeather "+type.ToString()+".xml"));
 					cachedDoc = readerCached.ReadToEnd();
 					readerCached.Close();
 					ParseWeatherData(cachedDoc,ref _weather,toUpdate);
@@ -540,7 +544,6 @@ namespace RalnoVia.Weather
 					}
 					catch (ThreadAbortException)
 					{
-						Thread.ResetAbort();
 					}
 					catch (Exception ex)
 					{
@@ -586,7 +589,7 @@ namespace RalnoVia.Weather
 					{
 						try
 						{
-							TextWriter writer = new StreamWriter(_homeDirectory+"\\cachedWeather "+type.ToString()+".xml");
+							TextWriter writer = new StreamWriter(Path.Combine(_homeDirectory,"cachedWeather "+type.ToString()+".xml"));
 							writer.Write(rawData);
 							writer.Close();
 						}
@@ -611,7 +614,7 @@ namespace RalnoVia.Weather
 				updated[i]=false;
 			
 			string metricUnits;
-			string zipcode, weatherID, key;
+			string zipcode, weatherID, key, baseUrl;
 			bool metric;
 
 
@@ -620,6 +623,7 @@ namespace RalnoVia.Weather
 			((Config)SingletonConfig.Instance).GetPropertyAsString(Properties.WeatherID.ToString(),out weatherID);
 			((Config)SingletonConfig.Instance).GetPropertyAsString(Properties.WeatherKey.ToString(),out key);
 			((Config)SingletonConfig.Instance).GetPropertyAsBool(Properties.WeatherMetricUnits.ToString(), out metric);
+			((Config)SingletonConfig.Instance).GetPropertyAsString("WeatherServiceURL",out baseUrl);
 			if (zipcode.Length == 0)
 				zipcode = "77087";
 			if (weatherID.Length == 0)
@@ -631,7 +635,7 @@ namespace RalnoVia.Weather
 			if (metric)
 				metricUnits = "m";
 
-			string url = String.Format("http://xoap.weather.com/weather/local/{0}?unit={1}&prod=xoap&par={2}&key={3}",zipcode,metricUnits,weatherID,key);
+			string url = String.Format(baseUrl+"/weather/local/{0}?unit={1}&prod=xoap&par={2}&key={3}",zipcode,metricUnits,weatherID,key);
 
 			for (int i=0;i<toUpdate.Length;i++)
 			{
@@ -695,7 +699,7 @@ namespace RalnoVia.Weather
 					((Config)SingletonConfig.Instance).SetProperty(type.ToString()+Properties.WeatherLastUpdated.ToString(),DateTime.MinValue);
 					try
 					{
-						File.Delete(_homeDirectory+"\\cachedWeather "+type.ToString()+".xml");
+						File.Delete(Path.Combine(_homeDirectory,"cachedWeather "+type.ToString()+".xml"));
 					}
 					catch (Exception ex)
 					{

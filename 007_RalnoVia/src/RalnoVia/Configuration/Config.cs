@@ -140,6 +140,15 @@ namespace RalnoVia.Configuration
 			return GetPropertyAsString(name, out text) && long.TryParse(text, out value);
 		}
 
+		/// <summary>A time stored by SetProperty(string, DateTime), its kind kept; DateTime.MinValue when absent.</summary>
+		public bool GetPropertyAsDateTime(string name, out DateTime value)
+		{
+			string text;
+			value = DateTime.MinValue;
+			return GetPropertyAsString(name, out text)
+				&& DateTime.TryParse(text, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind, out value);
+		}
+
 		public bool GetPropertyAsGuid(string name, out Guid value)
 		{
 			string text;
@@ -176,6 +185,11 @@ namespace RalnoVia.Configuration
 		public void SetProperty(string name, bool value)
 		{
 			SetProperty(name, value.ToString());
+		}
+
+		public void SetProperty(string name, DateTime value)
+		{
+			SetProperty(name, value.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public void SetValue(string name, object value)

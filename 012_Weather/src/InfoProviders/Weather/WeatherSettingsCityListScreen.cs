@@ -77,10 +77,10 @@ namespace RalnoVia.Plugins.Weather
 		private void SetCity(string name, string zip)
 		{
 			// set the city's zip code in the config file
-			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.LOCATION.ToString(),zip);
+			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.WeatherZipCode.ToString(),zip);
 
 			// set the city's friendly name
-			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.LOCATION_FRIENDLY_NAME.ToString(),name);
+			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.WeatherLocation.ToString(),name);
 		
 			// go back to the location entry screen
 			RaiseExitEvent();

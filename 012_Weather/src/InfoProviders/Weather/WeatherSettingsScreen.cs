@@ -105,10 +105,10 @@ namespace RalnoVia.Plugins.Weather
 			base.Deactivate();
 			
 			//save the user's choice of metric or standard
-			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.METRIC.ToString(),bool.Parse(_optionMetric.Selector.SelectedValue));
+			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.WeatherMetricUnits.ToString(),bool.Parse(_optionMetric.Selector.SelectedValue));
 
 			//save the user's choice of updating or not at startup
-			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.AUTO_UPDATE.ToString(),bool.Parse(_optionAuto.Selector.SelectedValue));
+			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.WeatherAutomaticUpdate.ToString(),bool.Parse(_optionAuto.Selector.SelectedValue));
 		}	// end Deactivate()
 		
 	
@@ -122,7 +122,7 @@ namespace RalnoVia.Plugins.Weather
 			_notifyTimer.Start();
 
 			//perform the weather update
-			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.PERFORM_UPDATE_NOW.ToString(),true);	
+			SingletonConfig.Instance.SetProperty(WeatherUpdater.Properties.WeatherManualUpdate.ToString(),true);	
 		}	// end OptionManual_Click()
 
 
@@ -138,14 +138,15 @@ namespace RalnoVia.Plugins.Weather
 		private void LoadSettings()
 		{
 			// declare buffers			
-			bool metric;
+			bool metric, auto;
 			string locText;
 			string locValue;
 
 			// get the settings from the config file	
-			SingletonConfig.Instance.GetPropertyAsBool(WeatherUpdater.Properties.METRIC.ToString(),out metric);	
-			SingletonConfig.Instance.GetPropertyAsString(WeatherUpdater.Properties.LOCATION.ToString(),out locValue);
-			SingletonConfig.Instance.GetPropertyAsString(WeatherUpdater.Properties.LOCATION_FRIENDLY_NAME.ToString(),out locText);
+			SingletonConfig.Instance.GetPropertyAsBool(WeatherUpdater.Properties.WeatherMetricUnits.ToString(),out metric);	
+			SingletonConfig.Instance.GetPropertyAsBool(WeatherUpdater.Properties.WeatherAutomaticUpdate.ToString(),out auto);
+			SingletonConfig.Instance.GetPropertyAsString(WeatherUpdater.Properties.WeatherZipCode.ToString(),out locValue);
+			SingletonConfig.Instance.GetPropertyAsString(WeatherUpdater.Properties.WeatherLocation.ToString(),out locText);
 			
 			// if there is no friendly name, use the zip code
 			if (locText.Length==0)
@@ -157,6 +158,7 @@ namespace RalnoVia.Plugins.Weather
 
 			// set up the user interface with the settings
 			_optionMetric.Selector.SelectedValue=metric.ToString();
+			_optionAuto.Selector.SelectedValue=auto.ToString();
 			_optionLocation.ClearSelectorItems();
 			_optionLocation.AddSelectorItem(locText,locValue);
 		}	// end LoadSettings()
