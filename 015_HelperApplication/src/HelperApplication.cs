@@ -173,7 +173,7 @@ namespace RalnoVia.BeyondMedia.HelperApp
 		
 		private static void RegisterShellExtensions()
 		{
-			string commandLine = String.Format("\"{0}\" /addtomainmenu \"%1\"", Process.GetCurrentProcess().MainModule.FileName);
+			string commandLine = String.Format("\"{0}\" /addtomainmenu \"%1\"", typeof(HelperApplication).Assembly.Location);
 
 			// Add HKCR\<class>\shell\AddToBeyondMediaMainMenu
 			foreach(string s in ShortcutFileClasses)
@@ -257,7 +257,7 @@ namespace RalnoVia.BeyondMedia.HelperApp
 						if (s == string.Empty)
 							continue;
 
-						string other = s;
+						string other = s.Trim();
 
 						// add the "." to the extension
 						if (!other.StartsWith("."))
@@ -341,7 +341,7 @@ namespace RalnoVia.BeyondMedia.HelperApp
 		private static void RegisterFileType(string extension, string description, string arguments)
 		{
 			Process helperProcess = Process.GetCurrentProcess();
-			RegisterFileType(extension, description, BeyondMedia.BeyondMediaExecutablePath + ",0", helperProcess.MainModule.FileName, arguments);
+			RegisterFileType(extension, description, BeyondMedia.BeyondMediaExecutablePath + ",0", typeof(HelperApplication).Assembly.Location, arguments);
 			helperProcess.Dispose();
 		}
 
@@ -460,11 +460,11 @@ namespace RalnoVia.BeyondMedia.HelperApp
 
 		private static void RegisterAutoPlayHandlers(bool registerDVD)
 		{
-			RegisterAutoPlayHandler("PlayCDAudioOnArrival", "OBRALIXPlayCDOnArrival", "Play Audio CD", "RalnoVia.AutoPlay.AudioCD", BeyondMedia.BeyondMediaExecutablePath + " /playcd %1");
+			RegisterAutoPlayHandler("PlayCDAudioOnArrival", "OBRALIXPlayCDOnArrival", "Play Audio CD", "RalnoVia.AutoPlay.AudioCD", "\"" + BeyondMedia.BeyondMediaExecutablePath + "\" /playcd %1");
 			
 			if (true == registerDVD)
 			{
-				RegisterAutoPlayHandler("PlayDVDMovieOnArrival", "OBRALIXPlayDVDOnArrival", "Play Video DVD", "RalnoVia.AutoPlay.VideoDVD", BeyondMedia.BeyondMediaExecutablePath + " /playdvd %1\\VIDEO_TS");
+				RegisterAutoPlayHandler("PlayDVDMovieOnArrival", "OBRALIXPlayDVDOnArrival", "Play Video DVD", "RalnoVia.AutoPlay.VideoDVD", "\"" + BeyondMedia.BeyondMediaExecutablePath + "\" /playdvd %1\\VIDEO_TS");
 			}
 		}
 

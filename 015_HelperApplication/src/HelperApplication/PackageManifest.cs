@@ -6,6 +6,8 @@ using RalnoVia.Apps;
 
 namespace RalnoVia.BeyondMedia.HelperApp
 {
+	using BeyondMedia = RalnoVia.Apps.BeyondMedia;
+
 	public class Manifest
 	{
 		public Manifest() : this(ManifestType.Unknown)

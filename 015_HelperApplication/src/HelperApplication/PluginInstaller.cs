@@ -7,6 +7,8 @@ using RalnoVia.Apps;
 
 namespace RalnoVia.BeyondMedia.HelperApp
 {
+	using BeyondMedia = RalnoVia.Apps.BeyondMedia;
+
 	public class PluginInstallerForm : BaseInstallerForm
 	{
 		/// <summary> 
@@ -36,7 +38,9 @@ namespace RalnoVia.BeyondMedia.HelperApp
 				throw new ApplicationException("Unable to extract plugin manifest");
 			}
 			_manifest = new Manifest(ManifestType.Plugin);
-			if (!_manifest.Load(temp))
+			bool loaded = _manifest.Load(temp);
+			File.Delete(temp);
+			if (!loaded)
 			{
 				MessageBox.Show("The plugin manifest was invalid.  This file is required to install a plugin.", "Error", 
 					MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -96,6 +100,8 @@ namespace RalnoVia.BeyondMedia.HelperApp
 			{
 				DialogResult res = MessageBox.Show("There was an error extracting the plugin.  A file that the plugin installer was trying to write to may have been in use.  You should close all running programs and try again.", 
 					"Error Extracting Plugin", MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Error);
+				if (res == DialogResult.Ignore)
+					break;
 				if (res == DialogResult.Abort)
 				{
 					_cabinetFile.DeleteExtractedFiles(installTo, true);

@@ -8,6 +8,8 @@ using System.Globalization;
 
 namespace RalnoVia.BeyondMedia.HelperApp
 {
+	using BeyondMedia = RalnoVia.Apps.BeyondMedia;
+
 	public class SkinInstallerForm : BaseInstallerForm
 	{
 		/// <summary> 
@@ -37,7 +39,9 @@ namespace RalnoVia.BeyondMedia.HelperApp
 				throw new ApplicationException("Unable to extract skin manifest");
 			}
 			_manifest = new Manifest(ManifestType.Skin);
-			if (!_manifest.Load(temp))
+			bool loaded = _manifest.Load(temp);
+			File.Delete(temp);
+			if (!loaded)
 			{
 				MessageBox.Show("The skin manifest was invalid.  This file is required to install a skin.", "Error", 
 					MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -96,6 +100,8 @@ namespace RalnoVia.BeyondMedia.HelperApp
 			{
 				DialogResult res = MessageBox.Show("There was an error extracting the skin.  A file that the skin installer was trying to write to may have been in use.  You should close all running programs and try again.", 
 					"Error Extracting Skin", MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Error);
+				if (res == DialogResult.Ignore)
+					break;
 				if (res == DialogResult.Abort)
 				{
 					_cabinetFile.DeleteExtractedFiles(BeyondMedia.SkinsDirectory, true);
