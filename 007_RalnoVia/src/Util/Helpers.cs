@@ -225,7 +225,8 @@ namespace RalnoVia.Util.Helpers {
 			return name.IndexOf('.') >= 0 ? name : defaultNamespace + "." + name;
 		}
 
-		/// <summary>Loads the file, waiting while another program holds or is still writing it</summary>
+		/// <summary>Loads the file, waiting while another program holds or is still writing it; null when there is no
+		/// such file (callers check for null, or wait before writing the file: Config.SaveDataToXML)</summary>
 		public static XmlDocument WaitForFile(string path) {
 			for (int i = 0; ; i++) {
 				try {
@@ -234,7 +235,7 @@ namespace RalnoVia.Util.Helpers {
 					xd.Load(path);
 					return xd;
 				} catch (FileNotFoundException) {
-					throw;
+					return null;
 				} catch (DirectoryNotFoundException) {
 					throw;
 				} catch (Exception e) {

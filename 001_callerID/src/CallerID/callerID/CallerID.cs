@@ -48,7 +48,7 @@ namespace RalnoVia.Plugins.CallerIDModule {
 
 			_phone = new Window();
 			Add(_phone);
-			_phone.Background = f.DirectoryName + "\\phone.png";
+			_phone.Background = Path.Combine(f.DirectoryName, "phone.png");
 			string modemId;
 			SingletonConfig.Instance.GetPropertyAsString("Modem", out modemId);
 
@@ -100,7 +100,8 @@ namespace RalnoVia.Plugins.CallerIDModule {
 				{
 					if (_modemId != int.MaxValue)
 						_callerId.Uninitialize();
-					Marshal.ReleaseComObject(_callerId);
+					if (Marshal.IsComObject(_callerId))
+						Marshal.ReleaseComObject(_callerId);
 					_callerId = null;
 				}
 			}

@@ -27,9 +27,10 @@ namespace RalnoVia.Plugins.CallerIDModule
 				string lineName   = (String)deviceArray.GetValue(1, devInd);
 				string displayName = deviceName + " - " + lineName;
 				
-				_items.Add(new SettingValue(displayName, deviceName));
+				_items.Add(new SettingValue(displayName, devInd.ToString()));
 			}
-			System.Runtime.InteropServices.Marshal.ReleaseComObject(cid);
+			if (System.Runtime.InteropServices.Marshal.IsComObject(cid))
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(cid);
 			cid = null;
 		}	
 		public IEnumerator GetEnumerator()

@@ -9,8 +9,6 @@ using System.IO;
 using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Widgets;
-using RalnoVia.ViewScape.Rendering;
-using RalnoVia.ViewScape.Rendering.RendererDirect2D;
 
 using RalnoVia.Commands;
 using RalnoVia.Util;
@@ -322,7 +320,7 @@ namespace RalnoVia.Plugins.FireflySettings
 		/// <param name="msg"></param>
 		public override void OnSSMsg( SSMsgEvent msg )
 		{
-			if ( ( msg.Message == SSMsg.MSG_BACK ) || ( msg.Message == SSMsg.MSG_CANCEL ) )
+			if ( ( msg.Message == SSMsg.Back ) || ( msg.Message == SSMsg.Cancel ) )
 			{
 				if ( CheckChannel() == true )
 				{
