@@ -360,6 +360,9 @@ namespace BeyondMedia.Tests
 			string docs = RalnoVia.Apps.Firefly.FireflyDocumentsDirectory;
 			Config config = Config.Instance;
 			string skin = config.Skins[1].Name;
+			Thread.Sleep(500);		// let reloads of files that earlier tests wrote settle
+			config.DisplayOSD = true;
+			config.ShowBrowseFiles = true;
 			try
 			{
 				File.WriteAllText(Path.Combine(docs, "Firefly.xml"), "<Settings><Skin Current=\"" + skin + "\"/><Sound Current=\"None.xml\"/><RunTutorial Run=\"False\"/></Settings>");
