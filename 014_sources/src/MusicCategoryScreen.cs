@@ -33,7 +33,7 @@ namespace RalnoVia.BeyondMedia
 		private const string _UNKNOWN_ID = "Unknown";
 
 		//DependencyProperty
-		private static readonly DependencyProperty QueueStatusProperty = DependencyProperty.RegisterAttached("QueueStatus", typeof (QueueStatus), typeof (MusicAlbumScreen), QueueStatus.NotQueued);
+		private static readonly DependencyProperty QueueStatusProperty = DependencyProperty.RegisterAttached("QueueStatus", typeof (QueueStatus), typeof (MusicCategoryScreen), QueueStatus.NotQueued);
 		private	TextList			_categoryMenu = null;
 		private ListSearcher		_listSearcher = null;
 		private TextWindow			_browseByText = null;

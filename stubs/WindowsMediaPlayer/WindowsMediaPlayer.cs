@@ -5,8 +5,9 @@
 // of an item it moves to the next item of the current playlist (a random unplayed one in "shuffle" mode),
 // and at the end of the list it stops on the first item unless "loop" mode is on. Events are raised as WMP
 // raises them: PlayStateChange (MediaEnded, Transitioning, Playing, Paused, Stopped, ScanForward/Reverse),
-// CurrentItemChange, and (for the control) CurrentPlaylistChange. Time is checked whenever a member is used,
-// and by the control's timer when a message loop runs. Setting currentPlaylist does not start playback.
+// CurrentItemChange, and (for the control) CurrentPlaylistChange, also when the current playlist's items change.
+// Time is checked whenever a member is used, and by the control's timer when a message loop runs. Setting
+// currentPlaylist does not start playback.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -451,6 +452,7 @@ namespace Microsoft.MediaPlayer.Interop
                         }
                         break;
                 }
+                ev.Add(new Ev(EvKind.CurrentPlaylist, null));	// WMP tells of every change of the current playlist's items
             }
             Fire(ev);
         }

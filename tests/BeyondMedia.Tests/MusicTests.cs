@@ -32,7 +32,7 @@ namespace BeyondMedia.Tests
 	public class MusicTests : IClassFixture<RegisteredFileTypes>
 	{
 		// Writes `seconds` of silent MPEG-1 Layer III (128 kbit/s, 44.1 kHz, mono: 417-byte frames), then tags it. All tag arguments null = untagged.
-		static string Mp3(string path, double seconds, string title, string artist, string album, string genre, uint track)
+		internal static string Mp3(string path, double seconds, string title, string artist, string album, string genre, uint track)
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			int frames = (int)Math.Ceiling(seconds * 44100 / 1152);
@@ -55,7 +55,7 @@ namespace BeyondMedia.Tests
 		static void RemoveFromLibrary(TestFiles files) { SingletonWMPlayer.Instance.RemoveFilesFromLibrary(new ArrayList(Directory.GetFiles(files.Dir, "*.mp3", SearchOption.AllDirectories))); }
 
 		/// <summary>Runs the message loop until the condition holds (or 5 s pass).</summary>
-		static bool WaitFor(Func<bool> condition)
+		internal static bool WaitFor(Func<bool> condition)
 		{
 			for (Stopwatch sw = Stopwatch.StartNew(); !condition() && sw.ElapsedMilliseconds < 5000; Thread.Sleep(10)) Application.DoEvents();
 			return condition();

@@ -11,7 +11,7 @@ namespace RalnoVia.BeyondMedia
     /// <summary>
     /// This is the music screen for RalnoVia BeyondTV BeyondMedia "Browse By CD" screen
     /// </summary>
-    public class MusicCDScreen : ScreenBase
+    public partial class MusicCDScreen : ScreenBase
     {
         private const string _BROWSE_BY_TEXT = "Browse By CD";
         private const string _EMPTY_TEXT = "No CDs were detected";
