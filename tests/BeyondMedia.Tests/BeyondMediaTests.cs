@@ -14,7 +14,7 @@ namespace BeyondMedia.Tests
 	{
 		internal delegate void Step(BMMainForm form, BMMainFrame frame);
 
-		static object Call(Type type, string method)
+		internal static object Call(Type type, string method)
 		{
 			return type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 		}
