@@ -460,7 +460,7 @@ namespace RalnoVia.ViewScape.Widgets
 				return;
 			SmartKeyEventArgs args = new SmartKeyEventArgs(e.KeyData);
 			_mainFrame.OnKeyDown(this, args);
-			if (args.ContinueProcessing)
+			if (args.ContinueProcessing && !args.Handled)		// a key the screens handled does not also run its binding
 				SingletonInputManager.Instance.TranslateKeyDown(args);
 			e.Handled = args.Handled;
 		}

@@ -28,6 +28,11 @@ namespace RalnoVia.Action
 		private Command _command;
 		private object _data;
 
+		/// <summary>For XAML: Command and Data set as attributes</summary>
+		public ExecuteCommand()
+		{
+		}
+
 		public ExecuteCommand(Command command) : this(command, null)
 		{
 		}
@@ -41,6 +46,14 @@ namespace RalnoVia.Action
 		public Command Command
 		{
 			get { return _command; }
+			set { _command = value; }
+		}
+
+		/// <summary>What the command is fired with (CommandExecuteArgs.Data)</summary>
+		public object Data
+		{
+			get { return _data; }
+			set { _data = value; }
 		}
 
 		public ActionState State

@@ -293,16 +293,16 @@ namespace RalnoVia.BeyondMedia
 		#endregion
 
 		#region event EventHandler SkinChanged
-		private event EventHandler SkinChamged = null;
+		private event EventHandler _skinChanged = null;
 		public event EventHandler SkinChanged
 		{
-			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]add{ SkinChamged += value; }
-			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]remove{ SkinChamged -= value; }
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]add{ _skinChanged += value; }
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]remove{ _skinChanged -= value; }
 		}
 		protected void RaiseSkinChangedEvent()
 		{
-			if (SkinChamged == null) return;
-			SkinChamged(this, EventArgs.Empty);
+			if (_skinChanged == null) return;
+			_skinChanged(this, EventArgs.Empty);
 		}
 		#endregion
 

@@ -230,10 +230,13 @@ namespace RalnoVia.BeyondMedia
 			try 
 			{
 				ArrayList pluginsRemoved = new ArrayList();
+				PropertyArray hiddenBefore;		// plug-ins hidden earlier stay hidden unless shown now
+				if (SingletonConfig.Instance.GetPropertyArray("NoShowMainMenuPlugins", out hiddenBefore))
+					pluginsRemoved.AddRange(hiddenBefore.Values);
 				foreach (string id in _changed.Keys) 
 				{
 					// skip the items listed in _menuItems
-					if (_menuItems.IndexOf(id) == -1) 
+					if (Array.IndexOf(_menuItems.Split(','), id) == -1) 
 					{
 						// the value is "True" to show and "False" to hide; default to showing
 						bool show = true;
@@ -333,6 +336,7 @@ namespace RalnoVia.BeyondMedia
 			{
 				if (item.Id == id) 
 				{
+					pluginsRemoved.Remove(id);
 					if (remove)
 						pluginsRemoved.Add(id);
 

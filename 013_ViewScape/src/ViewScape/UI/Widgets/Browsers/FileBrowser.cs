@@ -1086,7 +1086,7 @@ namespace RalnoVia.ViewScape.Widgets
 
         protected void SyncText(FileItem item, int itemNum, int itemCount)
         {
-            _itemText.Text = item.DisplayName;
+            _itemText.Text = item != null ? item.DisplayName : string.Empty;	// an empty folder has no current item
             _itemNumText.Text = "Item " + itemNum + " of " + itemCount;
             if (this.CurrentDirectory == null)
             {
