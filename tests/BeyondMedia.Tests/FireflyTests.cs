@@ -90,7 +90,9 @@ namespace BeyondMedia.Tests
 			FireflyMain.Instance.ProfileChanged += h;
 			try
 			{
-				File.WriteAllText(Path.Combine(Profiles, name), xml);
+				for (int tries = 0; ; tries++)		// Firefly may still be reading the file after an earlier change
+					try { File.WriteAllText(Path.Combine(Profiles, name), xml); break; }
+					catch (IOException) when (tries < 20) { Thread.Sleep(100); }
 				for (int i = 0; i < 200; i++)
 				{
 					Thread.Sleep(50);
