@@ -4,6 +4,6 @@ set -eo pipefail
 cd "$(dirname "$0")"
 dotnet build BeyondMedia.slnx -nologo -v q -clp:ErrorsOnly
 runner=$(find "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: //')xunit.runner.console/2.9.3" -path '*net48*' -name xunit.console.exe | head -1)
-home=$(mktemp -d)		# HOME of the tests: the Firefly tests write the per-user Firefly folder there
+home=$(mktemp -d)		# HOME of the tests (the Firefly tests write the per-user Firefly folder there) and their machine registry
 trap 'rm -rf "$home"' EXIT
-HOME="$home" xvfb-run -a mono "$runner" bin/tests/BeyondMedia.Tests.dll -noshadow "$@"
+HOME="$home" MONO_REGISTRY_PATH="$home/registry" xvfb-run -a mono "$runner" bin/tests/BeyondMedia.Tests.dll -noshadow "$@"

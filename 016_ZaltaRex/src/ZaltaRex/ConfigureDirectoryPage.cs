@@ -193,7 +193,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard
                                 }
 
                                 HideMainMenu();
-                                ShowDirectorySelector(DirectorySelectorMode.Review);
+                                ShowDirectorySelector(DirectorySelectorMode.View);
                                 break;
 
                             case DirectoryBrowserAction.Add:
@@ -209,7 +209,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard
                                 }
 
                                 HideMainMenu();
-                                ShowDirectorySelector(DirectorySelectorMode.Remove);
+                                ShowDirectorySelector(DirectorySelectorMode.Select);
                                 break;
                             case DirectoryBrowserAction.Done:
                                 _canGoNext = true;
@@ -546,7 +546,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard
             _directorySelector.FadeIn();
             _directorySelector.Focus();
 
-            if (mode == DirectorySelectorMode.Remove)
+            if (mode == DirectorySelectorMode.Select)
             {
                 WizardFrame.SubHeading.Text = _removeSubHeading;
             }

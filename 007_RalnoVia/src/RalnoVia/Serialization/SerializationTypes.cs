@@ -5,7 +5,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Globalization;
 
-namespace RalnoVia
+namespace RalnoVia.Serialization
 {
 	/// <summary>Told by the Parser when it starts and ends loading an object.</summary>
 	public interface ILoaded
@@ -13,10 +13,7 @@ namespace RalnoVia
 		void DeferLoad();
 		void EndDeferLoad();
 	}
-}
 
-namespace RalnoVia.Serialization
-{
 	public interface IAddChild
 	{
 		void AddChild(object child);

@@ -6,7 +6,7 @@ using RalnoVia.Apps;
 using RalnoVia.Util;
 using RalnoVia.Util.Helpers;
 using RalnoVia.ViewScape.Widgets;
-using RalnoVia.ViewScape.Widgets.TextPane;
+using static RalnoVia.ViewScape.Widgets.TextPane;
 
 namespace RalnoVia.BeyondMedia.SetupWizard {
     public partial class ConfigureStartupPage : WizardPage {

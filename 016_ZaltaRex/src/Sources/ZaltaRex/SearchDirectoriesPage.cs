@@ -3,7 +3,7 @@ using System.Drawing;
 
 using RalnoVia.ViewScape;
 using RalnoVia.ViewScape.Widgets;
-using RalnoVia.ViewScape.Widgets.TextPane;
+using static RalnoVia.ViewScape.Widgets.TextPane;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Input;
 using Font = RalnoVia.ViewScape.Widgets.TextPane.Font;
@@ -205,7 +205,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard {
 			_autoSearchCanceled = true;
 			if (SingletonMediaSearcher.Instance.IsSearchRunning)
 				SingletonMediaSearcher.Instance.Cancel();
-			WizardFrame.EnabledButtons = (WizardButton.NavigateBack | WizardButton.NavigateNext);
+			WizardFrame.EnabledButtons = (WizardButton.Back | WizardButton.Next);
 		}
 
 		public void StartSearch(object sender, EventArgs e) {
@@ -249,7 +249,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard {
 				_stopButton.FadeOut();
 			}
 
-            WizardFrame.EnabledButtons = (WizardButton.NavigateBack | WizardButton.NavigateNext);
+            WizardFrame.EnabledButtons = (WizardButton.Back | WizardButton.Next);
 		}
 
 		private void OnProgress(int completed, int total) {
@@ -263,7 +263,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard {
 
 		private void OnStatusChanged(SearchStatus status) {
 			switch (status) {
-				case SearchStatus.PreparingToSearch:
+				case SearchStatus.GatheringData:
 					_status.Text = _gatherDataStatus;
 					_status.Color = _gatherDataColor;
 					break;
@@ -342,14 +342,14 @@ namespace RalnoVia.BeyondMedia.SetupWizard {
 		public override void OnSSMsg(SSMsgEvent msg) {
 			base.OnSSMsg (msg);
 			switch (msg.Message) {
-				case SSMsg.OnMouseActive:
+				case SSMsg.MouseActive:
 					if (SingletonMediaSearcher.Instance.IsSearchRunning)
 						_stopButton.FadeIn();
 					else
 						_startButton.FadeIn();
 					break;
 
-				case SSMsg.OnMouseInactive:
+				case SSMsg.MouseInactive:
 					_startButton.FadeOut();
 					_stopButton.FadeOut();
 					break;

@@ -37,8 +37,17 @@ namespace RalnoVia.BeyondMedia.SetupWizard
 		internal const uint FILE_ATTRIBUTE_NORMAL = 0x00000080;
 		internal const uint FILE_ATTRIBUTE_TEMPORARY = 0x00000100;
 
-		[DllImport("shell32.dll",CharSet=CharSet.Auto)]
-		internal static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, out SHFILEINFO psfi,int cbFileInfo,uint uFlags);
+		[DllImport("shell32.dll",CharSet=CharSet.Auto,EntryPoint="SHGetFileInfo")]
+		static extern IntPtr SHGetFileInfoNative(string pszPath, uint dwFileAttributes, out SHFILEINFO psfi,int cbFileInfo,uint uFlags);
+
+		// Where shell32 is absent (Mono on Linux) there is no type name: 0, as when Windows finds none
+		internal static IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, out SHFILEINFO psfi,int cbFileInfo,uint uFlags)
+		{
+			psfi = new SHFILEINFO();
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				return IntPtr.Zero;
+			return SHGetFileInfoNative(pszPath, dwFileAttributes, out psfi, cbFileInfo, uFlags);
+		}
  
 		[StructLayout(LayoutKind.Sequential, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 			internal struct SHFILEINFO 

@@ -6,6 +6,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard
 	using RalnoVia.ViewScape.Input;
 	using RalnoVia.ViewScape.Services;
 	using RalnoVia.ViewScape.Widgets;
+	using ProgressBar = RalnoVia.ViewScape.Widgets.ProgressBar;
 
 	/// <summary>
 	/// Step 4 of the OBRALIX Setup Wizard.
@@ -496,7 +497,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard
 			_completeIndicator.FadeIn();
 
 			//Enable the buttons.
-			WizardFrame.EnabledButtons = WizardButton.Finish | WizardButton.Exit;
+			WizardFrame.EnabledButtons = WizardButton.Finish;
 		}
 
 		/// <summary>
@@ -524,7 +525,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard
 			UpdateIndicators(_fireflyIndicator,       _fireflyText,       CompletionStatus.Canceled);
 
 			//Enable the buttons.
-			WizardFrame.EnabledButtons = WizardButton.Finish | WizardButton.Exit;
+			WizardFrame.EnabledButtons = WizardButton.Finish;
 		}
 
 		/// <summary>

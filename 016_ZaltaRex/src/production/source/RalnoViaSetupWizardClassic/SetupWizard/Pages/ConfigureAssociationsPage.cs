@@ -127,7 +127,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard
 						IntPtr result = ConfigureAssociationsPage.SHGetFileInfo("file" + _dotExtension,
 							0x80u /* FILE_ATTRIBUTE_NORMAL */,
 							out shfi,
-							Marshal.SizeOf(typeof(SHFILEINFO)),
+							Marshal.SizeOf(typeof(ConfigureAssociationsPage.SHFILEINFO)),
 							0x410u /* SHGFI_TYPENAME | SHGFI_USEFILEATTRIBUTES */);
 						if(result.ToInt32() != 0)
 							_currentTypeName = shfi.szTypeName;
