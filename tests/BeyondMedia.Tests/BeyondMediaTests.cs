@@ -12,30 +12,30 @@ namespace BeyondMedia.Tests
 	/// <summary>Beyond Media started in this process the way its Main does, with the data shipped beside it.</summary>
 	public class BeyondMediaTests
 	{
-		delegate void Step(BMMainForm form, BMMainFrame frame);
+		internal delegate void Step(BMMainForm form, BMMainFrame frame);
 
-		static object Call(Type type, string method)
+		internal static object Call(Type type, string method)
 		{
 			return type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 		}
 
-		static object Field(object target, string name)
+		internal static object Field(object target, string name)
 		{
 			return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 		}
 
-		static void Key(Form form, Keys key)
+		internal static void Key(Form form, Keys key)
 		{
 			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(key) });
 		}
 
-		static string Selected(BaseList list)
+		internal static string Selected(BaseList list)
 		{
 			return ((IMenuItemInfo)list.Items[list.SelectedIndex]).DisplayText;
 		}
 
 		/// <summary>Runs the program's form; each step runs 0.8 s after the previous one, the frame moving and drawing in between.</summary>
-		static void RunBeyondMedia(params Step[] steps)
+		internal static void RunBeyondMedia(params Step[] steps)
 		{
 			Call(typeof(BMMainForm), "InitializeGUIObjects");
 			try

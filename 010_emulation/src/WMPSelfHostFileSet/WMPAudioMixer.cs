@@ -5,6 +5,10 @@ namespace RalnoVia.MCEEmulation
 	public class WMPAudioMixer : IAudioMixer, IDisposable
 	{
 		private WindowsMediaPlayer _player;
+		public WMPAudioMixer(WindowsMediaPlayer player)
+		{
+			this._player = player;
+		}
 		public event WMPAudioMixer.VolumeChangedHandler VolumeChanged;
 		public event WMPAudioMixer.MuteChangedHandler MuteChanged;
 		public event WMPAudioMixer.ChangeMuteHandler ExternalMute;

@@ -172,7 +172,7 @@ namespace RalnoVia.MCEEmulation
 						return (int)RalnoVia.MCEEmulation.PlayState.Buffering;
 					case WMPPlayState.wmppsStopped:
 					case WMPPlayState.wmppsReady:
-						return (int)RalnoVia.MCEEmulation.PlayState.Stop;
+						return (int)RalnoVia.MCEEmulation.PlayState.Stopped;
 					case WMPPlayState.wmppsPaused:
 						return (int)RalnoVia.MCEEmulation.PlayState.Paused;
 					case WMPPlayState.wmppsPlaying:
@@ -182,11 +182,11 @@ namespace RalnoVia.MCEEmulation
 					case WMPPlayState.wmppsReconnecting:
 						return (int)RalnoVia.MCEEmulation.PlayState.Playing;
 					case WMPPlayState.wmppsMediaEnded:
-						return (int)RalnoVia.MCEEmulation.PlayState.Over;
+						return (int)RalnoVia.MCEEmulation.PlayState.Finished;
 					case WMPPlayState.wmppsTransitioning:
-						return (int)RalnoVia.MCEEmulation.PlayState.PlayInitiated;
+						return (int)RalnoVia.MCEEmulation.PlayState.Media_Changed;
 					case WMPPlayState.wmppsUndefined:
-						return (int)RalnoVia.MCEEmulation.PlayState.Stop;
+						return (int)RalnoVia.MCEEmulation.PlayState.Stopped;
 					default:
 						return (int)RalnoVia.MCEEmulation.PlayState.Undefined;
 				}

@@ -6,7 +6,7 @@ using System.Diagnostics;
 using RalnoVia.Commands;
 using RalnoVia.Configuration;
 using RalnoVia.ViewScape;
-using RalnoVia.ViewScape.AppForm;
+using static RalnoVia.ViewScape.Widgets.AppForm;
 using RalnoVia.ViewScape.Input;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;

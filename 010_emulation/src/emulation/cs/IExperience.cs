@@ -1,0 +1,9 @@
+namespace RalnoVia.MCEEmulation
+{
+    /// <summary>
+    /// Media Center's Experience object: the media playing (WMPExperience).
+    /// </summary>
+    public interface IExperience
+    {
+    }
+}
