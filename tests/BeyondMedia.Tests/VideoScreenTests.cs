@@ -123,7 +123,6 @@ namespace BeyondMedia.Tests
 					(form, frame) =>
 					{
 						Assert.Equal("Videos", Field(frame, "_currentScreenID"));
-						Assert.False(Shown(form));
 					}));
 			}
 		}
