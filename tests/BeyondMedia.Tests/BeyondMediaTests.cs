@@ -66,6 +66,8 @@ namespace BeyondMedia.Tests
 					};
 					timer.Start();
 					form.Run();
+					if (form.MainFrame != null)
+						form.MainFrame.Dispose();		// a form disposed without closing leaves its frame on the commands
 					timer.Stop();
 					timer.Dispose();
 					if (failure != null)
