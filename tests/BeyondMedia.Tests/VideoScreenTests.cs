@@ -73,27 +73,13 @@ namespace BeyondMedia.Tests
 			throw new Exception(name + " is not listed: " + names);
 		}
 
-		/// <summary>A silent WAV file (8 kHz mono 16-bit) of that length, whose duration the DirectShow stand-in reads.</summary>
-		static string WriteClip(TestFiles files, string name, int seconds)
-		{
-			string path = Path.Combine(files.Dir, name);
-			int size = 16000 * seconds;
-			using (BinaryWriter w = new BinaryWriter(File.Create(path)))
-			{
-				w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + size); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-				w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
-				w.Write(Encoding.ASCII.GetBytes("data")); w.Write(size); w.Write(new byte[size]);
-			}
-			return path;
-		}
-
 		[Fact]
 		public void VideosFromTheMainMenuPlayAFilePauseSkipToTheEndDialogAndGoBack()
 		{
 			using (TestFiles files = new TestFiles())
 			{
 				Directory.CreateDirectory(Path.Combine(files.Dir, "Movies"));
-				WriteClip(files, "Movies/clip.avi", 10);
+				VideoTests.WriteWav(files, "Movies/clip.avi", 10);
 				VideoPlayer player = null;
 				long paused = 0;
 				RunWithSettings(Directories("VideoDirectories", files.Dir), FromMainMenu(2,
@@ -155,7 +141,7 @@ namespace BeyondMedia.Tests
 			using (TestFiles files = new TestFiles())
 			{
 				// a path the command line reads as a value, not a switch
-				string clip = MakeRelative(WriteClip(files, "clip.avi", 10));
+				string clip = MakeRelative(VideoTests.WriteWav(files, "clip.avi", 10));
 				VideoPlayer player = null;
 				RunBeyondMedia(
 					(form, frame) => HandleCommandLine(form, "-playvideo " + clip),

@@ -98,8 +98,8 @@ namespace BeyondMedia.Tests
 			return null;
 		}
 
-		/// <summary>A silent WAV file (8 kHz mono 16-bit) whose duration TagLib reads.</summary>
-		static string WriteWav(TestFiles files, string name, int seconds)
+		/// <summary>A silent WAV file (8 kHz mono 16-bit) whose duration TagLib and the DirectShow stand-in read.</summary>
+		internal static string WriteWav(TestFiles files, string name, int seconds)
 		{
 			string path = Path.Combine(files.Dir, name);
 			int size = 16000 * seconds;
