@@ -28,9 +28,9 @@ namespace BeyondMedia.Tests
 		{
 			// the skin and sound themes the Firefly documents folder holds
 			foreach (string name in new string[] { "Blue.xml", "Green.xml" })
-				File.WriteAllText(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SkinsDirectory, name), "<FireflySkin/>");
+				Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SkinsDirectory, name), "<FireflySkin/>");
 			foreach (string name in new string[] { "One.xml", "Two.xml" })
-				File.WriteAllText(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SoundsDirectory, name), "<FireflySounds/>");
+				Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SoundsDirectory, name), "<FireflySounds/>");
 			Form host = null;
 			ManualResetEvent ready = new ManualResetEvent(false);
 			Thread ui = new Thread(delegate() { host = FireflyProgram.Start(); ready.Set(); Application.Run(); });
@@ -79,6 +79,14 @@ namespace BeyondMedia.Tests
 		}
 
 		/// <summary>Writes a profile file and waits until Firefly has reloaded it (no change told for 300 ms)</summary>
+		/// <summary>Writes the file, waiting while Firefly still reads it after an earlier change</summary>
+		static void Write(string path, string text)
+		{
+			for (int tries = 0; ; tries++)
+				try { File.WriteAllText(path, text); return; }
+				catch (IOException) when (tries < 20) { Thread.Sleep(100); }
+		}
+
 		static void Profile(string name, string xml)
 		{
 			int told = 0;
@@ -90,9 +98,7 @@ namespace BeyondMedia.Tests
 			FireflyMain.Instance.ProfileChanged += h;
 			try
 			{
-				for (int tries = 0; ; tries++)		// Firefly may still be reading the file after an earlier change
-					try { File.WriteAllText(Path.Combine(Profiles, name), xml); break; }
-					catch (IOException) when (tries < 20) { Thread.Sleep(100); }
+				Write(Path.Combine(Profiles, name), xml);
 				for (int i = 0; i < 200; i++)
 				{
 					Thread.Sleep(50);
