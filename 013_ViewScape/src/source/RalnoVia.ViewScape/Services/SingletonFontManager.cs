@@ -47,6 +47,7 @@ namespace RalnoVia.ViewScape.Services {
                     Font  tempFont = new Font(SingletonSkinLayer.Instance.DefaultFont, 72);
                     float  maxPx    = 0;
                     for (int i = 32; i < 256; i++) {
+                        if (Char.IsControl((char)i)) continue;	// drawn as hex boxes under Mono, taller than any text
                         string temp  = Convert.ToString((char)i, NumberFormatInfo.InvariantInfo);
                         SizeF  tempF = tempGraphic.MeasureString(temp, tempFont);
                         if (tempF.Height > maxPx) maxPx = tempF.Height;
@@ -207,6 +208,7 @@ namespace RalnoVia.ViewScape.Services {
             Font  tempFont =  new Font(SingletonSkinLayer.Instance.DefaultFont, emSize); // Measure the text with this font
             float maxPx    = 0;
             for (int i = 32; i < 256; i++) {
+                if (Char.IsControl((char)i)) continue;	// drawn as hex boxes under Mono, taller than any text
                 string temp  = Convert.ToString((char)i, NumberFormatInfo.InvariantInfo);
                 SizeF  tempF = tempGraphics.MeasureString(temp, tempFont);
                 if (tempF.Height > maxPx) maxPx = tempF.Height;
