@@ -43,6 +43,7 @@ namespace BeyondMedia.Tests
 				using (BMMainForm form = new BMMainForm())
 				{
 					Assert.True(form.CreateGraphicsEnvironment());
+					BMMainFrame shown = (BMMainFrame)form.MainFrame;	// the device's end sets form.MainFrame to null without disposing it
 					Queue pending = new Queue(steps);
 					Exception failure = null;
 					Timer timer = new Timer();
@@ -66,8 +67,7 @@ namespace BeyondMedia.Tests
 					};
 					timer.Start();
 					form.Run();
-					if (form.MainFrame != null)
-						form.MainFrame.Dispose();		// a form disposed without closing leaves its frame on the commands
+					shown.Dispose();		// a form disposed without closing leaves its frame on the commands
 					timer.Stop();
 					timer.Dispose();
 					if (failure != null)

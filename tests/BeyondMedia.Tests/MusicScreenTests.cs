@@ -72,16 +72,13 @@ namespace BeyondMedia.Tests
 			}
 		}
 
-		/// <summary>Runs the program behind the licence gate (its main menu shown); at the end its frame is disposed as closing the program
-		/// does, so that its screens leave the player's and the commands' events.</summary>
+		/// <summary>Runs the program behind the licence gate (its main menu shown).</summary>
 		static void Run(params Step[] steps)
 		{
-			BMMainFrame shown = null;
 			Step[] all = new Step[steps.Length + 1];
-			all[0] = delegate(BMMainForm form, BMMainFrame frame) { shown = frame; Assert.True(frame.ShowDefaultScreen(ScreenDefaultType.MainMenu)); };
+			all[0] = delegate(BMMainForm form, BMMainFrame frame) { Assert.True(frame.ShowDefaultScreen(ScreenDefaultType.MainMenu)); };
 			steps.CopyTo(all, 1);
-			try { BeyondMediaTests.RunBeyondMedia(all); }
-			finally { if (shown != null) shown.Dispose(); }
+			BeyondMediaTests.RunBeyondMedia(all);
 		}
 
 		[Fact]

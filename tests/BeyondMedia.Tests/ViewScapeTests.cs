@@ -220,8 +220,9 @@ namespace BeyondMedia.Tests
 						System.Threading.Thread.Sleep(20);
 					Assert.Equal(30, logo.Width);
 					Assert.False(logo.NotFound);
-					while (!SingletonTextureCache.Instance.Get("drawn", out drawn) && DateTime.Now < until)
+					while (!SingletonTextureCache.Instance.IsCached("drawn") && DateTime.Now < until)	// a Get before that would queue "drawn" as a file name
 						System.Threading.Thread.Sleep(20);
+					Assert.True(SingletonTextureCache.Instance.Get("drawn", out drawn));
 					Assert.Equal(8, drawn.Width);
 				}
 				finally
