@@ -51,8 +51,10 @@ namespace RalnoVia.ViewScape.Widgets
 
 		public override void OnKeyDown(object sender, KeyEventArgs e)
 		{
+			StandardCommands.Application.HideScreenSaver.Fire();		// input wakes the screen and restarts its idle time
 			base.OnKeyDown(sender, e);
-			OnKeyDownInternal(sender, e);
+			if (!(e is SmartKeyEventArgs) || ((SmartKeyEventArgs)e).ContinueProcessing)	// not a key a text entry took
+				OnKeyDownInternal(sender, e);
 		}
 
 		/// <summary>Frame-wide keys, after the focused or modal window had the key.</summary>

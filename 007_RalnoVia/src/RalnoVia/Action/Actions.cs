@@ -125,7 +125,8 @@ namespace RalnoVia.Action
 		{
 			try
 			{
-				ProcessStartInfo info = new ProcessStartInfo(_path);
+				string target = new RalnoVia.Util.ShellShortcut(_path).Path;		// a shell link: start its target
+				ProcessStartInfo info = new ProcessStartInfo(target.Length > 0 ? target : _path);
 				info.UseShellExecute = true;
 				Process.Start(info);
 			}

@@ -341,7 +341,7 @@ namespace RalnoVia.BeyondMedia
 			else if (activatedItem.Text == _PASTEKEY_OPTION)
 			{
 				IDataObject data = Clipboard.GetDataObject();
-				if (!data.GetDataPresent(DataFormats.Text))
+				if (data == null || !data.GetDataPresent(DataFormats.Text))
 				{
 					SingletonSoundCache.Instance.PlaySound(DefaultSoundList.NoMove);
 					return; // nothing totry
