@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using RalnoVia.BeyondMedia;
+using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;
 using Xunit;
 
@@ -90,9 +91,18 @@ namespace BeyondMedia.Tests
 				{
 					Assert.Equal("UpdateScreen", Field(frame, "_currentScreenID"));
 					gate = (UpdateScreen)Field(frame, "_currentScreen");
+					gate.OptionList.SelectedIndex = 2;		// Paste my product key, from an empty clipboard: the no-move sound
+					Key(form, Keys.Return);
+					Assert.False(gate.ProductKeyEntry.Visible);
 					gate.OptionList.SelectedIndex = 3;		// Enter my product key
 					Key(form, Keys.Return);
 					Assert.True(gate.ProductKeyEntry.Visible);
+					int volume = SingletonSoundCache.Instance.Volume;
+					bool muted = SingletonSoundCache.Instance.MuteSoundEffects;
+					Key(form, Keys.Q);						// typed into the entry, not the frame's hot keys (mute effects, volume down)
+					Key(form, Keys.OemMinus);
+					Assert.Equal(muted, SingletonSoundCache.Instance.MuteSoundEffects);
+					Assert.Equal(volume, SingletonSoundCache.Instance.Volume);
 					gate.ProductKeyEntry.Text = "ABCDE-FGHIJ";
 					Key(form, Keys.Return);					// the entry's Done key
 				},
@@ -105,6 +115,35 @@ namespace BeyondMedia.Tests
 					Key(form, Keys.Return);
 				});
 			Assert.True(closed, "Not now closes Beyond Media");
+		}
+
+		[Fact]
+		public void AKeyHidesTheScreenSaverAndRestartsItsIdleTime()
+		{
+			string settings = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "BeyondMediaSettings.xml"), saved = File.ReadAllText(settings);
+			ScreenSaver saver = new ScreenSaver();
+			try
+			{
+				RunBeyondMedia(
+					delegate(BMMainForm form, BMMainFrame frame)
+					{
+						Assert.True(frame.ShowDefaultScreen(ScreenDefaultType.MainMenu));
+						((RalnoVia.Serialization.IAddChild)frame).AddChild(saver);		// as MainFrame.xml's ScreenSaver element
+						SingletonConfig.Instance.SetProperty("ScreenSaverMs", "1");
+					},
+					delegate(BMMainForm form, BMMainFrame frame)
+					{
+						Assert.True(saver.Visible);
+						SingletonConfig.Instance.SetProperty("ScreenSaverMs", "2000");
+						Key(form, Keys.ShiftKey);
+					},
+					delegate(BMMainForm form, BMMainFrame frame) { Assert.False(saver.Visible); });		// faded out, idle for less than 2 s
+			}
+			finally
+			{
+				File.WriteAllText(settings, saved);
+				SingletonConfig.Instance.AddProperties(settings);
+			}
 		}
 
 		[Fact]

@@ -183,11 +183,12 @@ namespace BeyondMedia.Tests
 		}
 
 		[Fact]
-		public void AddToMainMenuPutsAShortcutThatTheMainMenuShows()
+		public void AddToMainMenuPutsAShortcutThatTheMainMenuShowsAndStarts()
 		{
 			using (TestFiles files = new TestFiles())
 			{
-				string notes = files.Write("Notes.txt", "notes");
+				string notes = files.Write("Notes.sh", "#!/bin/sh\ntouch \"$0.started\"\n");
+				Process.Start("chmod", "+x \"" + notes + "\"").WaitForExit();
 				string link = Path.Combine(Apps.BeyondMedia.ShortcutsDirectory, "Notes.lnk");
 				string site = Path.Combine(Apps.BeyondMedia.ShortcutsDirectory, "Site.url");
 				try
@@ -204,7 +205,12 @@ namespace BeyondMedia.Tests
 								labels.Add(item.DisplayText);
 							Assert.Contains("Notes", labels);
 							Assert.Contains("Site", labels);
-						});
+							CenteredMenu menu = ((MainMenuScreen)BeyondMediaTests.Field(frame, "_currentScreen")).MainMenu;
+							while (BeyondMediaTests.Selected(menu) != "Notes")
+								BeyondMediaTests.Key(form, Keys.Down);
+							BeyondMediaTests.Key(form, Keys.Return);		// starts the link's target
+						},
+						delegate(BMMainForm form, BMMainFrame frame) { Assert.True(File.Exists(notes + ".started")); });
 				}
 				finally
 				{
