@@ -471,7 +471,8 @@ namespace RalnoVia.ViewScape.Services
 
 		private DirectorySearchInfo SearchDirectory(DirectoryInfo directoryInfo, int level)
 		{
-			if (!ShouldSearchDirectory(directoryInfo))
+			// a folder link inside a searched folder (a symlink on Linux, where /proc's lead back up the tree) is searched where it points
+			if (!ShouldSearchDirectory(directoryInfo) || (level > 0 && IsSet(directoryInfo.Attributes, FileAttributes.ReparsePoint)))
 				return ReportNonSearchedDirectory(level);
 
 			string name = directoryInfo.FullName;

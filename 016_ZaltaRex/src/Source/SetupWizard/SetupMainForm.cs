@@ -480,6 +480,8 @@ namespace RalnoVia.BeyondMedia.SetupWizard
 
 		void OnClosed(object sender, EventArgs args)
 		{
+			SingletonMediaSearcher.Instance.Initialize(null);		// a search still running reports to no closed window, and stops
+			SingletonMediaSearcher.Instance.Cancel();
 		}
 
 		void OnApplicationExit(object sender, CommandExecuteArgs e)

@@ -165,6 +165,8 @@ namespace RalnoVia.BeyondMedia.SetupWizard {
 					return;
 				ShowConfirmSearchCancel();
 				e.Handled = true;
+				if (e is SmartKeyEventArgs)
+					((SmartKeyEventArgs)e).ContinueProcessing = false;	// asked here: Wizard.Cancel's binding would ask too
 				return;
 			}
 

@@ -452,6 +452,8 @@ namespace RalnoVia.BeyondMedia.SetupWizard
 			{
 				CancelAutoConfig(this, System.EventArgs.Empty);
 				e.Handled = true;
+				if (e is SmartKeyEventArgs)
+					((SmartKeyEventArgs)e).ContinueProcessing = false;	// asked here: Wizard.Cancel's binding would ask too
 				return;
 			}
 
