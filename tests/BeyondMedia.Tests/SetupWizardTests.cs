@@ -82,7 +82,8 @@ namespace BeyondMedia.Tests
 			Cursor.Position = System.Drawing.Point.Empty;		// the X pointer off the lists: the steps use the keys
 			MediaSearcher searcher = SingletonMediaSearcher.Instance;
 			searcher.SearchDirectories.Clear();
-			searcher.SearchDirectories.Add(searchDir);
+			if (searchDir != null)
+				searcher.SearchDirectories.Add(searchDir);
 			try
 			{
 				using (SetupMainForm form = new SetupMainForm())
@@ -113,6 +114,7 @@ namespace BeyondMedia.Tests
 						catch (Exception e)
 						{
 							failure = e;
+							searcher.Initialize(null);		// a search still running reports to no disposed form
 							form.Dispose();
 						}
 						if (form.IsDisposed || failure != null)
@@ -336,6 +338,31 @@ namespace BeyondMedia.Tests
 					Apps.Shared.DissociateFileType(".avi");
 				}
 			}
+		}
+
+		/// <summary>With no search folders the search walks the whole file system (on Linux "/", whose /proc links lead back up
+		/// the tree) and ends; Escape while it runs asks about the search alone, not about quitting too.</summary>
+		[Fact]
+		public void TheSearchWithNoFoldersEndsAndEscapeAsksOnce()
+		{
+			RunWizard(null,
+				delegate(SetupMainForm form, WizardFrame wizard) { Key(form, Keys.Return); return true; },	// No; on to the search
+				delegate(SetupMainForm form, WizardFrame wizard)
+				{
+					Assert.True(SingletonMediaSearcher.Instance.IsSearchRunning);
+					Key(form, Keys.Escape);
+					Assert.True(((SearchDirectoriesPage)wizard.CurrentPage).ConfirmSearchCancel.Visible, "asks to stop searching");
+					Assert.False(wizard.CancelConfirmDialog.Visible, "does not also ask to quit");
+					Key(form, Keys.Escape);							// goes on searching
+					return true;
+				},
+				delegate(SetupMainForm form, WizardFrame wizard)
+				{
+					if (SingletonMediaSearcher.Instance.IsSearchRunning)
+						return false;
+					Assert.Equal("Search complete", ((SearchDirectoriesPage)wizard.CurrentPage).Status.Text);
+					return true;
+				});
 		}
 
 		[Fact]
