@@ -65,9 +65,9 @@ namespace BeyondMedia.Tests
 			{
 				RunBeyondMedia(delegate(BMMainForm form, BMMainFrame frame)
 				{
-					Assert.Equal(new object[] { "Weather" }, SettingsMenu().ToArray());
+					Assert.Equal(new object[] { "Weather", "Caller ID" }, SettingsMenu().ToArray());
 					Registry.LocalMachine.CreateSubKey(FireflyKey).Close();
-					Assert.Equal(new object[] { "Weather", "Firefly" }, SettingsMenu().ToArray());
+					Assert.Equal(new object[] { "Weather", "Firefly", "Caller ID" }, SettingsMenu().ToArray());
 				});
 			}
 			finally
@@ -192,8 +192,12 @@ namespace BeyondMedia.Tests
 			});
 			steps.Add((Step)delegate(BMMainForm form, BMMainFrame frame)
 			{
-				SettingsMainMenuScreen.ShowOptions.Fire(new RalnoVia.Commands.CommandExecuteArgs("CallerID"));	// the plug-in's option list
+				TextList menu = ((SettingsMainMenuScreen)Field(frame, "_currentScreen")).MainMenu;
+				while (SelectedText(menu) != "Caller ID" && menu.SelectedIndex < menu.Items.Count - 1)
+					Key(form, Keys.Down);
+				Key(form, Keys.Return);							// the plug-in's settings item opens its option list
 				OptionList list = Array.Find(SingletonPluginRepository.Instance.GetSettingsOptionLists(), l => l.ID == "CallerID");
+				Assert.True(list.Visible);
 				modem = (OptionListItem)list.Items[0];
 				Assert.Equal("Modem", modem.Text);
 				Assert.Equal(3, modem.Selector.Count);
