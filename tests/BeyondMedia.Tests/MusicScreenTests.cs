@@ -254,7 +254,8 @@ namespace BeyondMedia.Tests
 						Assert.Equal("FFWD", hud.CurrentState.Text);
 						Key(form, Keys.OemSemicolon);							// rewind
 						Assert.Equal("RWND", hud.CurrentState.Text);
-						Key(form, Keys.P, Keys.R);								// play, shuffle
+						Key(form, Keys.P);										// play
+						Options(form, frame, "Shuffle");
 						Assert.True(player.Shuffle);
 						bool saved;
 						Assert.True(SingletonConfig.Instance.GetPropertyAsBool("ShuffleState", out saved) && saved);
@@ -293,10 +294,11 @@ namespace BeyondMedia.Tests
 
 		static void Options(BMMainForm form, BMMainFrame frame, string item)
 		{
-			RalnoVia.Commands.StandardCommands.Application.ToggleOptionsCommand.Fire();		// the right mouse button
+			Key(form, Keys.Apps);												// the menu key (InputBindings.xml)
 			GenericList options = frame.OptionsMenu.List;
 			Assert.True(frame.OptionsMenu.Visible);
-			while (((TextListItem)options.Items[options.SelectedIndex]).Text != item) Key(form, Keys.Down);
+			for (int i = 0; i < options.Items.Count && ((TextListItem)options.Items[options.SelectedIndex]).Text != item; i++) Key(form, Keys.Down);
+			Assert.Equal(item, ((TextListItem)options.Items[options.SelectedIndex]).Text);
 			Key(form, Keys.Return);
 		}
 
