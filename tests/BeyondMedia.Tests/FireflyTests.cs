@@ -264,6 +264,7 @@ namespace BeyondMedia.Tests
 				Press(FireflyButton.Firefly);
 				Ui(delegate { shown = Host.Visible; });
 				Assert.False(shown);
+				Assert.Equal("Option performed Default: Help", Press(FireflyButton.Option));		// the hidden window is not the foreground one
 			}
 			finally
 			{

@@ -109,7 +109,7 @@ namespace RalnoVia.Util.Helpers {
 				foreach (Form open in OpenForms())
 					if (open.ContainsFocus)
 						f = open;
-			return (f != null && f.IsHandleCreated) ? f.Handle : IntPtr.Zero;
+			return (f != null && f.Visible && f.IsHandleCreated) ? f.Handle : IntPtr.Zero;		// a hidden form is not in front
 		}
 
 		public static IntPtr GetDesktopWindow() {

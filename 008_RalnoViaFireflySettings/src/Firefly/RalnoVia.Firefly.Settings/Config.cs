@@ -205,8 +205,7 @@ namespace RalnoVia.Firefly.Settings
 			{
 				try 
 				{
-					RegistryKey rk = Registry.LocalMachine.OpenSubKey(m_sRunKey); 
-					string sVal = rk.GetValue(m_sRunKeyName) as String;
+					string sVal = Registry.GetValue(Registry.LocalMachine.Name + "\\" + m_sRunKey, m_sRunKeyName, null) as String;
 					if (sVal == null) 
 					{ 
 						return false; 
@@ -223,10 +222,10 @@ namespace RalnoVia.Firefly.Settings
 			{
 				try 
 				{
-					RegistryKey rk = Registry.LocalMachine.OpenSubKey(m_sRunKey, true); 
+					RegistryKey rk = Registry.LocalMachine.CreateSubKey(m_sRunKey); 
 					if (value) 
 					{
-						rk.SetValue(m_sRunKeyName, Application.StartupPath + "\\Firefly.exe");
+						rk.SetValue(m_sRunKeyName, Path.Combine(Application.StartupPath, "Firefly.exe"));
 					} 
 					else 
 					{
@@ -530,7 +529,7 @@ namespace RalnoVia.Firefly.Settings
 			AddUIWatchers();
 
 			FileSystemWatcher cProfiles			= new FileSystemWatcher();
-			cProfiles.Path							= Apps.Firefly.FireflyProfilesDirectory;
+			cProfiles.Path							= Helpers.hApp.Installed("Profiles");
 			cProfiles.Filter						= "*"  +Shared._profileExtension;
 			cProfiles.IncludeSubdirectories			= false;
 			cProfiles.Created						+= OnProfiles;
@@ -614,7 +613,10 @@ namespace RalnoVia.Firefly.Settings
 		{
 			try
 			{
-				LoadHelper(new DirectoryInfo(Helpers.hApp.SkinsDirectory),m_alSkins, "FireflySkin");
+				lock(m_alSkins)		// two watcher events at once must not fill the list together
+				{
+					LoadHelper(new DirectoryInfo(Helpers.hApp.SkinsDirectory),m_alSkins, "FireflySkin");
+				}
 			}
 			catch(Exception e)
 			{
@@ -626,7 +628,10 @@ namespace RalnoVia.Firefly.Settings
 		{
 			try
 			{
-				LoadHelper(new DirectoryInfo(Helpers.hApp.SoundsDirectory),m_alSounds,"FireflySounds" );
+				lock(m_alSounds)		// two watcher events at once must not fill the list together
+				{
+					LoadHelper(new DirectoryInfo(Helpers.hApp.SoundsDirectory),m_alSounds,"FireflySounds" );
+				}
 			}
 			catch(Exception e)
 			{
@@ -897,8 +902,8 @@ namespace RalnoVia.Firefly.Settings
 				new object[] { m_uiMouseRate, m_uiMouseAccelerationDelta },
 				new string[] { "Rate", "Acceleration" } );
 
-			bError							= bError || AddElement(xdFireflyDocument, xeSettings, "Skin", Skins[m_iCurrentSkin], "Current");
-			bError							= bError || AddElement(xdFireflyDocument, xeSettings, "Sound", Sounds[m_iCurrentSound], "Current");
+			bError							= bError || AddElement(xdFireflyDocument, xeSettings, "Skin", Skins[m_iCurrentSkin].Name, "Current");
+			bError							= bError || AddElement(xdFireflyDocument, xeSettings, "Sound", Sounds[m_iCurrentSound].Name, "Current");
 			bError							= bError || AddElement(xdFireflyDocument, xeSettings, "Channel", m_uiChannel, "Current");
 
 			bError							= bError || AddElement(xdFireflyDocument, xeSettings, "Setup", m_bSetupCompleted, "Completed");

@@ -46,8 +46,7 @@ namespace RalnoVia.Firefly.Util
 				{
 					if(sSkinsDir == null)
 					{
-						sSkinsDir = Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Skins");
-						Directory.CreateDirectory(sSkinsDir);
+						sSkinsDir = Installed("Skins");
 					}
 					return sSkinsDir;
 				}
@@ -60,11 +59,30 @@ namespace RalnoVia.Firefly.Util
 				{
 					if(sSoundsDir == null)
 					{
-						sSoundsDir = Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Sounds");
-						Directory.CreateDirectory(sSoundsDir);
+						sSoundsDir = Installed("Sounds");
 					}
 					return sSoundsDir;
 				}
+			}
+
+			/// <summary>The Firefly documents folder of that name, holding what the installer puts there: the files shipped
+			/// beside the program in Firefly/&lt;name&gt; (the default skin, sound theme and Global profile) that it lacks</summary>
+			public static string Installed(string sName)
+			{
+				string sDir = Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, sName);
+				string sShipped = Path.Combine(Path.GetDirectoryName(typeof(hApp).Assembly.Location), Path.Combine("Firefly", sName));
+				Directory.CreateDirectory(sDir);
+				if(Directory.Exists(sShipped))
+				{
+					foreach(string sFile in Directory.GetFiles(sShipped))
+					{
+						if(!File.Exists(Path.Combine(sDir, Path.GetFileName(sFile))))
+						{
+							File.Copy(sFile, Path.Combine(sDir, Path.GetFileName(sFile)));
+						}
+					}
+				}
+				return sDir;
 			}
 
 			private static string sPluginsDir = null;
