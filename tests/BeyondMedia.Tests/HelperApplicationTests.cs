@@ -340,6 +340,33 @@ namespace BeyondMedia.Tests
 		}
 
 		[Fact]
+		public void ARegisterPathWrittenWithABackslashIsFound()
+		{
+			string installed = Path.Combine(Apps.BeyondMedia.PluginsDirectory, "Tool");
+			string copied = Path.Combine(Apps.BeyondMedia.InstallDirectory, "tool.txt");
+			using (TestFiles files = new TestFiles())
+			{
+				files.Write("manifest.xml", Manifest("Tool", "Tool", "1.0").Replace("</Package>", "<Register>files\\tool.txt</Register></Package>"));
+				Directory.CreateDirectory(Path.Combine(files.Dir, "files"));
+				files.Write("files/tool.txt", "tool");
+				string package = Pack(Path.Combine(files.Dir, "tool.bmplugin"), files.Dir, "manifest.xml", "files/tool.txt");
+				try
+				{
+					RunHelper(new string[] { "/installplugin", package },
+						delegate { ((BaseInstallerForm)Open("PluginInstallerForm")).InstallButton.PerformClick(); });
+					Assert.Equal("tool", File.ReadAllText(copied));
+					Assert.True(File.Exists(Path.Combine(installed, "files", "tool.txt")));
+				}
+				finally
+				{
+					if (Directory.Exists(installed))
+						Directory.Delete(installed, true);
+					File.Delete(copied);
+				}
+			}
+		}
+
+		[Fact]
 		public void InstallSkinInstallsASkinThatTheSkinChooserLists()
 		{
 			string skins = Apps.BeyondMedia.SkinsDirectory;

@@ -176,7 +176,7 @@ namespace RalnoVia.BeyondMedia.HelperApp
 					throw new ApplicationException("Unknown registration action specified: " + str);
 				}
 			}
-			string path = Path.Combine(installPath, element.InnerText);
+			string path = Path.Combine(installPath, element.InnerText.Replace('\\', Path.DirectorySeparatorChar));
 			if (!IsWithinDirectory(installPath, path))
 				throw new ApplicationException("Invalid file path specified: " + element.InnerText);
 			if (!File.Exists(path))
