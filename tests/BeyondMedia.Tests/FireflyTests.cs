@@ -26,11 +26,9 @@ namespace BeyondMedia.Tests
 
 		static Form StartFirefly()
 		{
-			// the skin and sound themes the Firefly documents folder holds
-			foreach (string name in new string[] { "Blue.xml", "Green.xml" })
-				Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SkinsDirectory, name), "<FireflySkin/>");
-			foreach (string name in new string[] { "One.xml", "Two.xml" })
-				Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SoundsDirectory, name), "<FireflySounds/>");
+			// a skin and sound theme of the user's beside the default ones
+			Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SkinsDirectory, "Green.xml"), "<FireflySkin/>");
+			Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SoundsDirectory, "One.xml"), "<FireflySounds/>");
 			Form host = null;
 			ManualResetEvent ready = new ManualResetEvent(false);
 			Thread ui = new Thread(delegate() { host = FireflyProgram.Start(); ready.Set(); Application.Run(); });
@@ -379,7 +377,7 @@ namespace BeyondMedia.Tests
 					Thread.Sleep(50);
 				Assert.False(config.RunTutorial);
 				Assert.Equal(1, config.CurrentSkin);
-				Assert.Equal(0, config.CurrentSound);
+				Assert.Equal("Beyond Media.xml", config.Sounds[config.CurrentSound].Name);
 				Assert.True(config.DisplayOSD);
 				Assert.True(config.ShowBrowseFiles);
 			}

@@ -80,14 +80,12 @@ namespace BeyondMedia.Tests
 		public void FireflySettingsChangesOsdRemoteChannelAndAButtonAndSavesThemForFirefly()
 		{
 			FireflyConfig config = FireflyConfig.Instance;
-			// what a Firefly installation holds: a skin and sound theme, a program shortcut, the Global profile
-			File.WriteAllText(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SkinsDirectory, "Blue.xml"), "<FireflySkin/>");
-			File.WriteAllText(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SoundsDirectory, "One.xml"), "<FireflySounds/>");
+			// a program shortcut and a mapping of the Global profile
 			string notes = Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.ShortcutsDirectory, "Notes.url");
 			File.WriteAllText(notes, "[InternetShortcut]\nURL=file:///notes\n");
 			File.WriteAllText(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"><Actions Button=\"Video\" Description=\"Beyond Video\">"
 				+ "<LaunchAction ActivationState=\"Down\" Program=\"C:\\Beyond Media\\QuataVio.exe\" Arguments=\"-startscreen video\"/></Actions></Profile>");
-			Wait(() => config.Skins.Length > 0 && config.Sounds.Length > 0 && Array.Exists(config.Programs, p => p.Name == "Notes.url"));
+			Wait(() => Array.Exists(config.Programs, p => p.Name == "Notes.url"));
 			Registry.LocalMachine.CreateSubKey(FireflyKey).Close();
 			OptionList settings = null;
 			try
@@ -119,6 +117,9 @@ namespace BeyondMedia.Tests
 						Key(form, Keys.Return);						// OK on the pairing instructions (the plug-in's InputBindings.xml)
 						Assert.True(settings.Visible);
 						Assert.Equal("FireflySettings", SingletonInputManager.Instance.CurrentContext);
+						Assert.Equal("Startup With Windows", SelectedText(settings));
+						Key(form, Keys.Left);						// on
+						Assert.True(config.StartupWithWindows);
 						while (SelectedText(settings) != "Video Button" && settings.SelectedIndex < settings.Items.Count - 1)
 							Key(form, Keys.Down);
 						OptionListItem video = (OptionListItem)settings.Items[settings.SelectedIndex];
@@ -135,6 +136,7 @@ namespace BeyondMedia.Tests
 				firefly.Load(Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Firefly.xml"));
 				Assert.Equal("1", firefly.SelectSingleNode("/Settings/Channel/@Current").Value);
 				Assert.Equal("False", firefly.SelectSingleNode("/Settings/OSD/@Display").Value);
+				Assert.Equal("Blue.xml", firefly.SelectSingleNode("/Settings/Skin/@Current").Value);
 				XmlDocument global = new XmlDocument();
 				global.Load(Path.Combine(Profiles, "Global.xml"));
 				XmlElement actions = (XmlElement)global.SelectSingleNode("/Profile/Actions[@Button='Video']");
@@ -146,6 +148,7 @@ namespace BeyondMedia.Tests
 				Registry.LocalMachine.DeleteSubKeyTree(FireflyKey, false);
 				config.DisplayOSD = true;
 				config.Channel = 0;
+				config.StartupWithWindows = false;
 				File.WriteAllText(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"/>");
 				File.Delete(notes);
 			}
