@@ -78,7 +78,7 @@ namespace BeyondMedia.Tests
 
 		/// <summary>Writes a profile file and waits until Firefly has reloaded it (no change told for 300 ms)</summary>
 		/// <summary>Writes the file, waiting while Firefly still reads it after an earlier change</summary>
-		static void Write(string path, string text)
+		internal static void Write(string path, string text)
 		{
 			for (int tries = 0; ; tries++)
 				try { File.WriteAllText(path, text); return; }
@@ -372,7 +372,7 @@ namespace BeyondMedia.Tests
 			config.ShowBrowseFiles = true;
 			try
 			{
-				File.WriteAllText(Path.Combine(docs, "Firefly.xml"), "<Settings><Skin Current=\"" + skin + "\"/><Sound Current=\"None.xml\"/><RunTutorial Run=\"False\"/></Settings>");
+				Write(Path.Combine(docs, "Firefly.xml"), "<Settings><Skin Current=\"" + skin + "\"/><Sound Current=\"None.xml\"/><RunTutorial Run=\"False\"/></Settings>");
 				for (int i = 0; i < 200 && config.RunTutorial; i++)
 					Thread.Sleep(50);
 				Assert.False(config.RunTutorial);

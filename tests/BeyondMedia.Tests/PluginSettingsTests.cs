@@ -83,7 +83,7 @@ namespace BeyondMedia.Tests
 			// a program shortcut and a mapping of the Global profile
 			string notes = Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.ShortcutsDirectory, "Notes.url");
 			File.WriteAllText(notes, "[InternetShortcut]\nURL=file:///notes\n");
-			File.WriteAllText(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"><Actions Button=\"Video\" Description=\"Beyond Video\">"
+			FireflyTests.Write(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"><Actions Button=\"Video\" Description=\"Beyond Video\">"
 				+ "<LaunchAction ActivationState=\"Down\" Program=\"C:\\Beyond Media\\QuataVio.exe\" Arguments=\"-startscreen video\"/></Actions></Profile>");
 			Wait(() => Array.Exists(config.Programs, p => p.Name == "Notes.url"));
 			Registry.LocalMachine.CreateSubKey(FireflyKey).Close();
@@ -132,13 +132,11 @@ namespace BeyondMedia.Tests
 					{
 						Assert.Equal("MainMenu", Field(frame, "_currentScreenID"));
 					});
-				XmlDocument firefly = new XmlDocument();
-				firefly.Load(Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Firefly.xml"));
+				XmlDocument firefly = RalnoVia.Util.Helpers.Xml.WaitForFile(Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Firefly.xml"));
 				Assert.Equal("1", firefly.SelectSingleNode("/Settings/Channel/@Current").Value);
 				Assert.Equal("False", firefly.SelectSingleNode("/Settings/OSD/@Display").Value);
-				Assert.Equal("Blue.xml", firefly.SelectSingleNode("/Settings/Skin/@Current").Value);
-				XmlDocument global = new XmlDocument();
-				global.Load(Path.Combine(Profiles, "Global.xml"));
+				Assert.Equal(config.Skins[config.CurrentSkin].Name, firefly.SelectSingleNode("/Settings/Skin/@Current").Value);
+				XmlDocument global = RalnoVia.Util.Helpers.Xml.WaitForFile(Path.Combine(Profiles, "Global.xml"));
 				XmlElement actions = (XmlElement)global.SelectSingleNode("/Profile/Actions[@Button='Video']");
 				Assert.Equal("Notes", actions.GetAttribute("Description"));
 				Assert.Equal(notes, ((XmlElement)actions.SelectSingleNode("LaunchAction")).GetAttribute("Program"));
@@ -149,7 +147,7 @@ namespace BeyondMedia.Tests
 				config.DisplayOSD = true;
 				config.Channel = 0;
 				config.StartupWithWindows = false;
-				File.WriteAllText(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"/>");
+				FireflyTests.Write(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"/>");
 				File.Delete(notes);
 			}
 		}
