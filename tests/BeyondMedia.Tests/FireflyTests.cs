@@ -26,11 +26,9 @@ namespace BeyondMedia.Tests
 
 		static Form StartFirefly()
 		{
-			// the skin and sound themes the Firefly documents folder holds
-			foreach (string name in new string[] { "Blue.xml", "Green.xml" })
-				Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SkinsDirectory, name), "<FireflySkin/>");
-			foreach (string name in new string[] { "One.xml", "Two.xml" })
-				Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SoundsDirectory, name), "<FireflySounds/>");
+			// a skin and sound theme of the user's beside the default ones
+			Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SkinsDirectory, "Green.xml"), "<FireflySkin/>");
+			Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SoundsDirectory, "One.xml"), "<FireflySounds/>");
 			Form host = null;
 			ManualResetEvent ready = new ManualResetEvent(false);
 			Thread ui = new Thread(delegate() { host = FireflyProgram.Start(); ready.Set(); Application.Run(); });
@@ -80,7 +78,7 @@ namespace BeyondMedia.Tests
 
 		/// <summary>Writes a profile file and waits until Firefly has reloaded it (no change told for 300 ms)</summary>
 		/// <summary>Writes the file, waiting while Firefly still reads it after an earlier change</summary>
-		static void Write(string path, string text)
+		internal static void Write(string path, string text)
 		{
 			for (int tries = 0; ; tries++)
 				try { File.WriteAllText(path, text); return; }
@@ -264,6 +262,7 @@ namespace BeyondMedia.Tests
 				Press(FireflyButton.Firefly);
 				Ui(delegate { shown = Host.Visible; });
 				Assert.False(shown);
+				Assert.Equal("Option performed Default: Help", Press(FireflyButton.Option));		// the hidden window is not the foreground one
 			}
 			finally
 			{
@@ -373,12 +372,12 @@ namespace BeyondMedia.Tests
 			config.ShowBrowseFiles = true;
 			try
 			{
-				File.WriteAllText(Path.Combine(docs, "Firefly.xml"), "<Settings><Skin Current=\"" + skin + "\"/><Sound Current=\"None.xml\"/><RunTutorial Run=\"False\"/></Settings>");
+				Write(Path.Combine(docs, "Firefly.xml"), "<Settings><Skin Current=\"" + skin + "\"/><Sound Current=\"None.xml\"/><RunTutorial Run=\"False\"/></Settings>");
 				for (int i = 0; i < 200 && config.RunTutorial; i++)
 					Thread.Sleep(50);
 				Assert.False(config.RunTutorial);
 				Assert.Equal(1, config.CurrentSkin);
-				Assert.Equal(0, config.CurrentSound);
+				Assert.Equal("Beyond Media.xml", config.Sounds[config.CurrentSound].Name);
 				Assert.True(config.DisplayOSD);
 				Assert.True(config.ShowBrowseFiles);
 			}

@@ -80,14 +80,12 @@ namespace BeyondMedia.Tests
 		public void FireflySettingsChangesOsdRemoteChannelAndAButtonAndSavesThemForFirefly()
 		{
 			FireflyConfig config = FireflyConfig.Instance;
-			// what a Firefly installation holds: a skin and sound theme, a program shortcut, the Global profile
-			File.WriteAllText(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SkinsDirectory, "Blue.xml"), "<FireflySkin/>");
-			File.WriteAllText(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SoundsDirectory, "One.xml"), "<FireflySounds/>");
+			// a program shortcut and a mapping of the Global profile
 			string notes = Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.ShortcutsDirectory, "Notes.url");
 			File.WriteAllText(notes, "[InternetShortcut]\nURL=file:///notes\n");
-			File.WriteAllText(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"><Actions Button=\"Video\" Description=\"Beyond Video\">"
+			FireflyTests.Write(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"><Actions Button=\"Video\" Description=\"Beyond Video\">"
 				+ "<LaunchAction ActivationState=\"Down\" Program=\"C:\\Beyond Media\\QuataVio.exe\" Arguments=\"-startscreen video\"/></Actions></Profile>");
-			Wait(() => config.Skins.Length > 0 && config.Sounds.Length > 0 && Array.Exists(config.Programs, p => p.Name == "Notes.url"));
+			Wait(() => Array.Exists(config.Programs, p => p.Name == "Notes.url"));
 			Registry.LocalMachine.CreateSubKey(FireflyKey).Close();
 			OptionList settings = null;
 			try
@@ -119,6 +117,9 @@ namespace BeyondMedia.Tests
 						Key(form, Keys.Return);						// OK on the pairing instructions (the plug-in's InputBindings.xml)
 						Assert.True(settings.Visible);
 						Assert.Equal("FireflySettings", SingletonInputManager.Instance.CurrentContext);
+						Assert.Equal("Startup With Windows", SelectedText(settings));
+						Key(form, Keys.Left);						// on
+						Assert.True(config.StartupWithWindows);
 						while (SelectedText(settings) != "Video Button" && settings.SelectedIndex < settings.Items.Count - 1)
 							Key(form, Keys.Down);
 						OptionListItem video = (OptionListItem)settings.Items[settings.SelectedIndex];
@@ -131,12 +132,11 @@ namespace BeyondMedia.Tests
 					{
 						Assert.Equal("MainMenu", Field(frame, "_currentScreenID"));
 					});
-				XmlDocument firefly = new XmlDocument();
-				firefly.Load(Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Firefly.xml"));
+				XmlDocument firefly = RalnoVia.Util.Helpers.Xml.WaitForFile(Path.Combine(RalnoVia.Apps.Firefly.FireflyDocumentsDirectory, "Firefly.xml"));
 				Assert.Equal("1", firefly.SelectSingleNode("/Settings/Channel/@Current").Value);
 				Assert.Equal("False", firefly.SelectSingleNode("/Settings/OSD/@Display").Value);
-				XmlDocument global = new XmlDocument();
-				global.Load(Path.Combine(Profiles, "Global.xml"));
+				Assert.Equal(config.Skins[config.CurrentSkin].Name, firefly.SelectSingleNode("/Settings/Skin/@Current").Value);
+				XmlDocument global = RalnoVia.Util.Helpers.Xml.WaitForFile(Path.Combine(Profiles, "Global.xml"));
 				XmlElement actions = (XmlElement)global.SelectSingleNode("/Profile/Actions[@Button='Video']");
 				Assert.Equal("Notes", actions.GetAttribute("Description"));
 				Assert.Equal(notes, ((XmlElement)actions.SelectSingleNode("LaunchAction")).GetAttribute("Program"));
@@ -146,7 +146,8 @@ namespace BeyondMedia.Tests
 				Registry.LocalMachine.DeleteSubKeyTree(FireflyKey, false);
 				config.DisplayOSD = true;
 				config.Channel = 0;
-				File.WriteAllText(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"/>");
+				config.StartupWithWindows = false;
+				FireflyTests.Write(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"/>");
 				File.Delete(notes);
 			}
 		}
