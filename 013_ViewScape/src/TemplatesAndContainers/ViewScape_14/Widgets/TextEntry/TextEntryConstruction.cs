@@ -17,7 +17,7 @@ namespace RalnoVia.ViewScape.Widgets
 			_focusTextColor = Color.White;
 			_nonFocusTextColor = Color.White;
 			_paddingPercent = 0.02f;
-			_textBoxHeightPercent = 0.2f;
+			_textBoxHeightPercent = 0.12f;
 			_currentKeyItemRow = -1;
 			_currentKeyItemColumn = -1;
 			if (GetType() == typeof(TextEntry))
