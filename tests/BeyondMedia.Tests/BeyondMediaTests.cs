@@ -140,6 +140,8 @@ namespace BeyondMedia.Tests
 				delegate(BMMainForm form, BMMainFrame frame)
 				{
 					Assert.True(frame.ExitConfirmation.Visible);
+					Assert.True(frame.ExitConfirmation.MessageBox.Bounds.Height > 0, "the question is laid out with a height");
+					Assert.Equal(3, frame.ExitConfirmation.VisibleItems);		// its three choices fit the box
 					Key(form, Keys.Up);						// from No
 					Key(form, Keys.Up);
 					Key(form, Keys.Return);					// Yes

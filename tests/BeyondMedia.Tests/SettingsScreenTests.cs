@@ -109,6 +109,40 @@ namespace BeyondMedia.Tests
 				delegate(BMMainForm form, BMMainFrame frame) { Assert.True(general.Visible); });		// back to the last option list shown
 		}
 
+		[Fact]
+		public void ASkinChosenInSettingsAppliesAtOnce()
+		{
+			string skins = RalnoVia.Apps.BeyondMedia.SkinsDirectory, cyan = Path.Combine(skins, "Cyan.xml"), defaults = Path.Combine(skins, "CyanDefaults.xml");
+			File.WriteAllText(cyan, File.ReadAllText(Path.Combine(skins, "Plain.xml")).Replace("Plain/SkinDefaults.xml", "CyanDefaults.xml"));
+			File.WriteAllText(defaults, File.ReadAllText(Path.Combine(skins, "Plain", "SkinDefaults.xml")).Replace("Yellow", "Cyan"));
+			SettingsMainMenuScreen hub = null;
+			try
+			{
+				RunFromSettings(
+					delegate(BMMainForm form, BMMainFrame frame) { hub = (SettingsMainMenuScreen)Screen(frame); Key(form, Keys.Return); },
+					delegate(BMMainForm form, BMMainFrame frame)
+					{
+						OptionListItem skin = (OptionListItem)((OptionList)((Hashtable)Field(hub, "_optionListMap"))["general"]).Items[2];
+						Key(form, Keys.Down, Keys.Down);
+						for (int i = 0; i < 4 && skin.Selector.SelectedName != "Cyan"; i++)
+							Key(form, i < 2 ? Keys.Right : Keys.Left);
+						Assert.Equal("Cyan", skin.Selector.SelectedName);
+						Key(form, Keys.Escape);					// saved: the frame is built again from the chosen skin
+					},
+					delegate(BMMainForm form, BMMainFrame frame)
+					{
+						SettingsMainMenuScreen now = (SettingsMainMenuScreen)Screen(frame);
+						Assert.NotSame(hub, now);
+						Assert.Equal(System.Drawing.Color.Cyan, ((TextListItem)now.MainMenu.SelectedItem).TextWindow.Color);
+					});
+			}
+			finally
+			{
+				File.Delete(cyan);
+				File.Delete(defaults);
+			}
+		}
+
 		static ArrayList Directories(string setting)
 		{
 			PropertyArray array;
