@@ -235,6 +235,9 @@ namespace BeyondMedia.Tests
 						Assert.Equal("NowPlaying", Current(frame));
 						Assert.Equal(new string[] { "1 - Alpha", "2 - Beta", "3 - Gamma" }, Texts(playing.Playlist));
 						Assert.Equal(1, playing.Playlist.SelectedIndex);
+						Window mark = ((TextImageListItem)playing.Playlist.Items[1]).IconWindow;		// the playing row's mark, drawn at the row's end
+						Assert.Equal("Playing.png", mark.Background);
+						Assert.True(mark.Bounds.Width > 0 && mark.Bounds.Height > 0);
 						Assert.Equal("Current Playlist: 3 Tracks - RalnoVia Beyond Media", playing.BrowseByText.Text);
 						Key(form, Keys.OemCloseBrackets);						// next
 						Assert.Equal("Gamma", player.Title);

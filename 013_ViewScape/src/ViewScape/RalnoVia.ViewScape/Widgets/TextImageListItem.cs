@@ -97,6 +97,15 @@ namespace RalnoVia.ViewScape.Widgets
 			}
 		}
 
+		/// <summary>The icon is a square at the row's right end, ImagePadding of the row's height inside it.</summary>
+		protected override void SetBoundsInternal(int x, int y, int width, int height)
+		{
+			base.SetBoundsInternal(x, y, width, height);
+			int padding = (int)(height * _imagePadding);
+			_iconBounds = new Rectangle(width - height + padding, padding, height - 2 * padding, height - 2 * padding);
+			_iconWindow.Bounds = _iconBounds;
+		}
+
 		private Window _iconWindow;
 		private Rectangle _iconBounds;
 
