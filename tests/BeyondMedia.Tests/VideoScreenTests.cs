@@ -278,6 +278,26 @@ namespace BeyondMedia.Tests
 		}
 
 		[Fact]
+		public void LeavingASpotlightPageWithEscapeGivesTheKeysBackToTheMenu()
+		{
+			string page = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "Spotlight", "index.html")).AbsoluteUri;
+			RunBeyondMedia(
+				(form, frame) => Assert.True(frame.ShowDefaultScreen(ScreenDefaultType.MainMenu)),
+				(form, frame) => new ShowScreen("Spotlight", page).Execute(),
+				(form, frame) =>
+				{
+					Assert.True(SpotlightShown(form).ContainsFocus);		// the page has the keys
+					Key(form, Keys.Escape);
+				},
+				(form, frame) =>
+				{
+					Assert.Equal("MainMenu", Field(frame, "_currentScreenID"));
+					Assert.Null(SpotlightShown(form));
+					Assert.True(form.ActiveControl.Focused && form.ActiveControl.Bounds.Contains(form.ClientRectangle), "the frame's area has the keys");
+				});
+		}
+
+		[Fact]
 		public void ThePitchScreenMovesBetweenItsButtonsAndNotNowLeaves()
 		{
 			PitchScreen screen = null;

@@ -312,7 +312,14 @@ namespace RalnoVia.Util.Helpers {
 		}
 
 		public static bool ValidateRect(IntPtr hWnd, IntPtr lpRect) {
-			return Native && N.ValidateRect(hWnd, lpRect);
+			if (Native)
+				return N.ValidateRect(hWnd, lpRect);
+			// Mono keeps the window in its paint queue until its invalid area is cleared (lpRect: the whole window)
+			Type hwnd = typeof(Control).Assembly.GetType("System.Windows.Forms.Hwnd");
+			object window = C(hWnd) == null || hwnd == null ? null : hwnd.GetMethod("ObjectFromHandle").Invoke(null, new object[] { hWnd });
+			if (window != null)
+				hwnd.GetMethod("ClearInvalidArea").Invoke(window, null);
+			return window != null;
 		}
 
 		public static IntPtr GetDC(IntPtr hWnd) {

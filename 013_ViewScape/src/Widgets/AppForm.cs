@@ -449,6 +449,7 @@ namespace RalnoVia.ViewScape.Widgets
 				Controls.Remove(control);
 				_playerControls.Remove(control);
 			}
+			_renderTarget.Focus();		// the keys come back to the frame from a control that took them (a web page)
 		}
 		#endregion
 
