@@ -108,6 +108,29 @@ namespace BeyondMedia.Tests
 		}
 
 		[Fact]
+		public void LeftForMusicTheGateComesBackWithin5SecondsAndTakesKeys()
+		{
+			UpdateScreen gate = null;
+			Step wait = delegate { };
+			RunBeyondMedia(
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					typeof(BMMainForm).GetMethod("StartRegistrationStatusPolling", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+					gate = (UpdateScreen)Field(frame, "_currentScreen");
+					Key(form, Keys.F4);						// jump to Music
+				},
+				delegate(BMMainForm form, BMMainFrame frame) { Assert.Equal("Music", Field(frame, "_currentScreenID")); },
+				wait, wait, wait, wait, wait, wait, wait,
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					Assert.Equal("UpdateScreen", Field(frame, "_currentScreenID"));
+					int selected = gate.OptionList.SelectedIndex;
+					Key(form, Keys.Up);						// not to the music screen's hidden question
+					Assert.Equal(selected - 1, gate.OptionList.SelectedIndex);
+				});
+		}
+
+		[Fact]
 		public void BehindTheGateTheMainMenuNavigatesGoesBackAndExits()
 		{
 			CenteredMenu menu = null;

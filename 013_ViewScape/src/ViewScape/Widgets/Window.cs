@@ -2408,7 +2408,7 @@ namespace RalnoVia.ViewScape.Widgets
                     }
                 }
                 // If we're modal and visible, we block entirely.
-                if (Modal && Visible)
+                if (Modal && IsWindowShown())
                 {
                     return this;
                 }

@@ -985,8 +985,8 @@ namespace RalnoVia.BeyondMedia
 					{
 						lastCheckTime	=	lastCheckTime.Add(checkTimeSpan);
 						BMMainFrame frame			=	MainFrame as BMMainFrame;
-						if(frame != null)
-							frame.TryToForceKeyEntry();
+						if(frame != null && IsHandleCreated)		// on the form's thread: a screen's activation waits for it
+							BeginInvoke(new MethodInvoker(delegate { frame.TryToForceKeyEntry(); }));
 
 						string mode;
 						if(SingletonFeatureManager.Instance.GetFeature(FeatureIndex.ModeName, out mode) == false)
