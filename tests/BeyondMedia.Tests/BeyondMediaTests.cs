@@ -29,6 +29,13 @@ namespace BeyondMedia.Tests
 			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(key) });
 		}
 
+		/// <summary>The switches as a second start hands them on.</summary>
+		static void CommandLine(BMMainForm form, string args)
+		{
+			form.GetType().GetMethod("HandleCommandLineArgs", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(string) }, null)
+				.Invoke(form, new object[] { args });
+		}
+
 		internal static string Selected(BaseList list)
 		{
 			return ((IMenuItemInfo)list.Items[list.SelectedIndex]).DisplayText;
@@ -191,8 +198,7 @@ namespace BeyondMedia.Tests
 					delegate(BMMainForm form, BMMainFrame frame)
 					{
 						Assert.True(((MenuBox)Field(frame, "_updateBox")).Visible, "There is a new version...");
-						form.GetType().GetMethod("HandleCommandLineArgs", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(string) }, null)
-							.Invoke(form, new object[] { "-mode fs -startscreen music -reloadmenu MainMenu -registerkey ABCDE-FGHIJ" });
+						CommandLine(form, "-mode fs -startscreen music -reloadmenu MainMenu -registerkey ABCDE-FGHIJ");
 					},
 					delegate(BMMainForm form, BMMainFrame frame)
 					{
@@ -206,6 +212,18 @@ namespace BeyondMedia.Tests
 			{
 				File.WriteAllText(versions, shipped);
 			}
+		}
+
+		[Fact]
+		public void ASizeGivenForTheWindowIsKeptWhenLeavingFullScreen()
+		{
+			RunBeyondMedia(
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					CommandLine(form, "-mode fs");
+					CommandLine(form, "-mode windowed -width 800 -height 600");
+				},
+				delegate(BMMainForm form, BMMainFrame frame) { Assert.Equal("800x600", form.Width + "x" + form.Height); });
 		}
 	}
 }

@@ -291,9 +291,22 @@ namespace RalnoVia.ViewScape.Widgets
 				_storedSize = Size;
 				_storedLocation = Location;
 			}
-			_windowed = false;
+			Size size = _storedSize;
 			FormBorderStyle = FormBorderStyle.None;
+			_windowed = false;
 			WindowState = FormWindowState.Maximized;
+			_storedSize = size;
+		}
+
+		/// <summary>Full screen, a size or place given is the window's when it comes back (as Windows keeps it for a maximized window).</summary>
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+		{
+			if (_windowed)
+				base.SetBoundsCore(x, y, width, height, specified);
+			if (!_windowed && (specified & BoundsSpecified.Width) != 0)
+				_storedSize.Width = width;
+			if (!_windowed && (specified & BoundsSpecified.Height) != 0)
+				_storedSize.Height = height;
 		}
 
 		public void SetMaximized()
