@@ -292,7 +292,7 @@ namespace RalnoVia.ViewScape.Widgets
 				_storedLocation = Location;
 			}
 			Size size = _storedSize;
-			FormBorderStyle = FormBorderStyle.None;
+			FormBorderStyle = FormBorderStyle.None;		// while windowed: the border's own resizing goes through
 			_windowed = false;
 			WindowState = FormWindowState.Maximized;
 			_storedSize = size;
@@ -307,6 +307,10 @@ namespace RalnoVia.ViewScape.Widgets
 				_storedSize.Width = width;
 			if (!_windowed && (specified & BoundsSpecified.Height) != 0)
 				_storedSize.Height = height;
+			if (!_windowed && (specified & BoundsSpecified.X) != 0)
+				_storedLocation.X = x;
+			if (!_windowed && (specified & BoundsSpecified.Y) != 0)
+				_storedLocation.Y = y;
 		}
 
 		public void SetMaximized()
