@@ -281,19 +281,22 @@ namespace BeyondMedia.Tests
 		public void LeavingASpotlightPageWithEscapeGivesTheKeysBackToTheMenu()
 		{
 			string page = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "Spotlight", "index.html")).AbsoluteUri;
+			Control shown = null;
 			RunBeyondMedia(
 				(form, frame) => Assert.True(frame.ShowDefaultScreen(ScreenDefaultType.MainMenu)),
 				(form, frame) => new ShowScreen("Spotlight", page).Execute(),
 				(form, frame) =>
 				{
-					Assert.True(SpotlightShown(form).ContainsFocus);		// the page has the keys
+					shown = (Control)Field(Screen(frame), "_spotlight");
+					Assert.True(form.Controls.Contains(shown) && shown.ContainsFocus);		// the page is up and has the keys
 					Key(form, Keys.Escape);
 				},
 				(form, frame) =>
 				{
 					Assert.Equal("MainMenu", Field(frame, "_currentScreenID"));
-					Assert.Null(SpotlightShown(form));
-					Assert.True(form.ActiveControl.Focused && form.ActiveControl.Bounds.Contains(form.ClientRectangle), "the frame's area has the keys");
+					Assert.False(form.Controls.Contains(shown));
+					Assert.True(form.ActiveControl.Focused);
+					Assert.Equal("RenderTarget", form.ActiveControl.GetType().Name);		// the frame's area has the keys
 				});
 		}
 

@@ -465,8 +465,8 @@ namespace RalnoVia.ViewScape.Widgets
 					continue;
 				Controls.Remove(control);
 				_playerControls.Remove(control);
+				_renderTarget.Focus();		// the keys come back to the frame from a control that took them (a web page)
 			}
-			_renderTarget.Focus();		// the keys come back to the frame from a control that took them (a web page)
 		}
 		#endregion
 
