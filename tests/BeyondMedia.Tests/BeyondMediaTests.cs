@@ -30,6 +30,13 @@ namespace BeyondMedia.Tests
 			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(key) });
 		}
 
+		/// <summary>The switches as a second start hands them on.</summary>
+		static void CommandLine(BMMainForm form, string args)
+		{
+			form.GetType().GetMethod("HandleCommandLineArgs", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(string) }, null)
+				.Invoke(form, new object[] { args });
+		}
+
 		internal static string Selected(BaseList list)
 		{
 			return ((IMenuItemInfo)list.Items[list.SelectedIndex]).DisplayText;
@@ -147,6 +154,29 @@ namespace BeyondMedia.Tests
 		}
 
 		[Fact]
+		public void LeftForMusicTheGateComesBackWithin5SecondsAndTakesKeys()
+		{
+			UpdateScreen gate = null;
+			Step wait = delegate { };
+			RunBeyondMedia(
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					typeof(BMMainForm).GetMethod("StartRegistrationStatusPolling", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+					gate = (UpdateScreen)Field(frame, "_currentScreen");
+					Key(form, Keys.F4);						// jump to Music
+				},
+				delegate(BMMainForm form, BMMainFrame frame) { Assert.Equal("Music", Field(frame, "_currentScreenID")); },
+				wait, wait, wait, wait, wait, wait, wait,
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					Assert.Equal("UpdateScreen", Field(frame, "_currentScreenID"));
+					int selected = gate.OptionList.SelectedIndex;
+					Key(form, Keys.Up);						// not to the music screen's hidden question
+					Assert.Equal(selected - 1, gate.OptionList.SelectedIndex);
+				});
+		}
+
+		[Fact]
 		public void BehindTheGateTheMainMenuNavigatesGoesBackAndExits()
 		{
 			CenteredMenu menu = null;
@@ -209,8 +239,7 @@ namespace BeyondMedia.Tests
 					delegate(BMMainForm form, BMMainFrame frame)
 					{
 						Assert.True(((MenuBox)Field(frame, "_updateBox")).Visible, "There is a new version...");
-						form.GetType().GetMethod("HandleCommandLineArgs", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(string) }, null)
-							.Invoke(form, new object[] { "-mode fs -startscreen music -reloadmenu MainMenu -registerkey ABCDE-FGHIJ" });
+						CommandLine(form, "-mode fs -startscreen music -reloadmenu MainMenu -registerkey ABCDE-FGHIJ");
 					},
 					delegate(BMMainForm form, BMMainFrame frame)
 					{
@@ -224,6 +253,18 @@ namespace BeyondMedia.Tests
 			{
 				File.WriteAllText(versions, shipped);
 			}
+		}
+
+		[Fact]
+		public void ASizeGivenForTheWindowIsKeptWhenLeavingFullScreen()
+		{
+			RunBeyondMedia(
+				delegate(BMMainForm form, BMMainFrame frame)
+				{
+					CommandLine(form, "-mode fs");
+					CommandLine(form, "-mode windowed -width 800 -height 600");
+				},
+				delegate(BMMainForm form, BMMainFrame frame) { Assert.Equal("800x600", form.Width + "x" + form.Height); });
 		}
 	}
 }

@@ -278,6 +278,29 @@ namespace BeyondMedia.Tests
 		}
 
 		[Fact]
+		public void LeavingASpotlightPageWithEscapeGivesTheKeysBackToTheMenu()
+		{
+			string page = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "Spotlight", "index.html")).AbsoluteUri;
+			Control shown = null;
+			RunBeyondMedia(
+				(form, frame) => Assert.True(frame.ShowDefaultScreen(ScreenDefaultType.MainMenu)),
+				(form, frame) => new ShowScreen("Spotlight", page).Execute(),
+				(form, frame) =>
+				{
+					shown = (Control)Field(Screen(frame), "_spotlight");
+					Assert.True(form.Controls.Contains(shown) && shown.ContainsFocus);		// the page is up and has the keys
+					Key(form, Keys.Escape);
+				},
+				(form, frame) =>
+				{
+					Assert.Equal("MainMenu", Field(frame, "_currentScreenID"));
+					Assert.False(form.Controls.Contains(shown));
+					Assert.True(form.ActiveControl.Focused);
+					Assert.Equal("RenderTarget", form.ActiveControl.GetType().Name);		// the frame's area has the keys
+				});
+		}
+
+		[Fact]
 		public void ThePitchScreenMovesBetweenItsButtonsAndNotNowLeaves()
 		{
 			PitchScreen screen = null;

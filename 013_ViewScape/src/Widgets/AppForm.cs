@@ -291,9 +291,26 @@ namespace RalnoVia.ViewScape.Widgets
 				_storedSize = Size;
 				_storedLocation = Location;
 			}
+			Size size = _storedSize;
+			FormBorderStyle = FormBorderStyle.None;		// while windowed: the border's own resizing goes through
 			_windowed = false;
-			FormBorderStyle = FormBorderStyle.None;
 			WindowState = FormWindowState.Maximized;
+			_storedSize = size;
+		}
+
+		/// <summary>Full screen, a size or place given is the window's when it comes back (as Windows keeps it for a maximized window).</summary>
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+		{
+			if (_windowed)
+				base.SetBoundsCore(x, y, width, height, specified);
+			if (!_windowed && (specified & BoundsSpecified.Width) != 0)
+				_storedSize.Width = width;
+			if (!_windowed && (specified & BoundsSpecified.Height) != 0)
+				_storedSize.Height = height;
+			if (!_windowed && (specified & BoundsSpecified.X) != 0)
+				_storedLocation.X = x;
+			if (!_windowed && (specified & BoundsSpecified.Y) != 0)
+				_storedLocation.Y = y;
 		}
 
 		public void SetMaximized()
@@ -448,6 +465,7 @@ namespace RalnoVia.ViewScape.Widgets
 					continue;
 				Controls.Remove(control);
 				_playerControls.Remove(control);
+				_renderTarget.Focus();		// the keys come back to the frame from a control that took them (a web page)
 			}
 		}
 		#endregion
