@@ -6,4 +6,6 @@ dotnet build BeyondMedia.slnx -nologo -v q -clp:ErrorsOnly
 runner=$(find "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: //')xunit.runner.console/2.9.3" -path '*net48*' -name xunit.console.exe | head -1)
 home=$(mktemp -d)		# HOME of the tests (the Firefly tests write the per-user Firefly folder there) and their Mono registry
 trap 'rm -rf "$home"' EXIT
-HOME="$home" MONO_REGISTRY_PATH="$home/registry" xvfb-run -a mono "$runner" bin/tests/BeyondMedia.Tests.dll -noshadow "$@"
+# no X input method: Mono filters every X event through it, and with the Firefly tests' own UI thread beside the test
+# thread that filter crashed the runner (SIGSEGV in XFilterEvent); nothing here types through an input method
+HOME="$home" MONO_REGISTRY_PATH="$home/registry" MONO_WINFORMS_XIM_STYLE=disabled xvfb-run -a mono "$runner" bin/tests/BeyondMedia.Tests.dll -noshadow "$@"
