@@ -128,14 +128,14 @@ namespace BeyondMedia.Tests
 		public void AKeyHidesTheScreenSaverAndRestartsItsIdleTime()
 		{
 			string settings = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppData", "BeyondMediaSettings.xml"), saved = File.ReadAllText(settings);
-			ScreenSaver saver = new ScreenSaver();
+			ScreenSaver saver = null;
 			try
 			{
 				RunBeyondMedia(
 					delegate(BMMainForm form, BMMainFrame frame)
 					{
 						Assert.True(frame.ShowDefaultScreen(ScreenDefaultType.MainMenu));
-						((RalnoVia.Serialization.IAddChild)frame).AddChild(saver);		// as MainFrame.xml's ScreenSaver element
+						saver = (ScreenSaver)Field(frame, "_screenSaver");		// MainFrame.xml's
 						SingletonConfig.Instance.SetProperty("ScreenSaverMs", "1");
 					},
 					delegate(BMMainForm form, BMMainFrame frame)
