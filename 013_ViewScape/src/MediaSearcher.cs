@@ -471,7 +471,7 @@ namespace RalnoVia.ViewScape.Services
 
 		private DirectorySearchInfo SearchDirectory(DirectoryInfo directoryInfo, int level)
 		{
-			// a folder link inside a searched folder (a symlink on Linux, where /proc's lead back up the tree) is searched where it points
+			// a folder link inside a searched folder is not followed (on Linux /proc's links lead back up the tree, endlessly)
 			if (!ShouldSearchDirectory(directoryInfo) || (level > 0 && IsSet(directoryInfo.Attributes, FileAttributes.ReparsePoint)))
 				return ReportNonSearchedDirectory(level);
 

@@ -76,7 +76,6 @@ namespace BeyondMedia.Tests
 			Ui(delegate { f.Close(); });
 		}
 
-		/// <summary>Writes a profile file and waits until Firefly has reloaded it (no change told for 300 ms)</summary>
 		/// <summary>Writes the file, waiting while Firefly still reads it after an earlier change</summary>
 		internal static void Write(string path, string text)
 		{

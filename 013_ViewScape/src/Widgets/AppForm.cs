@@ -302,14 +302,17 @@ namespace RalnoVia.ViewScape.Widgets
 		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
 		{
 			if (_windowed)
+			{
 				base.SetBoundsCore(x, y, width, height, specified);
-			if (!_windowed && (specified & BoundsSpecified.Width) != 0)
+				return;
+			}
+			if ((specified & BoundsSpecified.Width) != 0)
 				_storedSize.Width = width;
-			if (!_windowed && (specified & BoundsSpecified.Height) != 0)
+			if ((specified & BoundsSpecified.Height) != 0)
 				_storedSize.Height = height;
-			if (!_windowed && (specified & BoundsSpecified.X) != 0)
+			if ((specified & BoundsSpecified.X) != 0)
 				_storedLocation.X = x;
-			if (!_windowed && (specified & BoundsSpecified.Y) != 0)
+			if ((specified & BoundsSpecified.Y) != 0)
 				_storedLocation.Y = y;
 		}
 
