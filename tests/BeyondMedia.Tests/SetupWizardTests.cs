@@ -141,6 +141,9 @@ namespace BeyondMedia.Tests
 				SingletonInputManager.Instance.InputBindings.Remove("Wizard");
 				SingletonInputManager.Instance.CurrentContext = string.Empty;
 				File.WriteAllText(Settings, settings);
+				foreach (string name in new string[] { "FileDirectories", "MusicDirectories", "PhotoDirectories", "VideoDirectories" })
+					SingletonConfig.Instance.Remove(name);		// FixupSettings and the pages set them in memory; later tests get the shipped ones
+				SingletonConfig.Instance.AddProperties(Settings);
 			}
 		}
 
