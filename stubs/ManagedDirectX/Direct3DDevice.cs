@@ -97,9 +97,15 @@ namespace Microsoft.DirectX.Direct3D
 		/// <summary>Shows the back buffer on the render window, scaled to its client area (also repainted on the window's Paint).</summary>
 		public void Present()
 		{
-			if (backBuffer != null && renderWindow.IsHandleCreated && renderWindow.Visible)
-				using (Graphics g = renderWindow.CreateGraphics())
-					ShowFrame(g);
+			Present(renderWindow);
+		}
+
+		/// <summary>Shows the back buffer on another window instead of the render window, scaled to its client area.</summary>
+		public void Present(Control overrideWindow)
+		{
+			if (backBuffer != null && overrideWindow.IsHandleCreated && overrideWindow.Visible)
+				using (Graphics g = overrideWindow.CreateGraphics())
+					ShowFrame(g, overrideWindow.ClientRectangle);
 		}
 
 		/// <summary>Re-makes the back buffer for the new parameters, then raises DeviceReset (DeviceLost is not raised: the caller invalidates first).</summary>
@@ -159,12 +165,11 @@ namespace Microsoft.DirectX.Direct3D
 		void RenderWindowPaint(object sender, PaintEventArgs e)
 		{
 			if (backBuffer != null)
-				ShowFrame(e.Graphics);
+				ShowFrame(e.Graphics, renderWindow.ClientRectangle);
 		}
 
-		void ShowFrame(Graphics g)
+		void ShowFrame(Graphics g, Rectangle client)
 		{
-			Rectangle client = renderWindow.ClientRectangle;
 			if (client.Width <= 0 || client.Height <= 0)
 				return;
 			g.CompositingMode = CompositingMode.SourceCopy;

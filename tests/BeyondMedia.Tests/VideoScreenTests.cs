@@ -104,6 +104,7 @@ namespace BeyondMedia.Tests
 					(form, frame) =>
 					{
 						Assert.True(player.EndDialog.Visible);
+						Assert.NotEqual(Color.Black.ToArgb(), CenterOnScreen(form).ToArgb());		// the dialog is drawn over the movie's window
 						Key(form, Keys.Escape);
 					},
 					(form, frame) =>
@@ -163,6 +164,20 @@ namespace BeyondMedia.Tests
 				if (control is MoviePanel)
 					return true;
 			return false;
+		}
+
+		/// <summary>The pixel the X server shows at the centre of the movie's window.</summary>
+		static Color CenterOnScreen(Form form)
+		{
+			foreach (Control control in form.Controls)
+				if (control is MoviePanel)
+					using (Bitmap shot = new Bitmap(1, 1))
+					{
+						using (Graphics g = Graphics.FromImage(shot))
+							g.CopyFromScreen(control.PointToScreen(new Point(control.Width / 2, control.Height / 2)), Point.Empty, shot.Size);
+						return shot.GetPixel(0, 0);
+					}
+			return Color.Empty;
 		}
 
 		static string MakeRelative(string path)

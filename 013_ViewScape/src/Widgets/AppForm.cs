@@ -218,7 +218,11 @@ namespace RalnoVia.ViewScape.Widgets
 				_mainFrame.Render();
 				_mainFrame.Render3D();
 				_device.EndScene();
-				_device.Present();
+				MoviePanel movie = Controls.Count > 0 ? Controls[0] as MoviePanel : null;
+				if (movie != null)
+					_device.Present(movie);		// a player's video window lies over the render area: its HUD and dialogs show on it
+				else
+					_device.Present();
 			}
 			finally
 			{
