@@ -31,7 +31,14 @@ namespace BeyondMedia.Tests
 			Write(Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.SoundsDirectory, "One.xml"), "<FireflySounds/>");
 			Form host = null;
 			ManualResetEvent ready = new ManualResetEvent(false);
-			Thread ui = new Thread(delegate() { host = FireflyProgram.Start(); ready.Set(); Application.Run(); });
+			Thread ui = new Thread(delegate()
+			{
+				host = FireflyProgram.Start();
+				ready.Set();
+				for (;;)
+					try { Application.Run(); }
+					catch (InvalidOperationException) {}	// Mono's X11 driver: this thread read an expose of a window whose area the test thread was clearing
+			});
 			ui.SetApartmentState(ApartmentState.STA);
 			ui.IsBackground = true;
 			ui.Start();
