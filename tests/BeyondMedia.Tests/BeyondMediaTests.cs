@@ -31,7 +31,7 @@ namespace BeyondMedia.Tests
 		}
 
 		/// <summary>The switches as a second start hands them on.</summary>
-		static void CommandLine(BMMainForm form, string args)
+		internal static void HandleCommandLine(BMMainForm form, string args)
 		{
 			form.GetType().GetMethod("HandleCommandLineArgs", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(string) }, null)
 				.Invoke(form, new object[] { args });
@@ -239,7 +239,7 @@ namespace BeyondMedia.Tests
 					delegate(BMMainForm form, BMMainFrame frame)
 					{
 						Assert.True(((MenuBox)Field(frame, "_updateBox")).Visible, "There is a new version...");
-						CommandLine(form, "-mode fs -startscreen music -reloadmenu MainMenu -registerkey ABCDE-FGHIJ");
+						HandleCommandLine(form, "-mode fs -startscreen music -reloadmenu MainMenu -registerkey ABCDE-FGHIJ");
 					},
 					delegate(BMMainForm form, BMMainFrame frame)
 					{
@@ -261,8 +261,8 @@ namespace BeyondMedia.Tests
 			RunBeyondMedia(
 				delegate(BMMainForm form, BMMainFrame frame)
 				{
-					CommandLine(form, "-mode fs");
-					CommandLine(form, "-mode windowed -width 800 -height 600");
+					HandleCommandLine(form, "-mode fs");
+					HandleCommandLine(form, "-mode windowed -width 800 -height 600");
 				},
 				delegate(BMMainForm form, BMMainFrame frame) { Assert.Equal("800x600", form.Width + "x" + form.Height); });
 		}

@@ -492,8 +492,7 @@ namespace BeyondMedia.Tests
 						player.Stop();
 						Uri here = new Uri(Environment.CurrentDirectory + "/");	// a path as the command line takes it (a leading / is a switch)
 						string relative = Uri.UnescapeDataString(here.MakeRelativeUri(new Uri(library[3])).ToString());
-						form.GetType().GetMethod("HandleCommandLineArgs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new Type[] { typeof(string) }, null)
-							.Invoke(form, new object[] { "-playaudio " + relative });
+						BeyondMediaTests.HandleCommandLine(form, "-playaudio " + relative);
 					},
 					(form, frame) =>
 					{

@@ -160,36 +160,33 @@ namespace BeyondMedia.Tests
 		/// <summary>Whether a video is on the form (the player's movie panel).</summary>
 		static bool Shown(Form form)
 		{
+			return Movie(form) != null;
+		}
+
+		static MoviePanel Movie(Form form)
+		{
 			foreach (Control control in form.Controls)
 				if (control is MoviePanel)
-					return true;
-			return false;
+					return (MoviePanel)control;
+			return null;
 		}
 
 		/// <summary>The pixel the X server shows at the centre of the movie's window.</summary>
 		static Color CenterOnScreen(Form form)
 		{
-			foreach (Control control in form.Controls)
-				if (control is MoviePanel)
-					using (Bitmap shot = new Bitmap(1, 1))
-					{
-						using (Graphics g = Graphics.FromImage(shot))
-							g.CopyFromScreen(control.PointToScreen(new Point(control.Width / 2, control.Height / 2)), Point.Empty, shot.Size);
-						return shot.GetPixel(0, 0);
-					}
-			return Color.Empty;
+			MoviePanel movie = Movie(form);
+			using (Bitmap shot = new Bitmap(1, 1))
+			{
+				using (Graphics g = Graphics.FromImage(shot))
+					g.CopyFromScreen(movie.PointToScreen(new Point(movie.Width / 2, movie.Height / 2)), Point.Empty, shot.Size);
+				return shot.GetPixel(0, 0);
+			}
 		}
 
 		static string MakeRelative(string path)
 		{
 			Uri from = new Uri(Environment.CurrentDirectory + "/");
 			return Uri.UnescapeDataString(from.MakeRelativeUri(new Uri(path)).ToString());
-		}
-
-		static void HandleCommandLine(BMMainForm form, string args)
-		{
-			form.GetType().GetMethod("HandleCommandLineArgs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new Type[] { typeof(string) }, null)
-				.Invoke(form, new object[] { args });
 		}
 
 		[Fact]
