@@ -11,7 +11,7 @@ using Step = BeyondMedia.Tests.BeyondMediaTests.Step;
 namespace BeyondMedia.Tests
 {
 	/// <summary>The music screens of the running program, behind the licence gate, on a library of tagged MP3 files made here.</summary>
-	public class MusicScreenTests : IClassFixture<RegisteredFileTypes>
+	public class MusicScreenTests
 	{
 		static object Field(object target, string name) { return BeyondMediaTests.Field(target, name); }
 		static void Key(Form form, params Keys[] keys) { foreach (Keys key in keys) BeyondMediaTests.Key(form, key); }

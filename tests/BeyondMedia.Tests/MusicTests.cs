@@ -5,31 +5,13 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.MediaPlayer.Interop;
-using Microsoft.Win32;
 using RalnoVia.ViewScape.Services;
 using RalnoVia.ViewScape.Widgets;
 using Xunit;
 
 namespace BeyondMedia.Tests
 {
-	/// <summary>File types as Windows registers them (HKCR\.ext PerceivedType), read by SingletonWMPlayer.IsAudioFile and MediaSearcher.
-	/// Mono keeps HKCR as files in its machine registry (/etc/mono/registry/ClassesRoot, or MONO_REGISTRY_PATH); only keys made here are deleted.</summary>
-	public sealed class RegisteredFileTypes : IDisposable
-	{
-		ArrayList _made = new ArrayList();
-
-		public RegisteredFileTypes()
-		{
-			string[] types = { ".mp3", "audio", ".avi", "video", ".jpg", "image" };
-			for (int i = 0; i < types.Length; i += 2)
-				using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(types[i]))
-					if (key == null)
-						using (RegistryKey made = Registry.ClassesRoot.CreateSubKey(types[i])) { made.SetValue("PerceivedType", types[i + 1]); _made.Add(types[i]); }
-		}
-		public void Dispose() { foreach (string ext in _made) Registry.ClassesRoot.DeleteSubKeyTree(ext); }
-	}
-
-	public class MusicTests : IClassFixture<RegisteredFileTypes>
+	public class MusicTests
 	{
 		// Writes `seconds` of silent MPEG-1 Layer III (128 kbit/s, 44.1 kHz, mono: 417-byte frames), then tags it. All tag arguments null = untagged.
 		internal static string Mp3(string path, double seconds, string title, string artist, string album, string genre, uint track)

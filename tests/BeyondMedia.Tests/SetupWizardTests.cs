@@ -19,7 +19,7 @@ namespace BeyondMedia.Tests
 {
 	/// <summary>The Setup Wizard (ZaltaRex) started in this process the way its Main does, with the data shipped beside it,
 	/// driven with the keys of its Setup/InputBindings.xml; the settings file it shares with Beyond Media is restored afterwards.</summary>
-	public class SetupWizardTests : IClassFixture<RegisteredFileTypes>
+	public class SetupWizardTests
 	{
 		/// <summary>One step of a run; returns false to be called again on the next tick (waiting for the program).</summary>
 		delegate bool Step(SetupMainForm form, WizardFrame wizard);
@@ -287,18 +287,18 @@ namespace BeyondMedia.Tests
 							Key(form, Keys.Right);
 							return true;
 						},
-						delegate(SetupMainForm form, WizardFrame wizard)	// audio types: .mp3 (the only one known to the registry), checked
+						delegate(SetupMainForm form, WizardFrame wizard)	// audio types: the four of ConfigureAudioAssociations.xml, known to the registry (stubs/WindowsFileTypes), checked
 						{
 							if (wizard.CurrentPageIndex != 6)
 								return false;
 							ConfigureAssociationsPage page = (ConfigureAssociationsPage)wizard.CurrentPage;
 							headings.Add(wizard.Heading.Text);
-							Assert.Equal(2, page.AssociationsMenu.Items.Count);
+							Assert.Equal(5, page.AssociationsMenu.Items.Count);
 							Assert.True(((CheckBoxListItem)page.AssociationsMenu.Items[1]).CheckBox.Checked);
 							Key(form, Keys.Right);
 							return true;
 						},
-						delegate(SetupMainForm form, WizardFrame wizard)	// video types: .avi, ours, unchecked here
+						delegate(SetupMainForm form, WizardFrame wizard)	// video types: .avi unchecked here
 						{
 							if (wizard.CurrentPageIndex != 7)
 								return false;
@@ -332,13 +332,15 @@ namespace BeyondMedia.Tests
 						Assert.Equal("BeyondMedia.Audio", mp3.GetValue(""));
 					using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(".avi"))
 						Assert.Null(key.GetValue(""));
+					using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(".mpeg"))		// mpg's other extension
+						Assert.Equal("BeyondMedia.Video", key.GetValue(""));
 				}
 				finally
 				{
 					File.Delete(skin);
 					File.Delete(Apps.BeyondMedia.StartupShortcutPath);
-					Apps.Shared.DissociateFileType(".mp3");
-					Apps.Shared.DissociateFileType(".avi");
+					foreach (string ext in new string[] { "mp3", "wma", "wav", "m4a", "m4b", "avi", "wmv", "mpg", "mpeg", "mpe" })
+						Apps.Shared.DissociateFileType(ext);
 				}
 			}
 		}
