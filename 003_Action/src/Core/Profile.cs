@@ -270,6 +270,10 @@ namespace RalnoVia.Firefly.Core
 				xeButton = xdIn.CreateElement("Actions" );
 				xeButton.SetAttribute("Button",fbIn.ToString());
 				xeButton.SetAttribute("Description", this.GetDescription( fbIn ));
+				if ( m_alNoDisplay.Contains( fbIn ) )
+				{
+					xeButton.SetAttribute("ShowOSD", false.ToString());
+				}
 				aActions = GetMap(fbIn);
 				if (aActions != null)
 				{
@@ -824,8 +828,8 @@ namespace RalnoVia.Firefly.Core
 		{
 			if ( m_oPluginApp == null )
 			{
-				iStrength = int.MaxValue;
-				return true;
+				iStrength = 0;
+				return false;
 			}
 			else
 			{
@@ -935,9 +939,13 @@ namespace RalnoVia.Firefly.Core
 			XmlElement xeProfileCollection = xdIn.CreateElement("ProfileCollection" );
 			Xml.PutType( xeProfileCollection, this.GetType() );
 
-			foreach ( Profile p in hdProfiles.Values )
+			foreach ( ProfileBase pb in hdProfiles.Values )
 			{
-				xeProfileCollection.AppendChild( p.GetXmlElement(xdIn) );
+				Profile p = pb as Profile;
+				if ( p != null )
+				{
+					xeProfileCollection.AppendChild( p.GetXmlElement(xdIn) );
+				}
 			}
 			return xeProfileCollection;
 		}
