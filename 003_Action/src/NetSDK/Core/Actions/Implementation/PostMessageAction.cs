@@ -494,7 +494,6 @@ namespace RalnoVia.Firefly.Core
             }
             catch {}
 
-            AddIdentifier(xeIn);
             foreach(XmlElement xeIdentifier in xeIn.SelectNodes("Identifier"))
             {
                 AddIdentifier(xeIdentifier);
