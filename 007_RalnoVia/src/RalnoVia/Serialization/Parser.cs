@@ -228,7 +228,7 @@ namespace RalnoVia.Serialization
 			}
 			catch (Exception Problem)
 			{
-				Logging.WriteLog("[Serialization] Unable to add child of type " + child.GetType().FullName + " to parent of type " + parent.GetType().FullName + " while processing " + context.FileName + ": " + Problem.Message);
+				Logging.WriteLog("[Serialization] Unable to add child of type " + (child != null ? child.GetType().FullName : "null") + " to parent of type " + parent.GetType().FullName + " while processing " + context.FileName + ": " + Problem.Message);
 			}
 		}
 
