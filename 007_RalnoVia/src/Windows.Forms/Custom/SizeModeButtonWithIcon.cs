@@ -48,6 +48,7 @@ namespace RalnoVia.Windows.Forms
 				if(value!=m_pbIcon.Image)
 				{
 					m_pbIcon.Image = value;
+					OnResize(EventArgs.Empty);
 				}
 			}
 		}
