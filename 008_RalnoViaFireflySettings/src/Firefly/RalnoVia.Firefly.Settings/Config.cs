@@ -496,6 +496,10 @@ namespace RalnoVia.Firefly.Settings
 						{
 							return true;
 						}
+						else if( iCurrent > iLast )
+						{
+							return false;
+						}
 					}
 				}
 				catch(Exception e)
@@ -757,11 +761,17 @@ namespace RalnoVia.Firefly.Settings
 
 				int iTemp							= 0;
 				LoadDataHelper(xdFireflyDocument.SelectSingleNode("Settings//Skin"),m_alSkins,ref iTemp, "Blue.xml");
-				this.CurrentSkin					= iTemp;
+				if( m_alSkins.Count > 0 )
+				{
+					this.CurrentSkin				= iTemp;
+				}
 
 				iTemp								= 0;
 				LoadDataHelper(xdFireflyDocument.SelectSingleNode("Settings//Sound"),m_alSounds,ref iTemp, "Beyond Media.xml");
-				this.CurrentSound					= iTemp;			
+				if( m_alSounds.Count > 0 )
+				{
+					this.CurrentSound				= iTemp;
+				}
 		
 				// Channel
 				foreach(XmlElement xe in xdFireflyDocument.GetElementsByTagName("Channel"))
