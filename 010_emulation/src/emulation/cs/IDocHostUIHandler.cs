@@ -9,7 +9,7 @@ namespace RalnoVia.MCEEmulation
     public interface IDocHostUIHandler
     {
 	    [MethodImpl(MethodImplOptions.PreserveSig)]
-        uint ShowContextMenu([In, MarshalAs(UnmanagedType.U4)] uint dwID, [In] tagPOINT pt, [In, MarshalAs(UnmanagedType.Interface)] object pcmdtReserved, 
+        uint ShowContextMenu([In, MarshalAs(UnmanagedType.U4)] uint dwID, [In] ref tagPOINT pt, [In, MarshalAs(UnmanagedType.Interface)] object pcmdtReserved, 
             [In, MarshalAs(UnmanagedType.Interface)] object pdispReserved);
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
@@ -36,10 +36,10 @@ namespace RalnoVia.MCEEmulation
         uint OnFrameWindowActivate([In, MarshalAs(UnmanagedType.Bool)] bool fActivate);
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        uint ResizeBorder([In] tagRECT rect, [In] IOleInPlaceUIWindow doc, [In] bool fFrameWindow);
+        uint ResizeBorder([In] ref tagRECT rect, [In] IOleInPlaceUIWindow doc, [In] bool fFrameWindow);
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        uint TranslateAccelerator([In] tagMSG msg, [In] Guid group, [In, MarshalAs(UnmanagedType.I4)] uint nCmdID);
+        uint TranslateAccelerator([In] ref tagMSG msg, [In] ref Guid group, [In, MarshalAs(UnmanagedType.I4)] uint nCmdID);
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         uint GetOptionKeyPath([Out, MarshalAs(UnmanagedType.LPArray)] out string[] pbstrKey, [In, MarshalAs(UnmanagedType.U4)] uint dw);
