@@ -64,6 +64,9 @@ namespace AxSHDocVw
 		/// <summary>The loaded page; null while loading or after an error.</summary>
 		public object Document { get { return _document; } }
 
+		/// <summary>The ActiveX control itself: here the control stands for it once its window exists; null before.</summary>
+		public object GetOcx() { return IsHandleCreated ? this : null; }
+
 		public void Navigate2(ref object URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers)
 		{
 			if (_location != null)

@@ -175,7 +175,10 @@ namespace RalnoVia.MCEEmulation
 
 		protected override void OnSizeChanged(System.EventArgs e)
 		{
-			Zoom();
+			if(GetOcx() != null)
+			{
+				Zoom();
+			}
 			Refresh();
 
 			base.OnSizeChanged (e);
