@@ -489,7 +489,19 @@ namespace RalnoVia.ViewScape.Widgets
 				this.AddItem( this._selectItem );
 
 				this.SelectedItem = this._backItem;
-				DirectoryInfo[] dirs = directory.GetDirectories( );
+				DirectoryInfo[] dirs;
+				try
+				{
+					dirs = directory.GetDirectories( );
+				}
+				catch ( UnauthorizedAccessException )
+				{
+					dirs = new DirectoryInfo[0];
+				}
+				catch ( IOException )
+				{
+					dirs = new DirectoryInfo[0];
+				}
 				foreach ( DirectoryInfo di in dirs )
 				{
 					if ( !di.Exists )
