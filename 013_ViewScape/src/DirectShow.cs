@@ -105,8 +105,8 @@ namespace RalnoVia.ViewScape.DirectShow
 		public enum TunerInputType
 		{
 			/// <summary> Cable input </summary>
-			Cable = -1,
+			Cable = 0,
 			/// <summary> Antenna input </summary>
-			Antenna = 0
+			Antenna = 1
 		}
 }
