@@ -426,8 +426,12 @@ namespace RalnoVia.ViewScape.Services
 				if (!Directory.Exists(path)) continue;
 
 				DirectoryInfo di = new DirectoryInfo(path);
-				if (ShouldSearchDirectory(di)) {
-					_totalDirectories += di.GetDirectories().Length;
+				try {
+					if (ShouldSearchDirectory(di)) {
+						_totalDirectories += di.GetDirectories().Length;
+					}
+				} catch (UnauthorizedAccessException) {
+				} catch (IOException) {
 				}
 			}
 		}
@@ -550,7 +554,7 @@ namespace RalnoVia.ViewScape.Services
 		private void ProcessFile(FileInfo fi, DirectorySearchInfo dsi)
 		{
 			string name = fi.Name;
-			int length = (int) fi.Length;
+			long length = fi.Length;
 
 			int index = name.LastIndexOf('.');
 			if (index == -1) return;
