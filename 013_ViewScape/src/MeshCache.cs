@@ -146,19 +146,41 @@ namespace RalnoVia.ViewScape.Services
 					if (_precacheRequests.Count > 0)
 					{
 						// Take the first item off the pending list
-						string filename = _precacheRequests[0] as string;
+						string filename;
+						lock (_precacheRequests.SyncRoot)
+						{
+							if (_precacheRequests.Count == 0)
+							{
+								continue;
+							}
+							filename = _precacheRequests[0] as string;
+							if (filename != null)
+							{
+								// Remove the request from the pending list
+								_precacheRequests.Remove(filename);
+							}
+							else
+							{
+								// Remove whatever it is
+								_precacheRequests.RemoveAt(0);
+							}
+						}
 						if (filename != null)
 						{
-							// Remove the request from the pending list
-							_precacheRequests.Remove(filename);
-
-							// Attempt to cache the file
-							CacheFile(filename);
-						}
-						else
-						{
-							// Remove whatever it is
-							_precacheRequests.RemoveAt(0);
+							try
+							{
+								// Attempt to cache the file
+								CacheFile(filename);
+							}
+							catch (ThreadAbortException)
+							{
+								throw;
+							}
+							catch (Exception e)
+							{
+								// Log the error and keep serving other requests
+								Logging.LogUnhandledException("Mesh Cache: " + _name, e);
+							}
 						}
 					}
 					else
@@ -192,6 +214,8 @@ namespace RalnoVia.ViewScape.Services
 			// Assume we're successful
 			bool result = true;
 
+			lock (_lruMeshes.SyncRoot)
+			{
 			// Try to get the mesh object out of the cache
 			mesh = (SSMesh)_meshCache[filename];
 			if (mesh == null || mesh.Mesh == null)
@@ -212,6 +236,7 @@ namespace RalnoVia.ViewScape.Services
 				// Move it to the front of the stack to indicate it was just used
 				_lruMeshes.Remove(mesh);
 				_lruMeshes.Insert(0, mesh);
+			}
 			}
 
 			return result;
@@ -252,6 +277,8 @@ namespace RalnoVia.ViewScape.Services
 			// Save the original filename with the mesh
 			mesh.Filename = requestedFilename;
 
+			lock (_lruMeshes.SyncRoot)
+			{
 			// Add the mesh to the cache
 			_meshCache.Add(requestedFilename, mesh);
 			_lruMeshes.Insert(0, mesh);
@@ -267,6 +294,7 @@ namespace RalnoVia.ViewScape.Services
 
 				// Dispose of the meshes
 				lastMesh.Dispose();
+			}
 			}
 
 			// Success!
