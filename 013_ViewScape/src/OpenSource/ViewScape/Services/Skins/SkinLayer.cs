@@ -270,7 +270,8 @@ namespace RalnoVia.ViewScape.Services
 				configDoc.XmlResolver = null;
 				configDoc.Load(config);
 				XmlElement screenPathElem = (XmlElement)configDoc.GetElementsByTagName( _SCREENPATH_ID ).Item(0);
-				_screenPath = screenPathElem.GetAttribute(_PATH_TAG);
+				if (screenPathElem != null)
+					_screenPath = screenPathElem.GetAttribute(_PATH_TAG);
 				foreach (XmlElement imageElem in configDoc.GetElementsByTagName( _IMAGE_ID ))
 				{
 					SkinImage dispTex = new SkinImage(imageElem, _skinsDirectory);
