@@ -537,7 +537,7 @@ namespace RalnoVia.ViewScape.Widgets
                 return;
             }
 
-            if (Path.GetExtension(truePath).ToLower() == FileItem.Extension_Dir)
+            if (Directory.Exists(truePath) || (!File.Exists(truePath) && Path.GetExtension(truePath).ToLower() == FileItem.Extension_Dir))
             {
                 this._fileInfo = null;
                 this._directoryInfo = new DirectoryInfo(truePath);
