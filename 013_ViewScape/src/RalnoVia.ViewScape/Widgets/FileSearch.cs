@@ -132,9 +132,19 @@ namespace RalnoVia.ViewScape.Widgets
             // add all correct files
             FileInfo[] files = topLevel.GetFiles();
             foreach(FileInfo childFile in files)
-                if (extensions.Contains(childFile.Extension) && childFile.Length > minFileSize) returnFiles.Add(childFile.FullName);
+                if (ContainsExtension(extensions, childFile.Extension) && childFile.Length > minFileSize) returnFiles.Add(childFile.FullName);
 
             return returnFiles;
+        }
+
+        private static bool ContainsExtension(ArrayList extensions, string extension)
+        {
+            foreach (object item in extensions)
+            {
+                string candidate = item as string;
+                if (candidate != null && string.Equals(candidate, extension, StringComparison.OrdinalIgnoreCase)) return true;
+            }
+            return false;
         }
 
         //-------------------------------------------------------- events ---
