@@ -246,7 +246,7 @@ namespace RalnoVia.ViewScape.Services
 				if (chopTo > 64)
 					chopTo = 64;
 
-				file += System.Convert.ToBase64String(dataToEncode, 0, chopTo);
+				file += System.Convert.ToBase64String(dataToEncode, 0, chopTo).Replace('/', '-');
 			}
 			
 			string fullpath = System.IO.Path.Combine(dir, file);
@@ -525,7 +525,8 @@ namespace RalnoVia.ViewScape.Services
 
 				try
 				{
-					LoadTexture(requestedFilename, Image.FromFile(requestedFilename), out tex);
+					using (Image fileImage = Image.FromFile(requestedFilename))
+						LoadTexture(requestedFilename, fileImage, out tex);
 				}
 				catch (Exception e)
 				{
@@ -640,6 +641,7 @@ namespace RalnoVia.ViewScape.Services
 					// fall back
 					tex.Tex = _placeholder.Tex;
 					tex.Filename = _placeholder.Filename;
+					tex.NotFound = true;
 				}
 
 				tex.Width = imageInfo.Width;
