@@ -852,7 +852,8 @@ namespace RalnoVia.ViewScape.Widgets
 			else if ( ( Key.GetKeyState( (int) Keys.CapsLock ) & 1 ) != 0 )
 			{
 				int v = (int) key;
-				if ( v < (int) Keys.A || v > (int) Keys.Z )
+				if ( ( v < (int) Keys.A || v > (int) Keys.Z ) &&
+					key != Keys.Back && key != Keys.Enter && key != Keys.Escape )
 				{
 					holdingShift = true;
 				}
