@@ -244,7 +244,7 @@ namespace RalnoVia.ViewScape.Widgets
 
 			// Compute the scroller's new position as a percentage of its width
 			float flNewPosition = ((float)(_visibleRegion.X - minX) / (float)(maxX - minX)) * (Maximum-Minimum);
-			Value = (long) Math.Round(flNewPosition);
+			Value = Minimum + (long) Math.Round(flNewPosition);
 			
 			RaiseScrollEvent( new ScrollEventArgs( WinFormsInput.ScrollEventType.ThumbTrack, Value ) );
 		}
