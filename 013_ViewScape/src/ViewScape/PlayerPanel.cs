@@ -1386,7 +1386,7 @@ namespace RalnoVia.ViewScape.Widgets {
 
     protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified) {
       base.SetBoundsCore (x, y, width, height, specified);
-      this._WMPlayer.Bounds = this.Bounds;
+      this._WMPlayer.Bounds = this.ClientRectangle;
     }
 
     private void OnVolumeChanged(object sender, VolumeEventArgs vea) {
