@@ -22,9 +22,10 @@ namespace RalnoVia.ViewScape.Widgets
 		public TextIconListItem(String text, Bitmap icon)
 			: base(text)
 		{
-			SingletonTextureCache.Instance.Precache(text, icon);
+			String iconKey = "TextIconListItem." + Guid.NewGuid().ToString();
+			SingletonTextureCache.Instance.Precache(iconKey, icon);
 			_iconWindow = new Window();
-			_iconWindow.Background = text;
+			_iconWindow.Background = iconKey;
 			this.Add(_iconWindow);
 			AddCommonElements();
 		}
@@ -33,9 +34,10 @@ namespace RalnoVia.ViewScape.Widgets
 		public TextIconListItem(String text, Bitmap icon, Object objValue)
 			: base(text, objValue)
 		{
-			SingletonTextureCache.Instance.Precache(text, icon);
+			String iconKey = "TextIconListItem." + Guid.NewGuid().ToString();
+			SingletonTextureCache.Instance.Precache(iconKey, icon);
 			_iconWindow = new Window();
-			_iconWindow.Background = text;
+			_iconWindow.Background = iconKey;
 			this.Add(_iconWindow);
 			AddCommonElements();
 		}
