@@ -262,7 +262,7 @@ namespace RalnoVia.ViewScape.Widgets
 			{
 				dc.CurrentY += dc.LineHeight;
 				dc.CurrentX = dc.LineStart;
-				dc.Width = dc.BoundingWidth;
+				dc.Width = dc.BoundingWidth - (dc.LineStart - dc.BoundingX);
 				dc.Height = dc.BoundingHeight - (dc.CurrentY - dc.BoundingY);
 			}
 
