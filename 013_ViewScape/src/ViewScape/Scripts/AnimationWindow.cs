@@ -90,7 +90,7 @@ namespace RalnoVia.ViewScape.Widgets
 			int alpha = _fader.Fade(currentTime);			
 			if (alpha != _fader.End)
 			{
-				WindowAlpha = alpha;
+				WindowAlpha = (Parent.WindowAlpha * alpha) / 255;
 				RaiseDirtyEvent();
 			}
 			else
