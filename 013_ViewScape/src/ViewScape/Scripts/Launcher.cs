@@ -374,6 +374,7 @@ namespace RalnoVia.ViewScape.Util
 			{
 				string path = (string)_exePath.GetRegistryValue();
 				string name = (string)_exeName.GetRegistryValue();
+				if(path == null){ return; }
 				path = path.TrimEnd("\\".ToCharArray());
 				_fullpath = path + @"\" + name;
 			}
@@ -455,25 +456,36 @@ namespace RalnoVia.ViewScape.Util
 			{
 				/// See if the application is already running.  If so, it will get focused, if not, it will
 				/// be started and focused.
+				bool running = false;
 				try
 				{
 					foreach(Process prc in Process.GetProcesses())
 					{
-						foreach(ProcessModule module in prc.Modules)
+						try
 						{
-							if(module.FileName.ToLower() == path.ToLower())
+							foreach(ProcessModule module in prc.Modules)
 							{
-								RalnoVia.Util.Helpers.Win32.GrabFocus(prc.MainWindowHandle);
-								break;
+								if(module.FileName.ToLower() == path.ToLower())
+								{
+									RalnoVia.Util.Helpers.Win32.GrabFocus(prc.MainWindowHandle);
+									running = true;
+									break;
+								}
 							}
 						}
+						catch{}
 					}
 				}
 				catch{}
+				if(running){ return; }
 			}
 
 
-			Process.Start(path, cl);
+			try
+			{
+				Process.Start(path, cl);
+			}
+			catch{ return; }
 			
 			if(!_giveFocus){ return; }
 				
@@ -486,18 +498,22 @@ namespace RalnoVia.ViewScape.Util
 				{
 					foreach(Process prc in Process.GetProcesses())
 					{
-						foreach(ProcessModule module in prc.Modules)
+						try
 						{
-							if(module.FileName.ToLower() == path.ToLower())
+							foreach(ProcessModule module in prc.Modules)
 							{
-								if(prc.MainWindowHandle != IntPtr.Zero)
+								if(module.FileName.ToLower() == path.ToLower())
 								{
-									RalnoVia.Util.Helpers.Win32.GrabFocus(prc.MainWindowHandle);
-									done = true;
-									break;
+									if(prc.MainWindowHandle != IntPtr.Zero)
+									{
+										RalnoVia.Util.Helpers.Win32.GrabFocus(prc.MainWindowHandle);
+										done = true;
+										break;
+									}
 								}
 							}
 						}
+						catch{}
 					}
 				}
 				catch{}
