@@ -513,7 +513,7 @@ namespace RalnoVia.ViewScape.Services
 									bool saved = true;
 									if (diskCache)
 										saved = SaveTextureToDiskCache(leastRecentlyUsed.RequestedFilename, leastRecentlyUsed);
-									if (saved)
+									if (saved || _lruTextures.Count > _maxCacheElements)
 									{
 										_textureCache.Remove(leastRecentlyUsed.RequestedFilename);
 										_lruTextures.RemoveAt(_lruTextures.Count - 1);
@@ -527,7 +527,13 @@ namespace RalnoVia.ViewScape.Services
 					}
 					else
 					{
-						string precacheFile = _precacheRequests[0] as string;
+						object request = null;
+						lock (_precacheRequests.SyncRoot)
+						{
+							if (_precacheRequests.Count > 0)
+								request = _precacheRequests[0];
+						}
+						string precacheFile = request as string;
 						if (precacheFile != null)
 						{
 							_precacheRequests.Remove(precacheFile);
@@ -535,7 +541,7 @@ namespace RalnoVia.ViewScape.Services
 						}
 						else
 						{
-							BitmapInfo info = _precacheRequests[0] as BitmapInfo;
+							BitmapInfo info = request as BitmapInfo;
 							if (info != null)
 							{
 								_precacheRequests.Remove(info);
@@ -543,7 +549,7 @@ namespace RalnoVia.ViewScape.Services
 							}
 							else
 							{
-								_precacheRequests.RemoveAt(0);
+								_precacheRequests.Remove(request);
 							}
 						}
 						System.Threading.Thread.Sleep(1);
@@ -703,6 +709,7 @@ namespace RalnoVia.ViewScape.Services
 
 				tex.Tex = _placeholder.Tex;
 				tex.Filename = _placeholder.Filename;
+				tex.NotFound = true;
 			}
 
 			tex.Width = info.Width;
