@@ -625,8 +625,11 @@ namespace RalnoVia.ViewScape.Widgets
             if (_rootDirs.Count == 1)
             {
                 this.CurrentDirectory = _rootDirs[0] as DirectoryInfo;
-                ShowCurrentDirectory();
-                return;
+                if (_directory != null)
+                {
+                    ShowCurrentDirectory();
+                    return;
+                }
             }
 
             foreach (DirectoryInfo dir in _rootDirs)
