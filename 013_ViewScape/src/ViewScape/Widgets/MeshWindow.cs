@@ -130,6 +130,7 @@ namespace RalnoVia.ViewScape.Widgets
 			GraphicsStream stream = vb.Lock( 0, 0, LockFlags.NoSystemLock );
 			float radius = Geometry.ComputeBoundingSphere
 				(stream, mesh.Mesh.NumberVertices, mesh.Mesh.VertexFormat, out center );
+			vb.Unlock();
 
 			Point screenPoint = PointToScreen( new Point( 0, 0 ) );
 			Point windowCenterPoint = new Point( screenPoint.X + Bounds.Width / 2, screenPoint.Y + Bounds.Height / 2 );
