@@ -106,7 +106,7 @@ namespace RalnoVia.ViewScape.Widgets
                 // Get the background texture
                 SSTexture tex;
                 SingletonSkinLayer.Instance.Get(window.Background, window.BaseUri, out tex);
-                if (tex == null || tex.NotFound)
+                if (tex == null || tex.NotFound || tex.Tex == null)
                     return retRegion;
 
                 // Save some memory
