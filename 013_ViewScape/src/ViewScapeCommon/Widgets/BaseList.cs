@@ -401,6 +401,11 @@ namespace RalnoVia.ViewScape.Widgets
         {
           _selectedIndex = -1;
         }
+        else
+        {
+          --previousIndex;
+          _selectedIndex = -1;
+        }
       }
 
       _items.Remove(item);
