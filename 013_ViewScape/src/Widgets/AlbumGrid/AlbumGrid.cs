@@ -124,6 +124,7 @@ namespace RalnoVia.ViewScape.Widgets
 
 		protected override void DisposeCore()
 		{
+			SingletonWMPlayer.Instance.LibraryChanged -= new LibraryChangedHandler(OnMediaLibraryChanged);
 			_shouldLoadAlbums = false;
 
 			//Wait up to 5 seconds for the loading thread to stop
