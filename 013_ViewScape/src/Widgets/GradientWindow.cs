@@ -51,6 +51,7 @@ namespace RalnoVia.ViewScape.Widgets
                 if(!_oscillate)
                 {
                     _oscillationAlpha = 255;
+                    _verts = null;
                 }
                 else
                 {
@@ -113,6 +114,7 @@ namespace RalnoVia.ViewScape.Widgets
                 return;
             }
             _spans.Add(span);
+            _verts = null;
         }
         public override void FrameMove(DateTime now)
         {
