@@ -370,11 +370,11 @@ namespace RalnoVia.ViewScape.Widgets
 			{
 				DrawFile(_disabledImage, rect);
 			}
-			else if(_down)
+			else if(_down && _pressedImage != String.Empty)
 			{
 				DrawFile(_pressedImage, rect);
 			}
-			else if(_hover)
+			else if(_hover && _hoverImage != String.Empty)
 			{
 				DrawFile(_hoverImage, rect);
 			}
