@@ -1335,7 +1335,8 @@ namespace RalnoVia.ViewScape.Widgets
 					{
 						try
 						{
-							NavigateTo(_startPage);
+							if (!NavigateTo(_startPage))
+								NavigateTo(_pages[0]);
 						}
 						catch
 						{
