@@ -46,6 +46,11 @@ namespace RalnoVia.ViewScape.Services
 				}
 				tex.Tex      = Placeholder.Tex;
 				tex.Filename = Placeholder.Filename;
+				tex.NotFound = true;
+				tex.OriginalAspectRatio = Placeholder.OriginalAspectRatio;
+				tex.Width               = Placeholder.Width;
+				tex.Height              = Placeholder.Height;
+				return;
 			}
 			tex.OriginalAspectRatio = (double)info.Width / (double)info.Height;
 			tex.Width               = size;
