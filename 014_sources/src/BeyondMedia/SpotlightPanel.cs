@@ -282,8 +282,15 @@ namespace RalnoVia.BeyondMedia {
 			// If we are being disposed of via the tab control closing
 			// the child window, there are race conditions that can
 			// wind up crashing - this fixes that
-			if (IsHandleCreated && !IsDisposed && !Disposing)
-				Invoke(new MethodInvoker(this.DisposeWorker));
+			try
+			{
+				if (IsHandleCreated && !IsDisposed && !Disposing)
+					Invoke(new MethodInvoker(this.DisposeWorker));
+			}
+			catch (InvalidOperationException e)
+			{
+				AppException.PrintException(e, "Unable to dispose the spotlight panel");
+			}
 		}
 
 		private void DisposeWorker()
@@ -366,7 +373,9 @@ namespace RalnoVia.BeyondMedia {
 			// schedule the panel to remove Browser references
 			// before allowing the web browser to be disposed
 
-			if (disposing)
+			if (disposing && !IsHandleCreated)
+				DisposeWorker();
+			else if (disposing)
 			{
 				Thread dispose = new Thread(new ThreadStart(this.DisposeHelper));
 				dispose.Name = "Spotlight Disposal Thread";
