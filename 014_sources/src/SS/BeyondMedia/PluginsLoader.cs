@@ -288,7 +288,8 @@ namespace RalnoVia.BeyondMedia
 				writer.WriteLine("");
 				writer.Close();
 
-				throw new Exception();
+				if (results.Errors.HasErrors)
+					throw new Exception();
 			}
 		}
 	}
