@@ -390,6 +390,7 @@ namespace RalnoVia.BeyondMedia
 
     private void HideConfirmDirectoryRemove()
     {
+      _directoriesToRemove.Clear();
       _confirmDirectoryRemove.FadeOut();
     }
 
