@@ -296,13 +296,13 @@ namespace RalnoVia.BeyondMedia.SetupWizard
                     }
 
                     // Return if adding a subdir
-                    if (directoryToAdd.StartsWith(directoryInList))
+                    if (IsUnder(directoryToAdd, directoryInList))
                     {
                         return false;
                     }
                      
                     // Delete subdir
-                    if (directoryInList.StartsWith(directoryToAdd))
+                    if (IsUnder(directoryInList, directoryToAdd))
                     {
                         _directories.RemoveAt(i);
                         i--;
@@ -312,6 +312,22 @@ namespace RalnoVia.BeyondMedia.SetupWizard
 
             _directories.Add(directoryToAdd);
             return true;
+        }
+
+        private static bool IsUnder(string path, string parent)
+        {
+            if (!path.StartsWith(parent))
+            {
+                return false;
+            }
+
+            if (path.Length == parent.Length || parent.EndsWith(Path.DirectorySeparatorChar.ToString()) || parent.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
+            {
+                return true;
+            }
+
+            char next = path[parent.Length];
+            return next == Path.DirectorySeparatorChar || next == Path.AltDirectorySeparatorChar;
         }
 
         private void Remove(string directory)
@@ -589,6 +605,7 @@ namespace RalnoVia.BeyondMedia.SetupWizard
 
         private void OnConfirmDirectoryRemoveCanceled(object sender, MenuBoxEventArgs e)
         {
+            _directoriesToRemove.Clear();
             HideConfirmDirectoryRemove();
         }
 
