@@ -84,7 +84,8 @@ namespace BeyondMedia.Tests
 			string notes = Path.Combine(RalnoVia.Firefly.Util.Helpers.hApp.ShortcutsDirectory, "Notes.url");
 			File.WriteAllText(notes, "[InternetShortcut]\nURL=file:///notes\n");
 			FireflyTests.Write(Path.Combine(Profiles, "Global.xml"), "<Profile Name=\"Global\"><Actions Button=\"Video\" Description=\"Beyond Video\">"
-				+ "<LaunchAction ActivationState=\"Down\" Program=\"C:\\Beyond Media\\QuataVio.exe\" Arguments=\"-startscreen video\"/></Actions></Profile>");
+				+ "<LaunchAction ActivationState=\"Down\" Program=\"C:\\Beyond Media\\QuataVio.exe\" Arguments=\"-startscreen video\"/></Actions>"
+				+ "<Actions Button=\"Mute\" Description=\"Mute\" ShowOSD=\"False\"><SleepAction Sleep=\"1\"/></Actions></Profile>");
 			Wait(() => Array.Exists(config.Programs, p => p.Name == "Notes.url"));
 			Registry.LocalMachine.CreateSubKey(FireflyKey).Close();
 			OptionList settings = null;
@@ -140,6 +141,7 @@ namespace BeyondMedia.Tests
 				XmlElement actions = (XmlElement)global.SelectSingleNode("/Profile/Actions[@Button='Video']");
 				Assert.Equal("Notes", actions.GetAttribute("Description"));
 				Assert.Equal(notes, ((XmlElement)actions.SelectSingleNode("LaunchAction")).GetAttribute("Program"));
+				Assert.Equal("False", ((XmlElement)global.SelectSingleNode("/Profile/Actions[@Button='Mute']")).GetAttribute("ShowOSD"));	// its OSD stays off
 			}
 			finally
 			{

@@ -249,7 +249,32 @@ namespace BeyondMedia.Tests
 						Assert.True(screen.MainMenu.Visible);
 						Key(form, Keys.Escape);
 					},
-					delegate(BMMainForm form, BMMainFrame frame) { Assert.Empty(Directories("MusicDirectories")); });
+					delegate(BMMainForm form, BMMainFrame frame)
+					{
+						Assert.Empty(Directories("MusicDirectories"));
+						SingletonConfig.Instance.SetPropertyArray("MusicDirectories", new ArrayList(new string[] { files.Dir, Directory.CreateDirectory(Path.Combine(files.Dir, "More")).FullName }));
+						Open(form, frame, "Music folders");
+					},
+					delegate(BMMainForm form, BMMainFrame frame)
+					{
+						Key(form, Keys.Down, Keys.Down, Keys.Return);	// Remove music folders
+						Key(form, Keys.Down, Keys.Down, Keys.Return);	// check the first folder
+						Key(form, Keys.Up, Keys.Up, Keys.Return);		// Done
+						Assert.True(screen.ConfirmDirectoryRemove.Visible);
+						Key(form, Keys.Escape);							// not after all: back to the folders
+					},
+					delegate(BMMainForm form, BMMainFrame frame)
+					{
+						Assert.False(screen.ConfirmDirectoryRemove.Visible);
+						Assert.True(screen.DirectorySelector.Visible);
+						Key(form, Keys.Down, Keys.Down, Keys.Return);	// uncheck the first folder
+						Key(form, Keys.Down, Keys.Return);				// check the second
+						Key(form, Keys.Up, Keys.Up, Keys.Up, Keys.Return);	// Done
+						Assert.True(screen.ConfirmDirectoryRemove.Visible);
+						Key(form, Keys.Return);							// Yes
+					},
+					delegate(BMMainForm form, BMMainFrame frame) { Key(form, Keys.Escape); },
+					delegate(BMMainForm form, BMMainFrame frame) { Assert.Equal(new object[] { files.Dir }, Directories("MusicDirectories").ToArray()); });
 			}
 			finally
 			{

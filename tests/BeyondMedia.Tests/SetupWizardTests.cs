@@ -158,7 +158,7 @@ namespace BeyondMedia.Tests
 		{
 			using (TestFiles files = new TestFiles())
 			{
-				string root = Path.Combine(files.Dir, "root"), music = Path.Combine(root, "Music"), photos = Path.Combine(root, "Photos"), extra = Path.Combine(root, "More");
+				string root = Path.Combine(files.Dir, "root"), music = Path.Combine(root, "Music"), photos = Path.Combine(root, "Photos"), extra = Path.Combine(root, "Music Live");	// beside Music, not in it
 				for (int i = 0; i < 3; i++) Write(Path.Combine(music, "s" + i + ".mp3"), 2000);
 				for (int i = 0; i < 2; i++) Write(Path.Combine(photos, "p" + i + ".jpg"), 2000);
 				Directory.CreateDirectory(extra);

@@ -83,6 +83,15 @@ namespace BeyondMedia.Tests
 					Assert.Equal("Music|Photos", Names(view));
 					Assert.Equal(new object[] { "Music", "Album" }, navigated.ToArray());
 					root.DeleteDeviceObjects(this, EventArgs.Empty);
+
+					// the only root folder, gone by the time the browser shows it (its drive taken out): the browser stays at the roots
+					SingletonConfig.Instance.SetPropertyArray("TestDirectories", new ArrayList(new string[] { Path.Combine(files.Dir, "Music") }));
+					browser = new FileBrowser("TestDirectories");
+					root = Root(browser);
+					Directory.Delete(Path.Combine(files.Dir, "Music"), true);
+					Parser.LoadXml(new MemoryStream(Encoding.UTF8.GetBytes("<FileBrowser><FileList X=\"0\" Y=\"0\" Width=\"640\" Height=\"400\"/></FileBrowser>")), browser);
+					Assert.Null(browser.CurrentDirectory);
+					root.DeleteDeviceObjects(this, EventArgs.Empty);
 				}
 				finally
 				{
