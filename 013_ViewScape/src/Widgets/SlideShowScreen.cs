@@ -82,7 +82,7 @@ namespace RalnoVia.ViewScape.Widgets
 				_slideShow.Visible = true;
 
 				// Do we start playing, or pause the slideshow?
-				bool isPaused = false;
+				bool play = false;
 
 				// Pause it because of caching that hasn't been done
 				// When it has been, screen is responsible for pausing again.
@@ -90,14 +90,14 @@ namespace RalnoVia.ViewScape.Widgets
 
 				try
 				{
-					isPaused = (bool) args[2];
+					play = (bool) args[2];
 				}
 				catch ( Exception )
 				{
 					// Not a fatal error.
 				}
 
-				if ( isPaused )
+				if ( play )
 				{
 					_slideShow.Play();
 				}
