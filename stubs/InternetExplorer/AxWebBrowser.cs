@@ -1,6 +1,6 @@
 // Plain stand-in for the Internet Explorer ActiveX control wrapper (AxSHDocVw.AxWebBrowser, its
-// DWebBrowserEvents2_* event classes and delegates), written from its callers (010 CustomAxWebBrowser,
-// 014 SpotlightPanel). Mono's Windows Forms WebBrowser cannot load a page here (it has no engine), so this is a
+// DWebBrowserEvents2_* event classes and delegates), written from its callers (RalnoVia.MCEEmulation CustomAxWebBrowser,
+// QuataVio SpotlightPanel). Mono's Windows Forms WebBrowser cannot load a page here (it has no engine), so this is a
 // plain Control that draws nothing: Navigate2 keeps the URL and a back history and, from the message loop, raises
 // NavigateComplete2, DownloadBegin, ProgressChange, DownloadComplete and DocumentComplete for a page it can read
 // (a file: URL or a local path, relative to the program's folder), NavigateError for any other. Backspace goes

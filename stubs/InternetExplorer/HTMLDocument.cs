@@ -1,6 +1,6 @@
 // Plain stand-in for the Internet Explorer document interop (mshtml: IHTMLDocument2, IHTMLElement, IHTMLStyle,
-// HTMLInputElementClass; MsHtmHstInterop: ICustomDoc), written from its callers (010 CustomAxWebBrowser,
-// 014 SpotlightPanel). The document of a page AxSHDocVw.AxWebBrowser loaded, with no DOM: nothing
+// HTMLInputElementClass; MsHtmHstInterop: ICustomDoc), written from its callers (RalnoVia.MCEEmulation CustomAxWebBrowser,
+// QuataVio SpotlightPanel). The document of a page AxSHDocVw.AxWebBrowser loaded, with no DOM: nothing
 // has the focus, so the active element is the body. Style attributes and the host's UI handler are kept.
 using System.Collections;
 

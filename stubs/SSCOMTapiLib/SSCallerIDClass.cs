@@ -1,5 +1,5 @@
 // Stands in for the TAPI caller-id COM object SSCOMTapiLib.SSCallerIDClass that the Caller ID plug-in
-// (001_callerID) polls. No telephony here: the line devices and their ringing state are read, at each call, from
+// (CallerID) polls. No telephony here: the line devices and their ringing state are read, at each call, from
 // TapiLines.xml beside the program, which a test or a try writes as a modem's TAPI line would report them:
 //   <Lines>
 //     <Line Device="Modem A" Name="Line 1" />

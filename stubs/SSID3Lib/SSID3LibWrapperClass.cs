@@ -1,5 +1,5 @@
 // Plain stand-in for the SSID3Lib ID3 COM library (SSID3LibLib.SSID3LibWrapperClass), written from its caller
-// (013 SubSystem/Album/SingletonAlbumCache.cs). Tags are read with TagLibSharp. Like the COM methods (HRESULT,
+// (RalnoVia.ViewScape/Services/SingletonAlbumCache.cs). Tags are read with TagLibSharp. Like the COM methods (HRESULT,
 // no return value read by the caller), these return nothing; an untagged or unreadable file gives "" and
 // no picture, never an exception.
 using System;

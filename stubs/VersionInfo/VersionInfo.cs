@@ -1,6 +1,6 @@
 // Stand-in for the update-check web service proxy RalnoVia.BeyondMedia.net.ralnovia.bm.VersionInfo (in the original
 // a generated SOAP client for the vendor's version service). Only what the caller uses exists:
-// ctor, Url, XmlElement GetVersionInfo(string appId, string beta) (014_sources/src/QuataVio/QuataVio/BMMainForm.cs:1053-1081).
+// ctor, Url, XmlElement GetVersionInfo(string appId, string beta) (QuataVio/BMMainForm.cs:1053-1081).
 // It never contacts a network host: the answer is computed from a LOCAL VERSION FILE that Url points at.
 //
 // Url (a setting pointing at this machine):

@@ -1,5 +1,5 @@
 // Stand-in for the weather feed web service (xoap.weather.com) asked by the Weather plug-in's WeatherUpdater
-// (004_RalnoViaWeather/src/source/RalnoVia.Weather/WeatherUpdater.cs: GetLocations and CallWebService).
+// (Weather/RalnoVia.Weather/WeatherUpdater.cs: GetLocations and CallWebService).
 // A small HTTP server on 127.0.0.1 that computes every answer from the request and a local file of places
 // (WeatherPlaces.xml beside this program); it never contacts another host. The plug-in's WeatherServiceURL setting
 // points at it.

@@ -1,6 +1,6 @@
 // Plain stand-in for the Windows Media Player ActiveX control wrapper (AxMicrosoft.MediaPlayer.Interop:
 // AxWindowsMediaPlayer and its _WMPOCXEvents_* event classes and delegates), written from its callers
-// (013 PlayerPanel / SingletonWMPlayer / AlbumGrid, 007 NotSelectableMediaPlayer, 014 MusicScreen).
+// (RalnoVia.ViewScape PlayerPanel / SingletonWMPlayer / AlbumGrid, RalnoVia NotSelectableMediaPlayer, QuataVio MusicScreen).
 // A plain System.Windows.Forms.Control (not an AxHost) that draws nothing and forwards to a
 // Microsoft.MediaPlayer.Interop.WindowsMediaPlayer; a Windows Forms timer applies elapsed play time
 // (end of item, next item) while a message loop runs. Events are raised with this control as sender.

@@ -1,6 +1,6 @@
 // Plain stand-in for the Windows Media Player interop (Microsoft.MediaPlayer.Interop): the interfaces, the
-// play-state enum and the OCX event delegates, written from their callers (013 PlayerPanel, SingletonWMPlayer,
-// AlbumGrid, SingletonAlbumCache; 014 music screens, SpotlightPanel; 010 WMP* classes). Only the members
+// play-state enum and the OCX event delegates, written from their callers (RalnoVia.ViewScape PlayerPanel, SingletonWMPlayer,
+// AlbumGrid, SingletonAlbumCache; QuataVio music screens, SpotlightPanel; RalnoVia.MCEEmulation WMP* classes). Only the members
 // the callers use. The objects behind them are the managed classes of this assembly: no COM.
 using System.Runtime.CompilerServices;
 

@@ -1,6 +1,6 @@
 // Plain stand-in for the Windows Media Player object (Microsoft.MediaPlayer.Interop.WindowsMediaPlayer, its
-// IWMPControls and IWMPSettings), written from its callers (010 WMP* classes, 014 SpotlightPanel, and through
-// AxWindowsMediaPlayer the 013 PlayerPanel). No decoding and no sound: it keeps the play state, the current
+// IWMPControls and IWMPSettings), written from its callers (RalnoVia.MCEEmulation WMP* classes, QuataVio SpotlightPanel, and through
+// AxWindowsMediaPlayer the RalnoVia.ViewScape PlayerPanel). No decoding and no sound: it keeps the play state, the current
 // playlist and item, and a position in seconds that advances with wall-clock time while playing. At the end
 // of an item it moves to the next item of the current playlist (a random unplayed one in "shuffle" mode),
 // and at the end of the list it stops on the first item unless "loop" mode is on. Events are raised as WMP

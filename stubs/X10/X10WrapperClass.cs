@@ -1,8 +1,8 @@
 // Stands in for the X10 receiver library's COM object X10Lib.X10WrapperClass (its interop is
-// 006_WindowsXmediaCenter/src/WindowsXmediaCenter/Interop.X10Lib.cs), the USB receiver ("dongle") of the
+// X10Lib/Interop.X10Lib.cs), the USB receiver ("dongle") of the
 // Firefly remote. No receiver is present: GetAdaptersPresent counts none. Receive raises the X10Command event of
 // every receiver object as the receiver does for a key of a remote (codes of the X10 library's tagEX10Command and
-// tagEX10Key, 002_Interfaces/src/interop.DORTAREL.2.cs); only a test calls it.
+// tagEX10Key, DORTAREL/interop.DORTAREL.2.cs); only a test calls it.
 using System;
 using System.Collections;
 
