@@ -1,4 +1,4 @@
-// AlbumArtIndexer.cs
+// AlbumArtSource.cs
 
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
