@@ -5,7 +5,7 @@
 //                                  must stay true while key entry is forced, else TryToForceKeyEntry throws)
 //   ShouldForceKeyEntry     True   UI locked to the update screen (BMMainFrame.TryToForceKeyEntry, UpdateScreen_Exit)
 //   ShouldDownloadPitch     False  no pitch download (FileDownloader.InitializeInternalObjects)
-//   ShouldPlaybackDVD       False  no DVD: DVDScreen shows its trial box (DVDScreen.cs:146)
+//   ShouldPlaybackDVD       False  no DVD: DVDScreen shows its trial box (SponsorScreens.cs:146)
 //   ShouldShowTrialDaysLeft False  no trial: no "(N days remaining)" title, no trial TextWindow
 //   ModeName                "Beyond Media (not registered)" / "Beyond Media (trial expired)"  window title
 //   UpdateScreenMessage     text for the update screen, by status

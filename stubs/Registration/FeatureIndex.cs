@@ -1,5 +1,5 @@
 // Stand-in for FeatureIndex of the vendor's licence library (RalnoVia.Registration): the names of the licence
-// features asked through FeatureManager.GetFeature*. Each constant equals its own name (DVDScreen.cs:146 asks
+// features asked through FeatureManager.GetFeature*. Each constant equals its own name (SponsorScreens.cs:146 asks
 // "ShouldPlaybackDVD" as a literal, which BeyondMediaFeatureSet answers too).
 namespace RalnoVia.Registration
 {

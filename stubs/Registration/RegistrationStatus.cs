@@ -1,5 +1,5 @@
 // Stand-in for RegistrationStatus of the vendor's licence library (RalnoVia.Registration).
-// Only the states the callers name exist (QuataVio/FeatureManager.cs:45,125);
+// Only the states the callers name exist (014_sources/src/CyreRia/QuataVio/QuataVio/FeatureManager.cs:45,125);
 // both are "not registered": the stand-in has no registered or trial state to report.
 namespace RalnoVia.Registration
 {
