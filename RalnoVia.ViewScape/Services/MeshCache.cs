@@ -216,27 +216,27 @@ namespace RalnoVia.ViewScape.Services
 
 			lock (_lruMeshes.SyncRoot)
 			{
-			// Try to get the mesh object out of the cache
-			mesh = (SSMesh)_meshCache[filename];
-			if (mesh == null || mesh.Mesh == null)
-			{
-                if (mesh == null)
-                {
-				    // It's not in the cache so place a precache request
-				    _precacheRequests.Remove(filename);
-				    _precacheRequests.Insert(0, filename);
-                }
+				// Try to get the mesh object out of the cache
+				mesh = (SSMesh)_meshCache[filename];
+				if (mesh == null || mesh.Mesh == null)
+				{
+	                if (mesh == null)
+	                {
+					    // It's not in the cache so place a precache request
+					    _precacheRequests.Remove(filename);
+					    _precacheRequests.Insert(0, filename);
+	                }
 
-				// Return nothing
-				mesh = null;
-				result = false;
-			}
-			else
-			{
-				// Move it to the front of the stack to indicate it was just used
-				_lruMeshes.Remove(mesh);
-				_lruMeshes.Insert(0, mesh);
-			}
+					// Return nothing
+					mesh = null;
+					result = false;
+				}
+				else
+				{
+					// Move it to the front of the stack to indicate it was just used
+					_lruMeshes.Remove(mesh);
+					_lruMeshes.Insert(0, mesh);
+				}
 			}
 
 			return result;
@@ -279,22 +279,22 @@ namespace RalnoVia.ViewScape.Services
 
 			lock (_lruMeshes.SyncRoot)
 			{
-			// Add the mesh to the cache
-			_meshCache.Add(requestedFilename, mesh);
-			_lruMeshes.Insert(0, mesh);
+				// Add the mesh to the cache
+				_meshCache.Add(requestedFilename, mesh);
+				_lruMeshes.Insert(0, mesh);
 
-			// Is our cache too big?
-			if (_lruMeshes.Count > _maxCacheElements)
-			{
-				SSMesh lastMesh = (SSMesh)_lruMeshes[_maxCacheElements];
+				// Is our cache too big?
+				if (_lruMeshes.Count > _maxCacheElements)
+				{
+					SSMesh lastMesh = (SSMesh)_lruMeshes[_maxCacheElements];
 
-				// Remove the last mesh from the cache
-				_meshCache.Remove(lastMesh.Filename);
-				_lruMeshes.RemoveAt(_maxCacheElements);
+					// Remove the last mesh from the cache
+					_meshCache.Remove(lastMesh.Filename);
+					_lruMeshes.RemoveAt(_maxCacheElements);
 
-				// Dispose of the meshes
-				lastMesh.Dispose();
-			}
+					// Dispose of the meshes
+					lastMesh.Dispose();
+				}
 			}
 
 			// Success!
