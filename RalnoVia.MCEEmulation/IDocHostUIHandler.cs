@@ -42,7 +42,7 @@ namespace RalnoVia.MCEEmulation
         uint TranslateAccelerator([In] ref tagMSG msg, [In] ref Guid group, [In, MarshalAs(UnmanagedType.I4)] uint nCmdID);
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
-        uint GetOptionKeyPath([Out, MarshalAs(UnmanagedType.LPArray)] out string[] pbstrKey, [In, MarshalAs(UnmanagedType.U4)] uint dw);
+        uint GetOptionKeyPath([Out, MarshalAs(UnmanagedType.LPWStr)] out string pbstrKey, [In, MarshalAs(UnmanagedType.U4)] uint dw);
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         uint GetDropTarget([In, MarshalAs(UnmanagedType.Interface)] IDropTarget pDropTarget, [Out, MarshalAs(UnmanagedType.Interface)] out IDropTarget ppDropTarget);

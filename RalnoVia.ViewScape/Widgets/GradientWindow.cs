@@ -105,7 +105,7 @@ namespace RalnoVia.ViewScape.Widgets
         }
         public void AddSpan(int width, Color start, Color end)
         {
-            AddSpan(new GradientSpan(width, start, end));
+            AddSpan(new GradientSpan((double)width / Bounds.Width, start, end));
         }
         public void AddSpan(GradientSpan span)
         {

@@ -715,8 +715,8 @@ namespace RalnoVia.ViewScape.Widgets
 					// - All we need is to move the selection and the offset
 					if (FirstIndex - HorizontalItems * VerticalItems >= 0)
 					{
-						ChangeSelectedIndex(SelectedIndex - (HorizontalItems * VerticalItems));
 						FirstIndex -= (HorizontalItems * VerticalItems);
+						ChangeSelectedIndex(SelectedIndex - (HorizontalItems * VerticalItems));
 					}
 						// - Current selection and offset are too close to the beginning
 					else

@@ -472,9 +472,9 @@ namespace RalnoVia.ViewScape.Widgets
 		{
 			base.OnVisibleChanged (e);
 			if(Visible)
-				RaiseHideHudEvent();
-			else
 				RaiseShowHudEvent();
+			else
+				RaiseHideHudEvent();
 		}
 
 		public override void FrameMove(DateTime currentTime)

@@ -473,6 +473,14 @@ namespace RalnoVia.ViewScape.Widgets
                 {
                     return dc.SpaceWidth * _spaces;
                 }
+                else if (_pixels != Int32.MinValue)
+                {
+                    return _pixels;
+                }
+                else if (_absPixels != Int32.MinValue)
+                {
+                    return dc.BoundingX + _absPixels - dc.LineStart;
+                }
                 else
                 {
                     return 0;

@@ -910,7 +910,7 @@ namespace RalnoVia.ViewScape.Widgets
 						catch(Exception)
 						{
 						}
-						if (Marshal.IsComObject(_video)) Marshal.ReleaseComObject(_video);
+						if (Marshal.IsComObject(_video) && (object)_video != _graph) Marshal.ReleaseComObject(_video);
 						_video = null;
 					}
 
@@ -1314,11 +1314,11 @@ namespace RalnoVia.ViewScape.Widgets
 						_mediaEvent = null;
 					}
 
-					// The video window is part of the graph.
-					// We have to release it before releasing the filter graph.
+					// The video window is part of the graph:
+					// it is released with the filter graph.
 					if(_video != null)
 					{
-						if (Marshal.IsComObject(_video)) Marshal.ReleaseComObject(_video);
+						if (Marshal.IsComObject(_video) && (object)_video != _graph) Marshal.ReleaseComObject(_video);
 						_video = null;
 					}
 

@@ -126,13 +126,18 @@ namespace BeyondMedia.Tests
 				player.Focus();
 				int exits = 0;
 				player.Exit += delegate { exits++; player.CloseFile(); player.Visible = false; };
+				int hudEvents = 0;
+				bool hudEventsMatchTheHud = true;
+				player.Hud.ShowHud += delegate { hudEvents++; hudEventsMatchTheHud &= player.Hud.Visible; };
+				player.Hud.HideHud += delegate { hudEvents++; hudEventsMatchTheHud &= !player.Hud.Visible; };
 				VideoPlayer.GraphBuildStatus status = VideoPlayer.GraphBuildStatus.UnknownFailure;
 				long duration = 0, paused = 0, stillPaused = 0, forward = 0, back = 0;
 				bool shown = false, endShown = false, removed = false;
 				DateTime pausedAt = DateTime.MaxValue;
 
 				int left = Run(form, 20,
-					When(() => true, () => { status = player.OpenFile(clip); player.Visible = true; shown = Panel(form) != null; duration = player.Duration; }),
+					When(() => true, () => { status = player.OpenFile(clip); player.Visible = true; shown = Panel(form) != null; duration = player.Duration; Key(form, Keys.I); }),
+					When(() => !player.Hud.Visible, () => Key(form, Keys.I)),
 					When(() => player.Position >= Second / 2, () => { Key(form, Keys.Space); paused = player.Position; pausedAt = DateTime.Now; }),
 					When(() => DateTime.Now >= pausedAt.AddMilliseconds(500), () =>
 					{
@@ -151,6 +156,8 @@ namespace BeyondMedia.Tests
 				Assert.Equal(0, left);
 				Assert.True(shown, "the video control is on the form");
 				Assert.Equal("clip.wav", player.Hud.Title.Text);
+				Assert.True(hudEvents >= 2, "the HUD was hidden and shown again");
+				Assert.True(hudEventsMatchTheHud, "ShowHud came while the HUD was hidden, or HideHud while it was shown");
 				Assert.Equal(40 * Second, duration);
 				Assert.Equal(paused, stillPaused);
 				Assert.InRange(forward - paused, 30 * Second, 31 * Second);

@@ -238,6 +238,12 @@ namespace BeyondMedia.Tests
 			Click(root, grid.GetItem(4));
 			Assert.Equal(4, grid.SelectedIndex);
 			Assert.Equal(new object[] { 2, 4 }, executed.ToArray());
+			for (int i = 0; i < 12; i++)
+				grid.AddItem(new GridItem());
+			grid.SelectedIndex = 18;
+			Key(grid, Keys.Up, Keys.PageUp);
+			Assert.Equal(9, grid.SelectedIndex);
+			Assert.Equal(9, grid.FirstIndex);
 			root.DeleteDeviceObjects(this, EventArgs.Empty);
 		}
 
@@ -268,6 +274,13 @@ namespace BeyondMedia.Tests
 				SingletonFontManager.Instance.RestoreDeviceObjects(this, EventArgs.Empty);
 				try
 				{
+					TextPane.Indent indent = new TextPane.Indent { Pixels = 150 };
+					indent.AddText("Indented");
+					pane.AddItem(indent);
+					root.Render();
+					Assert.Equal(0, LitRows(control, new Rectangle(20, 20, 150, 100)));
+					Assert.InRange(LitRows(control, new Rectangle(170, 20, 150, 100)), 5, 20);
+					pane.Clear();
 					pane.AddItem("A short line.");
 					root.Render();
 					Assert.False(pane.ScrollBar.Visible);
