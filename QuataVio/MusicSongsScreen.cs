@@ -22,7 +22,7 @@ namespace RalnoVia.BeyondMedia
       public static readonly Command AddAndPlayAllItems = SingletonCommandManager.Instance.Register("MusicSongsScreen.AddAndPlayAllItems");
       public static readonly Command SearchList = SingletonCommandManager.Instance.Register("MusicSongsScreen.SearchList");
 
-      private const string _ALBUM_DEFAULT_FILE = "OBRALIX_MusicScreen_DefaultAlbum";
+      private const string _ALBUM_DEFAULT_FILE = "SSBM_MusicScreen_DefaultAlbum";
       private const string _AUTHOR_ID = "Author";
       private const string _ALBUM_ID = "WM/AlbumTitle";
       private const string _UNKNOWN_ID = "Unknown";
