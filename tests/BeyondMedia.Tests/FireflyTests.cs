@@ -19,10 +19,28 @@ namespace BeyondMedia.Tests
 	/// The Firefly jobs: Firefly started as Program.Start does on its own UI thread, profiles in the Firefly profiles
 	/// folder (under HOME, a scratch folder in test.sh), presses from the X10 receiver stand-in or FakeButtonPress.
 	/// </summary>
-	public class FireflyTests
+	public class FireflyTests : IClassFixture<FireflyTests.RunningFirefly>
 	{
 		static readonly string Profiles = RalnoVia.Apps.Firefly.FireflyProfilesDirectory;
-		static readonly Form Host = StartFirefly();
+		static Form Host;
+		static bool ended;
+
+		/// <summary>
+		/// Firefly's UI thread, for these tests alone: Mono's X11 driver and the drawing library share one X connection, and
+		/// with a second thread pumping it a later test's drawing waited for ever (in GdipDeleteGraphics) or its expose threw
+		/// </summary>
+		public class RunningFirefly : IDisposable
+		{
+			public RunningFirefly()
+			{
+				Host = StartFirefly();
+			}
+
+			public void Dispose()
+			{
+				Ui(delegate { ended = true; Application.ExitThread(); });
+			}
+		}
 
 		static Form StartFirefly()
 		{
@@ -35,7 +53,7 @@ namespace BeyondMedia.Tests
 			{
 				host = FireflyProgram.Start();
 				ready.Set();
-				for (;;)
+				while (!ended)
 					try { Application.Run(); }
 					catch (InvalidOperationException) {}	// Mono's X11 driver: this thread read an expose of a window whose area the test thread was clearing
 			});
